@@ -1,0 +1,12 @@
+using bririlin.unity.ui;
+using java.lang;
+
+namespace form
+{
+	/// <summary>
+	/// Empty placeholder type.
+	/// </summary>
+	public class RankForm
+	{
+	}
+}

@@ -1,0 +1,50 @@
+using UnityEngine;
+using System.Threading;
+using kairo.unity.ui;
+
+namespace native
+{
+    public static class AppPlugin
+    {
+        private static AndroidJavaClass Config;
+        private static AndroidJavaClass Utility;
+     
+        /// <summary>
+        /// Both Java classes are bound once, before first use; if either is missing from the build,
+        /// type initialisation throws and every member fails.
+        /// </summary>
+        static AppPlugin() {
+			Config = new AndroidJavaClass("plugin.Config");
+			Utility = new AndroidJavaClass("plugin.Utility");
+        }
+
+        /// <summary>
+        /// Unlike the others, this calls Java on the caller's thread, not through RunOnUiThread.
+        /// </summary>
+        public static void Init(int language, bool log, string licenseKey) {
+			Config.CallStatic("init",language, log, licenseKey);
+        }
+       
+        public static void Finish() {
+            IApplication.GetCurrentApp().RunOnUiThread(new ThreadStart(()=>{
+                    Config.CallStatic("finish");
+                    }),
+                    true);
+         }
+
+        public static int ShowPurchaseLog(string title, int num, string text, bool log) {
+            // RunOnUiThread returns an object, cast back to showPurchaseLog's int.
+            return (int) IApplication.GetCurrentApp().RunOnUiThread(new IApplication.UIMethod(()=>{
+                return Utility.CallStatic<int>("showPurchaseLog", title, num, text, log);
+            }),
+            true);
+        }
+
+        public static void LaunchMailer(string subject, string text) {
+            IApplication.GetCurrentApp().RunOnUiThread(new ThreadStart(()=>{
+                Utility.CallStatic("launchMailer", subject, text);
+            }), 
+            true);
+        }
+    }
+}
