@@ -1,8 +1,6 @@
 using System;
-using util = bririlin.unity.util;
-using ui = bririlin.unity.ui;
-using java = biz.source_code.miniJavaUtil;
-using ext = BririlinLibrary.ext;
+using util = kairo.unity.util;
+using ui = kairo.unity.ui;
 
 namespace data {
 	

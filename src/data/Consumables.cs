@@ -1,8 +1,6 @@
-using util = bririlin.unity.util;
-using ui = bririlin.unity.ui;
-using bririlin.unity;
-using java = biz.source_code.miniJavaUtil;
-using ext = BririlinLibrary.ext;
+using util = kairo.unity.util;
+using ui = kairo.unity.ui;
+using kairo.unity;
 
 namespace data {
     /// <summary>消費品モデル</summary>

@@ -1,7 +1,5 @@
-using util = bririlin.unity.util;
-using ui = bririlin.unity.ui;
-using java = biz.source_code.miniJavaUtil;
-using ext = BririlinLibrary.ext;
+using util = kairo.unity.util;
+using ui = kairo.unity.ui;
 
 namespace data {
 	/// <summary>コースモデル</summary>
@@ -166,7 +164,7 @@ namespace data {
 			string imgID = util.StringUtil.FormatString( "" + this.searchBackImg_, 2, '0' );
 			string sebID = util.StringUtil.FormatString( "" + this.searchBackMove_, 2, '0' );
 			ui.ResourceManager res = new ui.ResourceManager( "img" + imgID + ".inf", "seb" + sebID + ".inf", null, null, null, null, null );
-			res.Load( bririlin.unity.io.RecordStore.ReadRecord( 1, 20 ), 3 );
+			res.Load( kairo.unity.io.RecordStore.ReadRecord( 1, 20 ), 3 );
 			return res;
 		}
 

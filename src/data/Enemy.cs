@@ -5,8 +5,8 @@ namespace data
 	using java.util;
 	using ext.util;
 	using java.io;
-	using bririlin.unity.ui;
-	using bririlin.unity.util;
+	using kairo.unity.ui;
+	using kairo.unity.util;
 	using main;
 	using Exception = System.Exception;
 	using JInteger = java.lang.JInteger;
@@ -284,6 +284,7 @@ namespace data
 			                            Graphics.GetColorOfRGB(30, 255, 30), Graphics.GetColorOfRGB(128, 64, 0), Graphics.GetColorOfRGB(224, 224, 0)
 		                            };
 
+		public static string GetParamName(int type) { return GetParamName(type, false); }
 		public static string GetParamName(int type, bool _short)
 		{
 			// LV
@@ -575,6 +576,7 @@ namespace data
 			return GetSizeHeight(size_, scale);
 		}
 
+		public static int GetSizeHeight() { return GetSizeHeight(SIZE_S, false); }
 		public static int GetSizeHeight(int size, bool scale)
 		{
 			int height = 0;
@@ -670,6 +672,7 @@ namespace data
 			Draw(g, x, y, height, seb, frame, 0 < workFlash_, true, false, true);
 		}
 
+		public void Draw(Graphics g, int x, int y) { Draw(g, x, y, 0); }
 		public void Draw(Graphics g, int x, int y, int height)
 		{
 			Draw(g, x, y, height, workSeb_, workFrame_, 0 < workFlash_, true, false, false);

@@ -1,15 +1,13 @@
 using System;
 // Class: data.FixEvent
 // Namespace: data
-using com.beltelio.android;
-using ext.beltelio.util;
 using form;
 using game;
 using java.io;
 using java.lang;
 using java.util;
-using bririlin.common.cfg;
-using bririlin.unity.util;
+using kairo.common.cfg;
+using kairo.unity.util;
 using main;
 
 namespace data
@@ -419,7 +417,7 @@ namespace data
 					}
 					if (com == 4)
 					{
-						string[] list = bririlin.unity.util.StringUtil.Split(main.AppData.eventMsgs_[scr[1]], "\n", true);
+						string[] list = kairo.unity.util.StringUtil.Split(main.AppData.eventMsgs_[scr[1]], "\n", true);
 						// The second line of the message record picks the form. Types 0 and 1 show
 						// a plain event message. Type 3 opens road kind 1 and type 4 opens road
 						// kind 2. Any other type shows nothing, and the loop goes on to the next
@@ -453,7 +451,7 @@ namespace data
 					}
 					else if (com == 6)
 					{
-						game.Research res = apdat_.researchList_[scr[1]];
+						data.Research res = apdat_.researchList_[scr[1]];
 						res.find_ = 0;
 					}
 					else if (com == 7)
@@ -463,9 +461,9 @@ namespace data
 						apdat_.areaList_[scr[1]].forceBreak_ = 0;
 						apdat_.player_.UpdataMapInfo();
 						apdat_.frmGame_.ResetOffscreen();
-						if (bririlin.common.cfg.Config.DEBUG)
+						if (kairo.common.cfg.Config.DEBUG)
 						{
-							bririlin.unity.util.Log.Info(apdat_.areaList_[scr[1]].name_ + ":break", null);
+							kairo.unity.util.Log.Info(apdat_.areaList_[scr[1]].name_ + ":break", null);
 						}
 					}
 					else if (com == 8)
@@ -482,7 +480,7 @@ namespace data
 					}
 					else if (com == 11)
 					{
-						game.Island isl = apdat_.islandList_[scr[1]];
+						data.Island isl = apdat_.islandList_[scr[1]];
 						// Each run raises the number of guests to look at by one. Only the first
 						// addGuestNum_ guests are scanned. The first one still flagged find_ == 1
 						// is cleared and announced. If none is flagged, nothing is shown.
@@ -491,7 +489,7 @@ namespace data
 
 						for (int i = 0; i < isl.addGuestNum_ && i < gst.Size(); i++)
 						{
-							game.Character gs = (game.Character)gst.ElementAt(i);
+							data.Character gs = (data.Character)gst.ElementAt(i);
 							if (gs.find_ == 1)
 							{
 								gs.find_ = 0;
@@ -505,13 +503,13 @@ namespace data
 					}
 					else if (com == 13)
 					{
-						game.Island isl = apdat_.islandList_[scr[1]];
+						data.Island isl = apdat_.islandList_[scr[1]];
 						isl.visitShipLv_ = 0;
 						isl.AddNewVehicle(0);
 					}
 					else if (com == 14)
 					{
-						game.Island isl = apdat_.islandList_[scr[1]];
+						data.Island isl = apdat_.islandList_[scr[1]];
 						isl.visitCarLv_ = 0;
 						return form.SubForm.CreateOpenRoad(0, isl.eventClientID_, isl.id_);
 					}
@@ -531,7 +529,7 @@ namespace data
 					}
 					else if (com == 16)
 					{
-						game.Island isl = apdat_.islandList_[scr[1]];
+						data.Island isl = apdat_.islandList_[scr[1]];
 						isl.visitTrainLv_ = 0;
 						return form.SubForm.CreateOpenRoad(1, isl.eventClientID_, isl.id_);
 					}
@@ -548,7 +546,7 @@ namespace data
 					}
 					else if (com == 18)
 					{
-						game.Island isl = apdat_.islandList_[scr[1]];
+						data.Island isl = apdat_.islandList_[scr[1]];
 						isl.visitSkyLv_ = 0;
 						isl.AddNewVehicle(3);
 						return form.SubForm.CreateOpenRoadEvent(scr[2], 3, isl.GetName());
@@ -582,7 +580,7 @@ namespace data
 					}
 					else if (com == 24)
 					{
-						game.Area area = apdat_.areaList_[scr[1]];
+						data.Area area = apdat_.areaList_[scr[1]];
 						// Grants scr[2] area levels. Each pass feeds single exp points until
 						// AddExp returns true, and level 99 is the hard stop. For example, scr[2]
 						// = 3 at level 97 stops at 99 after two passes.
@@ -643,7 +641,7 @@ namespace data
 						{
 							return form.SubForm.CreateMoneyGetEvent(scr[2], scr[1]);
 						}
-						apdat_.AddPopup(bririlin.unity.util.Language.LT("<0>Ｇ入手しました", main.AppData.CommaSeparate(scr[1])));
+						apdat_.AddPopup(kairo.unity.util.Language.LT("<0>Ｇ入手しました", main.AppData.CommaSeparate(scr[1])));
 						apdat_.player_.AddMoney(2, scr[1]);
 					}
 				}
@@ -652,7 +650,7 @@ namespace data
 			{
 				// The script id and line are logged before the exception is rethrown, so a bad
 				// data row can be found.
-				bririlin.unity.util.Log.Info("err scr=" + scriptID + " line=" + lastLine, null);
+				kairo.unity.util.Log.Info("err scr=" + scriptID + " line=" + lastLine, null);
 				throw e;
 			}
 			// Reached only after the last line has run. This marks the event as finished.
@@ -809,12 +807,12 @@ namespace data
 		/// </summary>
 		public override void Save(OutputStream os)
 		{
-			bririlin.unity.util.StreamUtil.WriteInt(os, exeNum_);
+			kairo.unity.util.StreamUtil.WriteInt(os, exeNum_);
 		}
 
 		public override void Load(InputStream stream)
 		{
-			exeNum_ = bririlin.unity.util.StreamUtil.ReadInt(stream);
+			exeNum_ = kairo.unity.util.StreamUtil.ReadInt(stream);
 		}
 
 		/// <summary>

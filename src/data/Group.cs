@@ -1,8 +1,7 @@
 // Class: data.Group
 // Namespace: data
-using ext.beltelio.util;
 using java.io;
-using bririlin.unity.util;
+using kairo.unity.util;
 
 namespace data
 {	
@@ -49,12 +48,12 @@ namespace data
 		/// </summary>
 		public override void Save(OutputStream os)
 		{
-			bririlin.unity.util.StreamUtil.WriteByte(os, exeEvent_);
+			kairo.unity.util.StreamUtil.WriteByte(os, exeEvent_);
 		}
 
 		public override void Load(InputStream stream)
 		{
-			exeEvent_ = bririlin.unity.util.StreamUtil.ReadByte(stream);
+			exeEvent_ = kairo.unity.util.StreamUtil.ReadByte(stream);
 		}
 
 		public int GetGroupLeader()

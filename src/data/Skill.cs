@@ -1,6 +1,7 @@
 using ext.util;
 using java.io;
 using java.lang;
+using kairo.unity.util;
 using main;
 
 namespace data

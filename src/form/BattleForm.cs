@@ -9,7 +9,6 @@ using kairo.common.cfg;
 using kairo.unity.io;
 using kairo.unity.form;
 using kairo.unity.graph;
-using kairo.unity.graphics;
 using kairo.unity.ui;
 using kairo.unity.util;
 namespace form

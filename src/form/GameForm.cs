@@ -3,7 +3,6 @@ using java.lang;
 using kairo.unity.form;
 using kairo.unity.ui;
 using kairo.unity.io;
-using kairo.unity.graphics;
 using kairo.unity.util;
 using kairo.unity.surface;
 using kairo.unity.graph;

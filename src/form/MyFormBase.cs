@@ -1,11 +1,11 @@
 using System;
 
-using bririlin.unity.ui;
+using kairo.unity.ui;
 using java.lang;
-using bririlin.unity.form;
+using kairo.unity.form;
 using main;
-using bririlin.unity.surface;
-using bririlin.unity.util;
+using kairo.unity.surface;
+using kairo.unity.util;
 using surface;
 
 namespace form
@@ -83,6 +83,16 @@ namespace form
 
 		internal MyFormBase(int id) : base(id)
 		{
+		}
+
+		/// <summary>
+		/// This form as a SubForm (null for other forms). Being named as its type, it lets
+		/// SubForm.18's "SubForm.apdat_" read this form's apdat_ while "SubForm.X" still names
+		/// the statics of SubForm.
+		/// </summary>
+		internal SubForm SubForm
+		{
+			get { return this as SubForm; }
 		}
 
 		public override bool Init()
@@ -277,7 +287,7 @@ namespace form
 				return this.apdat_.sysSave_.ints[20];
 			default:
 				// An unknown type throws only in PRINT builds; otherwise it quietly reads as 0.
-				if (bririlin.common.cfg.Config.PRINT)
+				if (kairo.common.cfg.Config.PRINT)
 				{
 					throw new ArgumentException("getTouchValue() : not found value type (" + type + ")");
 				}
@@ -340,7 +350,7 @@ namespace form
 			case 720896:
 				// When ADMOB_ENABLE is set, orientation changes are ignored and both slots 20 and
 				// 26 keep their values.
-				if (bririlin.common.cfg.Config.ADMOB_ENABLE)
+				if (kairo.common.cfg.Config.ADMOB_ENABLE)
 				{
 					return;
 				}
@@ -364,7 +374,7 @@ namespace form
 				}
 				return;
 			default:
-				if (bririlin.common.cfg.Config.PRINT)
+				if (kairo.common.cfg.Config.PRINT)
 				{
 					throw new ArgumentException("setTouchValue() : not found value type (" + type + ")");
 				}
@@ -432,13 +442,13 @@ namespace form
 			// arrows.
 			if (this.apdat_.IsTopForm(this))
 			{
-				if (bririlin.unity.util.BitUtil.Check(flag, MyFormBase.WNDFLAG_LEFT_ARW))
+				if (kairo.unity.util.BitUtil.Check(flag, MyFormBase.WNDFLAG_LEFT_ARW))
 				{
 					// Arrows are centred on x 120, which means a 240-wide screen, and move 0..3
 					// pixels outward with the draw counter.
 					this.apdat_.resCom_.seb[27].DrawFrame(g, (float)(120 - width / 2 + 15 - this.draw_ % 20 / 5), (float)(12 + (SubForm.SCREEN_HEIGHT - height) / 2), this.apdat_.resCom_.img, 0, -1);
 				}
-				if (bririlin.unity.util.BitUtil.Check(flag, MyFormBase.WNDFLAG_RIGHT_ARW))
+				if (kairo.unity.util.BitUtil.Check(flag, MyFormBase.WNDFLAG_RIGHT_ARW))
 				{
 					this.apdat_.resCom_.seb[27].DrawFrame(g, (float)(120 + width / 2 - 15 + this.draw_ % 20 / 5 - 5), (float)(12 + (SubForm.SCREEN_HEIGHT - height) / 2), this.apdat_.resCom_.img, 1, -1);
 				}
@@ -455,7 +465,7 @@ namespace form
 			this.drawWindow_tmp[MyFormBase.WNDRET_BOX_BOTTOM] = this.drawWindow_tmp[MyFormBase.WNDRET_BOTTOM] - bottomSpace;
 			this.drawWindow_tmp[MyFormBase.WNDRET_BOX_WIDTH] = this.drawWindow_tmp[MyFormBase.WNDRET_BOX_RIGHT] - this.drawWindow_tmp[MyFormBase.WNDRET_BOX_LEFT] + 1;
 			this.drawWindow_tmp[MyFormBase.WNDRET_BOX_HEIGHT] = this.drawWindow_tmp[MyFormBase.WNDRET_BOX_BOTTOM] - this.drawWindow_tmp[MyFormBase.WNDRET_BOX_TOP] + 1;
-			if (bririlin.unity.util.BitUtil.Check(flag, MyFormBase.WNDFLAG_BOX))
+			if (kairo.unity.util.BitUtil.Check(flag, MyFormBase.WNDFLAG_BOX))
 			{
 				this.apdat_.DrawBoxOrignal(g, this.drawWindow_tmp[MyFormBase.WNDRET_BOX_LEFT], this.drawWindow_tmp[MyFormBase.WNDRET_BOX_TOP], this.drawWindow_tmp[MyFormBase.WNDRET_BOX_RIGHT], this.drawWindow_tmp[MyFormBase.WNDRET_BOX_BOTTOM]);
 			}

@@ -1,7 +1,7 @@
-using bririlin.unity.ui;
+using kairo.unity.ui;
 using java.lang;
-using bririlin.unity.util;
-using bririlin.common.cfg;
+using kairo.unity.util;
+using kairo.common.cfg;
 using main;
 
 namespace form
@@ -63,7 +63,7 @@ namespace form
 			{
 				this.pos_[1] = 24;
 			}
-			int drawImageCount_ = bririlin.common.cfg.Config.drawImageCount_;
+			int drawImageCount_ = kairo.common.cfg.Config.drawImageCount_;
 			if (flag)
 			{
 				g.SetColor(255, 255, 255);
@@ -91,7 +91,7 @@ namespace form
 			{
 				// The area is shown as a percentage of 57600 with two decimals; DrawNum splits it
 				// as value/100 "." value%100.
-				this.DrawInfo(g, (long)(bririlin.common.cfg.Config.createImageArea_ * 100 / 57600), this.pos_, 49, Graphics.GetColorOfRGB(255, 0, 0), true, "imake");
+				this.DrawInfo(g, (long)(kairo.common.cfg.Config.createImageArea_ * 100 / 57600), this.pos_, 49, Graphics.GetColorOfRGB(255, 0, 0), true, "imake");
 			}
 			this.DrawInfo(g, PrintForm.drawMSec_, this.pos_, 21, Graphics.GetColorOfRGB(0, 255, 255), false, "drw");
 			this.DrawInfo(g, PrintForm.updateMSec_, this.pos_, 21, Graphics.GetColorOfRGB(128, 128, 128), false, "upd");

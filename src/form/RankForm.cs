@@ -1,4 +1,4 @@
-using bririlin.unity.ui;
+using kairo.unity.ui;
 using java.lang;
 
 namespace form

@@ -3,23 +3,13 @@ using game;
 using main;
 using surface;
 using data;
-using map;
-using item;
-using shop;
 using form;
-using sound;
-using mainMenu;
 using panel;
-using word;
-using bririlin.unity.ui;
-using bririlin.unity.form;
-using bririlin.unity.surface;
-using bririlin.unity.util;
-using bririlin.unity.graph;
-using bririlin.unity.sound;
-using kpp = bririlin.unity.panel;
-using sprite = bririlin.unity.sprite;
-using event_main;
+using kairo.unity.ui;
+using kairo.unity.form;
+using kairo.unity.surface;
+using kairo.unity.util;
+using kairo.unity.graph;
 using java;
 
 namespace form
@@ -74,7 +64,7 @@ namespace form
 					g.SetColor(255, 0, 0);
 					g.DrawString(text, (float)(num6 + 6), (float)(num7 + 3));
 				}
-				base.DrawScroll(g, 216, 42, 109, this.ary1_.Size(), 6);
+				DrawScroll(g, 216, 42, 109, this.ary1_.Size(), 6);
 				apdat_.DrawBox(g, 9, 41, 204, 109);
 				int num8 = 0;
 				string text2 = null;
@@ -132,7 +122,7 @@ namespace form
 
 		private void InitCaptureEvent()
 		{
-			base.SetEvent(2);
+			SetEvent(2);
 		}
 
 		private bool ProCaptureEvent()
@@ -225,7 +215,7 @@ namespace form
 									}
 								}
 								apdat_.eventList_[10].ExeEvent(this.targetEnemy_.name_);
-								this.dialog_ = base.MakeDialog(Language.LT("<0>の\n名前を変更しますか", this.targetEnemy_.name_), "はい	いいえ");
+								this.dialog_ = MakeDialog(Language.LT("<0>の\n名前を変更しますか", this.targetEnemy_.name_), "はい	いいえ");
 								return base.Push(this.dialog_);
 							}
 							apdat_.eventList_[11].ExeEvent();
@@ -408,7 +398,7 @@ namespace form
 			if (this.ary1_.Size() <= 0)
 			{
 				Pop();
-				return base.Push(base.MakeDialog("発見された特技はありません"));
+				return base.Push(MakeDialog("発見された特技はありません"));
 			}
 			base.SetSoftLabel(AppData.softLabels_[0], AppData.softLabels_[3]);
 			if (0 < this.ary1_.Size())
@@ -676,7 +666,7 @@ namespace form
 				g.DrawRect(17f, 49f, 187f, 95f);
 				if (this.processStep_ == 1)
 				{
-					base.DrawScroll(g, 215, 45, 109, (this.value1_ - 2 < 0) ? 0 : (this.value1_ - 2), 1);
+					DrawScroll(g, 215, 45, 109, (this.value1_ - 2 < 0) ? 0 : (this.value1_ - 2), 1);
 					g.SetClip(17f, 49f, 188f, 96f);
 					// Entries are drawn last to first so that earlier boxes end up on top of later
 					// ones that are sliding in.
@@ -707,7 +697,7 @@ namespace form
 					{
 						num11 = this.ary1_.Size() - 2;
 					}
-					base.DrawScroll(g, 215, 45, 109, num11, 1);
+					DrawScroll(g, 215, 45, 109, num11, 1);
 					for (int j = this.scrollValue_; j < this.scrollValue_ + 3; j++)
 					{
 						if (this.ary1_.Size() <= j)
@@ -897,7 +887,7 @@ namespace form
 				Language.LT("とこなつ島", string.Empty),
 				Language.LT("ペッタロウ", string.Empty)
 			};
-			base.SetEvent(2);
+			SetEvent(2);
 		}
 	}
 }

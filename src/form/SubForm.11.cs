@@ -1,10 +1,7 @@
 using System;
 using Object = System.Object;
 using kairo.unity.graph;
-using kairo.unity.geom;
 using kairo.unity.ui;
-using kairo.unity.ui.menu;
-using kairo.unity.sound;
 using kairo.unity.surface;
 using kairo.unity.form;
 using kairo.unity.util;
@@ -33,26 +30,26 @@ namespace form
 		int COMMAND_NUM = 4;
 		
 		//移動
-		if(canvas_.CheckKeyRepeat(kairo.unity.surface.Canvas.PAD_UP))
+		if(canvas_.CheckKeyRepeat(kairo.unity.ui.Canvas.PAD_UP))
 		{
 			// Adding COMMAND_NUM before the modulo keeps the index non-negative when moving up
 			// from 0.
 			value1_ = (value1_-1+COMMAND_NUM)%COMMAND_NUM;
 		}
-		if(canvas_.CheckKeyRepeat(kairo.unity.surface.Canvas.PAD_DOWN))
+		if(canvas_.CheckKeyRepeat(kairo.unity.ui.Canvas.PAD_DOWN))
 		{
 			value1_ = (value1_+1+COMMAND_NUM)%COMMAND_NUM;
 		}
 		//相棒選択
 		if(value1_ == COMMAND_NICKNAEM)
 		{
-			if(canvas_.CheckKeyRepeat(kairo.unity.surface.Canvas.PAD_LEFT))
+			if(canvas_.CheckKeyRepeat(kairo.unity.ui.Canvas.PAD_LEFT))
 			{
 				// Wraps the companion choice around the list; an empty ary1_ would divide by zero
 				// here.
 				select_ = (select_-1+ary1_.Size())%ary1_.Size();
 			}
-			if(canvas_.CheckKeyRepeat(kairo.unity.surface.Canvas.PAD_RIGHT))
+			if(canvas_.CheckKeyRepeat(kairo.unity.ui.Canvas.PAD_RIGHT))
 			{
 				select_ = (select_+1+ary1_.Size())%ary1_.Size();
 			}
@@ -61,8 +58,8 @@ namespace form
 		//難易度切り替え
 		if(takeData_ && value1_ == COMMAND_NEW_GAME)
 		{
-			if(canvas_.CheckKeyRepeat(kairo.unity.surface.Canvas.PAD_LEFT)
-			|| canvas_.CheckKeyRepeat(kairo.unity.surface.Canvas.PAD_RIGHT))
+			if(canvas_.CheckKeyRepeat(kairo.unity.ui.Canvas.PAD_LEFT)
+			|| canvas_.CheckKeyRepeat(kairo.unity.ui.Canvas.PAD_RIGHT))
 			{
 				// Left or right toggles between normal (0) and hard (1); this is possible only
 				// when takeData_ is set.
@@ -70,7 +67,7 @@ namespace form
 			}
 		}
 		//決定
-		if(canvas_.CheckKeyPulse(kairo.unity.surface.Canvas.PAD_LEFT1))
+		if(canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.PAD_LEFT1))
 		{
 			if(value1_ == COMMAND_ISLAND
 			|| value1_ == COMMAND_BACK_UP)
@@ -317,7 +314,7 @@ namespace form
 		formMan_.DrawAllForms();
 
 		// Holding the button skips each timed stage by forcing its counter past its limit.
-		bool skipFlag = canvas_.CheckKeyState(kairo.unity.surface.Canvas.PAD_LEFT1);
+		bool skipFlag = canvas_.CheckKeyState(kairo.unity.ui.Canvas.PAD_LEFT1);
 		Course course = endCourse_.GetCourse();
 		Area area = course.GetArea();
 		Island island = area.GetIsLand();
@@ -589,7 +586,7 @@ else if(processStep_ == 8)
 		// underneath.
 		return Push(new SubForm(TYPE_SHOW_RESERVE_CASKET));
 	}
-	else if(canvas_.CheckKeyPulse(kairo.unity.surface.Canvas.PAD_LEFT1)
+	else if(canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.PAD_LEFT1)
 			|| apdat_.IsPushSoftLabel(3))
 	{
 		// Coins unlocked during the count-up were only tallied in InitSearchEnd; they are credited

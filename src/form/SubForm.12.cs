@@ -5,19 +5,12 @@ using kairo.unity;
 using kairo.unity.ui;
 using kairo.unity.graph;
 using kairo.unity.form;
-using jp.ne.donuts.wnd.common2;
 using kairo.unity.system;
 using kairo.unity.util;
-using com.tapjoy;
 using main;
 using surface;
 using data;
 using game;
-using view;
-using apdat;
-using apform;
-using Tapjoy.Android;
-using Stores;
 
 namespace form
 {

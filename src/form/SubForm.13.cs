@@ -6,7 +6,7 @@ namespace form
     using kairo.unity.surface;
     using kairo.unity.util;
     using kairo.unity.graph;
-    using surface = kairo.unity.surface;
+    using surface = surface;
     using data = data;
 
     //=======================================================================

@@ -1,6 +1,5 @@
 using System;
 
-using BririlinLibrary;
 
 using java.lang;
 using java.util;
@@ -9,11 +8,10 @@ using game;
 using main;
 using data;
 using form;
-using bririlin.unity;
-using bririlin.unity.ui;
-using bririlin.unity.graph;
-using bririlin.unity.graphics;
-using bririlin.unity.util;
+using kairo.unity;
+using kairo.unity.ui;
+using kairo.unity.graph;
+using kairo.unity.util;
 
 namespace form
 {
@@ -171,9 +169,9 @@ namespace form
 			}
 			catch (System.Exception e)
 			{
-					if (bririlin.common.cfg.Config.DEBUG)
+					if (kairo.common.cfg.Config.DEBUG)
 					{
-							bririlin.unity.util.Log.Info(e);
+							kairo.unity.util.Log.Info(e);
 					}
 					return new int[] { TYPE_CONS, 0 };
 			}

@@ -1,11 +1,11 @@
 using game;
 using main;
 using data;
-using bririlin.unity;
-using bririlin.unity.form;
-using bririlin.unity.surface;
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.unity;
+using kairo.unity.form;
+using kairo.unity.surface;
+using kairo.unity.ui;
+using kairo.unity.util;
 using java.lang;
 using java.util;
 using system.form;

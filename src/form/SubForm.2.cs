@@ -6,8 +6,6 @@ using main;
 using data;
 using game;
 using kairo.unity.form;
-using kairo.unity.sound;
-using kairo.common.statistics;
 
 namespace form
 {
@@ -101,7 +99,7 @@ namespace form
 			if (type_ == 1 || type_ == 7 || type_ == 12)
 			{
 				//	メニューとかシステムウィンドウ
-				DrawWindow(g, 210, 110, "メッセージ", 12, 9, 28, kairo.unity.form.MyFormBase.WNDFLAG_BOX);
+				DrawWindow(g, 210, 110, "メッセージ", 12, 9, 28, MyFormBase.WNDFLAG_BOX);
 
 				// The panel is 240x240 and centred on the game area. The coordinates below are
 				// relative to its top-left corner.
@@ -156,15 +154,15 @@ namespace form
 						g.DrawString(selectButtons_[i], xs, 154 + 1, 2);
 
 						// A lone button takes a whole-screen touch. Otherwise each button gets its
-						// own rectangle, whose key code is KEY_RIGHT combined with the button
-						// index.
+						// own rectangle, whose value (131072, select_) picks the button by its
+						// index, and deciding returns it.
 						if (selectButtons_.Length == 1)
 						{
 							surface.GameView.AddTouch(4);
 						}
 						else
 						{
-							surface.GameView.AddTouch(g, 3, xs - (maxButtonStrLen / 2) - 5, 154, maxButtonStrLen + 10, 14, kairo.unity.canvas.Canvas.KEY_RIGHT | i);
+							surface.GameView.AddTouch(g, 3, xs - (maxButtonStrLen / 2) - 5, 154, maxButtonStrLen + 10, 14, 131072 | i);
 						}
 					}
 				}
@@ -778,7 +776,7 @@ namespace form
 
 				// The size check prevents ElementAt on an empty list. Only entries whose
 				// CheckStart() is 0 go on to step 1.
-				if (canvas_.CheckKeyPulse(kairo.unity.canvas.Canvas.KEY_FIRE) && 0 < ary1_.Size())
+				if (canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_FIRE) && 0 < ary1_.Size())
 				{
 					Research res = (Research)ary1_.ElementAt(select_);
 
@@ -806,14 +804,14 @@ namespace form
 				//	塗り替え
 				SetSoftLabel(AppData.softLabels_[0], AppData.softLabels_[3]);
 
-				if (canvas_.CheckKeyRepeat(kairo.unity.canvas.Canvas.KEY_UP))
+				if (canvas_.CheckKeyRepeat(kairo.unity.ui.Canvas.KEY_UP))
 				{
 					// The index wraps around in both directions. Step 1 is only reached with a
 					// non-empty list, so the modulo never divides by zero.
 					select_ = (select_ - 1 + ary1_.Size()) % ary1_.Size();
 				}
 
-				if (canvas_.CheckKeyRepeat(kairo.unity.canvas.Canvas.KEY_DOWN))
+				if (canvas_.CheckKeyRepeat(kairo.unity.ui.Canvas.KEY_DOWN))
 				{
 					select_ = (select_ + 1 + ary1_.Size()) % ary1_.Size();
 				}
@@ -821,7 +819,7 @@ namespace form
 				//	項目選び
 				ScrollUpdate(ary1_.Size(), 6);
 
-				if (canvas_.CheckKeyPulse(kairo.unity.canvas.Canvas.KEY_FIRE))
+				if (canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_FIRE))
 				{
 					// At least one wood is required, so the starting value of 1 is always within
 					// the 1 to wood range.
@@ -881,7 +879,7 @@ namespace form
 						acce = 10;
 					}
 
-					if (canvas_.CheckKeyRepeat(kairo.unity.canvas.Canvas.KEY_DOWN) || canvas_.CheckKeyRepeat(kairo.unity.canvas.Canvas.KEY_RIGHT))
+					if (canvas_.CheckKeyRepeat(kairo.unity.ui.Canvas.KEY_DOWN) || canvas_.CheckKeyRepeat(kairo.unity.ui.Canvas.KEY_RIGHT))
 					{
 						//	tテキスト入力を増やす
 						updateFlag = true;
@@ -893,7 +891,7 @@ namespace form
 							value1_ = maxLvl;
 						}
 					}
-					else if (canvas_.CheckKeyRepeat(kairo.unity.canvas.Canvas.KEY_UP) || canvas_.CheckKeyRepeat(kairo.unity.canvas.Canvas.KEY_LEFT))
+					else if (canvas_.CheckKeyRepeat(kairo.unity.ui.Canvas.KEY_UP) || canvas_.CheckKeyRepeat(kairo.unity.ui.Canvas.KEY_LEFT))
 					{
 						//	テキスト入力を減らす
 						updateFlag = true;
@@ -916,7 +914,7 @@ namespace form
 				}
 				else
 				{
-					if (canvas_.CheckKeyPulse(kairo.unity.canvas.Canvas.KEY_RIGHT) || canvas_.CheckKeyPulse(kairo.unity.canvas.Canvas.KEY_LEFT))
+					if (canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_RIGHT) || canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_LEFT))
 					{
 						focus_ = 0;
 						return true;
@@ -924,7 +922,7 @@ namespace form
 				}
 
 				//	入力を反映
-				if (canvas_.CheckKeyPulse(kairo.unity.canvas.Canvas.KEY_FIRE))
+				if (canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_FIRE))
 				{
 					//	決定
 					if (focus_ == 0)
@@ -958,7 +956,7 @@ namespace form
 			{
 				// Pressing fire jumps straight to the final phase, with value4_ set to its end
 				// value of 20.
-				if (value2_ != 3 && canvas_.CheckKeyPulse(kairo.unity.canvas.Canvas.KEY_FIRE))
+				if (value2_ != 3 && canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_FIRE))
 				{
 					value4_ = 20;
 					value3_ = 0;
@@ -1014,7 +1012,7 @@ namespace form
 					}
 
 					//	スキップ
-					if (canvas_.CheckKeyPulse(kairo.unity.canvas.Canvas.KEY_FIRE) || apdat_.IsPushSoftLabel(3))
+					if (canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_FIRE) || apdat_.IsPushSoftLabel(3))
 					{
 						// All forms are redrawn before returning to the list, so the animation
 						// frame is not left on screen.

@@ -12,11 +12,9 @@ using java.lang;
 using java.util;
 using game;
 using data;
-using kfw.system;
 using main;
 using surface;
 using system;
-using util;
 using panel;
 using cfg;
 

@@ -1,5 +1,4 @@
 using java.lang;
-using kairo.unity.ext;
 using kairo.unity.form;
 using kairo.unity.ui;
 using kairo.unity.util;

@@ -1,7 +1,7 @@
 using java.lang;
 using System;
 using java.util;
-using bririlin.unity.ui;
+using kairo.unity.ui;
 using main;
 
 namespace form
@@ -10,7 +10,7 @@ namespace form
     public partial class SubForm : MyFormBase, java.lang.JRunnable
     {
         /// <summary>利用規約に同意する画面を描画します。</summary>
-        private void DrawUserAgreement(bririlin.unity.ui.Graphics g)
+        private void DrawUserAgreement(kairo.unity.ui.Graphics g)
         {
             ext.util.Lib.SetCenterOrigin(g);
 
@@ -120,9 +120,9 @@ namespace form
             return true;
         }
         /// <summary>謝礼を表示する画面を描画します</summary>
-        private void DrawBonusOldPurchase(bririlin.unity.ui.Graphics g)
+        private void DrawBonusOldPurchase(kairo.unity.ui.Graphics g)
         {
-            string txStr = bririlin.unity.util.StringUtil.Replace(SubForm.MarketText.GetText(9), string.Empty + value1_);
+            string txStr = kairo.unity.util.StringUtil.Replace(SubForm.MarketText.GetText(9), string.Empty + value1_);
             apdat_.DrawWindow(g, 214, 169, WINDOW_OFFSET_Y, txStr, true);
             apdat_.DrawBox(g, 6, 24, 202, 136);
 
@@ -157,8 +157,8 @@ namespace form
                 // The clip height grows with frame2_, up to TYPE_ARRIVE_ISLAND, so the message
                 // rolls open from the top.
                 g.SetClip(10, 110, 194, val);
-                string str = bririlin.unity.util.StringUtil.Replace(SubForm.MarketText.GetText(2), string.Empty + value1_);
-                bririlin.unity.ui.TextLayout.Draw(g, str, 18, 110, 194, 45, main.AppData.COLOR_FONT_BLACK, 4, 2);
+                string str = kairo.unity.util.StringUtil.Replace(SubForm.MarketText.GetText(2), string.Empty + value1_);
+                kairo.unity.ui.TextLayout.Draw(g, str, 18, 110, 194, 45, main.AppData.COLOR_FONT_BLACK, 4, 2);
                 g.ClearClip();
             }
             if (2 <= processStep_)
@@ -167,7 +167,7 @@ namespace form
                 if (processStep_ == 2)
                 {
                     int[] result = new int[2];
-                    bririlin.unity.graph.Graph.Bezier(0, 0, 0, -5, 0, 0, frame_, result);
+                    kairo.unity.graph.Graph.Bezier(0, 0, 0, -5, 0, 0, frame_, result);
                     oy = result[1];
                 }
             }
@@ -185,7 +185,7 @@ namespace form
             surface.GameView.AddTouch(4);
         }
         /// <summary>旧課金の文言を表示します。</summary>
-        private void DrawOldPurchase(bririlin.unity.ui.Graphics g, int x, int y)
+        private void DrawOldPurchase(kairo.unity.ui.Graphics g, int x, int y)
         {
             apdat_.resWindowItem_.DrawSeb(g, x, y, 24);
             g.SetColor(255,255,255);
@@ -201,7 +201,7 @@ namespace form
         /// <param name="width">幅</param>
         /// <param name="height">高さ</param>
         /// <param name="color">色</param>
-        public static void DrawRect(bririlin.unity.ui.Graphics g, int x, int y, int width, int height, int color)
+        public static void DrawRect(kairo.unity.ui.Graphics g, int x, int y, int width, int height, int color)
         {
             g.SetColor(color);
             g.DrawRect(x, y, width, height);
@@ -213,7 +213,7 @@ namespace form
         /// <param name="width">幅</param>
         /// <param name="height">高さ</param>
         /// <param name="color">色</param>
-        public static void FillRect(bririlin.unity.ui.Graphics g, int x, int y, int width, int height, int color)
+        public static void FillRect(kairo.unity.ui.Graphics g, int x, int y, int width, int height, int color)
         {
             g.SetColor(color);
             g.FillRect(x, y, width, height);
@@ -226,7 +226,7 @@ namespace form
         /// <param name="height">高さ</param>
         /// <param name="color1">枠線の色</param>
         /// <param name="color2">塗りつぶしの色</param>
-        public static void FillRect2(bririlin.unity.ui.Graphics g, int x, int y, int width, int height, int color1, int color2)
+        public static void FillRect2(kairo.unity.ui.Graphics g, int x, int y, int width, int height, int color1, int color2)
         {
             // The outline is drawn 1 pixel smaller than width and height, and the fill sits inside
             // it, so together they cover exactly width by height.
@@ -247,7 +247,7 @@ namespace form
         /// <param name="dr">グラデーションの最終値、赤</param>
         /// <param name="dg">グラデーションの最終値、緑</param>
         /// <param name="db">グラデーションの最終値、青</param>
-        public static void DrawGradation(bririlin.unity.ui.Graphics g, int dx, int dy, int sx, int sy, int w, int h,
+        public static void DrawGradation(kairo.unity.ui.Graphics g, int dx, int dy, int sx, int sy, int w, int h,
             int sr, int sg, int sb, int dr, int dg, int db)
         {
             // A width or height of zero or less returns before any division, so h/4 + 1 is never
@@ -322,8 +322,8 @@ namespace form
             resFriend_ = null;
         }
         /// <summary>全画面黒フェードを行います。</summary>
-        /// <param name="g">\reftypename{bririlin.unity.ui.Graphics}</param>
-        internal static void FillFullAlpha(bririlin.unity.ui.Graphics g)
+        /// <param name="g">\reftypename{kairo.unity.ui.Graphics}</param>
+        internal static void FillFullAlpha(kairo.unity.ui.Graphics g)
         {
             surface.GameView view = surface.GameView.GetInstance();
             int originalX = g.GetOriginX();
@@ -346,7 +346,7 @@ namespace form
         /// <param name="x">左の矢印描画左端X座標</param>
         /// <param name="y">上側の矢印描画上端Y座標</param>
         /// <param name="w">左の矢印描画右端X座標</param>
-        public void DrawLRArrow(bririlin.unity.ui.Graphics g, int x, int y, int w)
+        public void DrawLRArrow(kairo.unity.ui.Graphics g, int x, int y, int w)
         {
             this.DrawLRArrow(g, x, y, w, true);
         }
@@ -356,7 +356,7 @@ namespace form
         /// <param name="y">上側の矢印描画上端Y座標</param>
         /// <param name="w">左の矢印描画右端X座標</param>
         /// <param name="addTouch">タッチ処理に登録するかどうか</param>
-        public void DrawLRArrow(bririlin.unity.ui.Graphics g, int x, int y, int w, bool addTouch)
+        public void DrawLRArrow(kairo.unity.ui.Graphics g, int x, int y, int w, bool addTouch)
         {
             if (addTouch)
             {
@@ -412,18 +412,18 @@ namespace form
         /// <param name="g">描画に使うグラフィックスクラス</param>
         /// <param name="var_in">イン（入るように消えていく）かアウト（出るように消えていく）</param>
         /// <param name="frame">現在のフレーム数</param>
-        private void FadeEffect(bririlin.unity.ui.Graphics g, bool var_in, int frame)
+        private void FadeEffect(kairo.unity.ui.Graphics g, bool var_in, int frame)
         {
             int a = 0;
             if (var_in)
             {
                 // The alpha eases over 10 frames, and nothing is drawn at alpha 0, so a finished
                 // fade-out costs nothing.
-                a = bririlin.unity.graph.Graph.Easing(0, 255, 10, frame, 0);
+                a = kairo.unity.graph.Graph.Easing(0, 255, 10, frame, 0);
             }
             else
             {
-                a = bririlin.unity.graph.Graph.Easing(255, 0, 10, frame, 0);
+                a = kairo.unity.graph.Graph.Easing(255, 0, 10, frame, 0);
             }
             if (a != 0)
             {
@@ -438,7 +438,7 @@ namespace form
         /// <param name="x">中央揃えのX座標</param>
         /// <param name="y">上側のY座標</param>
         /// <param name="search">探すタイプ？</param>
-        public static void DrawBattleMembar(bririlin.unity.ui.Graphics g, int x, int y, int anchor, bool search)
+        public static void DrawBattleMembar(kairo.unity.ui.Graphics g, int x, int y, int anchor, bool search)
         {
             main.AppData appData = main.AppData.GetInstance();
             int size = appData.player_.GetForceMax();
@@ -666,7 +666,7 @@ namespace form
         /// <param name="startColor">開始色</param>
         /// <param name="endColor">終了色</param>
         /// <param name="step">塗りつぶす段の高さ</param>
-        public static void FillRect(bririlin.unity.ui.Graphics g, int x, int y, int w, int h, int[] startColor, int[] endColor, int step)
+        public static void FillRect(kairo.unity.ui.Graphics g, int x, int y, int w, int h, int[] startColor, int[] endColor, int step)
         {
             // The three checks let callers pass empty sizes, null colour arrays or a step of zero
             // without an exception. A step of zero or less is treated as 1 so the loop always
@@ -709,12 +709,12 @@ namespace form
             }
         }
         /// <summary>装備枠を表示します。</summary>
-        public static void DrawEquipSlot(bririlin.unity.ui.Graphics g, data.Enemy e, int x, int y)
+        public static void DrawEquipSlot(kairo.unity.ui.Graphics g, data.Enemy e, int x, int y)
         {
             DrawEquipSlot(g, e, x, y, -1);
         }
         /// <summary>指定した位置の装備を除いて装備枠を表示します。</summary>
-        private static void DrawEquipSlot(bririlin.unity.ui.Graphics g, data.Enemy e, int x, int y, int changeIndex)
+        private static void DrawEquipSlot(kairo.unity.ui.Graphics g, data.Enemy e, int x, int y, int changeIndex)
         {
             main.AppData appData = main.AppData.GetInstance();
 
@@ -747,7 +747,7 @@ namespace form
         /// <param name="width">W値</param>
         /// <param name="height">H値</param>
         /// <param name="alpha">透過処理を行うかどうか</param>
-        public static int[] DrawMoveWindow(bririlin.unity.ui.Graphics g, string title, int ofY, int width, int height, bool alpha)
+        public static int[] DrawMoveWindow(kairo.unity.ui.Graphics g, string title, int ofY, int width, int height, bool alpha)
         {
             return DrawMoveWindow(g, title, ofY, width, height, 1, 1, alpha);
         }
@@ -759,7 +759,7 @@ namespace form
         /// <param name="height">H値</param>
         /// <param name="frame">フレーム数</param>
         /// <param name="alpha">透過処理を行うかどうか</param>
-        public static int[] DrawMoveWindow(bririlin.unity.ui.Graphics g, string title, int ofY, int width, int height, int frame, int maxFrame, bool alpha)
+        public static int[] DrawMoveWindow(kairo.unity.ui.Graphics g, string title, int ofY, int width, int height, int frame, int maxFrame, bool alpha)
         {
             int originalX = g.GetOriginX();
             int originalY = g.GetOriginY();
@@ -774,7 +774,7 @@ namespace form
                 {
                     frame = maxFrame;
                 }
-                width = bririlin.unity.graph.Graph.Easing(0, width, maxFrame, frame, 80);
+                width = kairo.unity.graph.Graph.Easing(0, width, maxFrame, frame, 80);
                 surface.GameView view = surface.GameView.GetInstance();
                 int x = view.GetGameWidth()/2 - width/2;
                 int y = view.GetGameHeight()/2 - height/2 + ofY;
@@ -804,7 +804,7 @@ namespace form
                 {
                     g.SetRenderMode();
                 }
-                int width_t = bririlin.unity.graph.Graph.Easing(0, g.GetFont(null).StringWidth(title) + 18 + 24, maxFrame, frame, 80);
+                int width_t = kairo.unity.graph.Graph.Easing(0, g.GetFont(null).StringWidth(title) + 18 + 24, maxFrame, frame, 80);
                 int height_t = 23;
                 int x_t = view.GetGameWidth()/2 - width_t/2;
                 int y_t = y-8;
@@ -836,7 +836,7 @@ namespace form
         /// <param name="y">起点Y値</param>
         /// <param name="w">幅</param>
         /// <param name="h">高さ</param>
-        public static void DrawExBox(bririlin.unity.ui.Graphics g, int x, int y, int w, int h)
+        public static void DrawExBox(kairo.unity.ui.Graphics g, int x, int y, int w, int h)
         {
             // 全体
             g.SetColor(181, 126, 34);
@@ -852,9 +852,9 @@ namespace form
                 int x0 = (h-4)/6;
                 if (i <= x0)
                 {
-                    r = bririlin.unity.graph.Graph.Easing(255, 255, x0, i, 50);
-                    gg = bririlin.unity.graph.Graph.Easing(214, 242, x0, i, 50);
-                    b = bririlin.unity.graph.Graph.Easing(143, 193, x0, i, 50);
+                    r = kairo.unity.graph.Graph.Easing(255, 255, x0, i, 50);
+                    gg = kairo.unity.graph.Graph.Easing(214, 242, x0, i, 50);
+                    b = kairo.unity.graph.Graph.Easing(143, 193, x0, i, 50);
                 }
                 else if (x0 < i
                     && i < x0*4)
@@ -865,9 +865,9 @@ namespace form
                 }
                 else
                 {
-                    r = bririlin.unity.graph.Graph.Easing(255, 253, x0 * 5, i - x0*4, 50);
-                    gg = bririlin.unity.graph.Graph.Easing(242, 201, x0 * 5, i - x0*4, 50);
-                    b = bririlin.unity.graph.Graph.Easing(193, 133, x0 * 5, i - x0*4, 50);
+                    r = kairo.unity.graph.Graph.Easing(255, 253, x0 * 5, i - x0*4, 50);
+                    gg = kairo.unity.graph.Graph.Easing(242, 201, x0 * 5, i - x0*4, 50);
+                    b = kairo.unity.graph.Graph.Easing(193, 133, x0 * 5, i - x0*4, 50);
                 }
                 g.SetColor(r, gg, b);
                 g.FillRect(x + 2, y + 2 + i, w - 4, 2);
@@ -875,7 +875,7 @@ namespace form
         }
 
         /// <summary>装備品のフレームと値の増減を表示します。</summary>
-        private void DrawEquipResult(bririlin.unity.ui.Graphics g, data.Equip e, data.Enemy enemy, int curFrame)
+        private void DrawEquipResult(kairo.unity.ui.Graphics g, data.Equip e, data.Enemy enemy, int curFrame)
         {
             g.SetOrigin(0, 0);
             // The window opens over 5 frames, and the contents appear only after that, with frame
@@ -888,7 +888,7 @@ namespace form
                 int frame = curFrame - 5;
                 enemy.Draw(g, 18, 31, 0, 2, 0);
                 g.SetColor(255, 255, 255);
-                g.DrawString(bririlin.unity.util.Language.LT("<0>を装備した", e.name_ ), 95, 17, 2);
+                g.DrawString(kairo.unity.util.Language.LT("<0>を装備した", e.name_ ), 95, 17, 2);
                 int[] pIndexes = { 0, 1, 2, 3, 4, 6 };
                 int[] eIndexes = { 0, 1, 2, 3, 4, 5 };
                 for (int j = 0; j < pIndexes.Length; ++j)
@@ -905,7 +905,7 @@ namespace form
                     g.SetClip(59 + x, 32 + y, 45, 20);
                     // Each stat value slides up within its own clip, starting lower for later
                     // rows, which staggers the arrival by 10 pixels per row.
-                    int yy = bririlin.unity.graph.Graph.Easing((j + 1) * 10, 0, 10, frame, 80);
+                    int yy = kairo.unity.graph.Graph.Easing((j + 1) * 10, 0, 10, frame, 80);
                     g.SetColor(255, 255, 255);
                     g.DrawString("+" + val, 65 + x, 35 + y + yy);
                     g.ClearClip();
@@ -915,9 +915,9 @@ namespace form
                     && !enemy.CheckSkill(apdat_.skillList_[e.skill_]))
                 {
                     g.SetClip(0, 82, 190, 24);
-                    int yy = bririlin.unity.graph.Graph.Easing(pIndexes.Length * 10, 0, 10, frame, 80);
+                    int yy = kairo.unity.graph.Graph.Easing(pIndexes.Length * 10, 0, 10, frame, 80);
                     g.SetColor(255, 255, 255);
-                    string str = bririlin.unity.util.Language.LT("<0>を覚えた", apdat_.skillList_[e.skill_].name_);
+                    string str = kairo.unity.util.Language.LT("<0>を覚えた", apdat_.skillList_[e.skill_].name_);
                     g.DrawString(str, 95, 86 + yy +2, 2);
                     g.ClearClip();
                 }
@@ -930,10 +930,10 @@ namespace form
             }
         }
         /// <summary>装備品の強化を表示します。</summary>
-        private void DrawEquipStrengthenResult(bririlin.unity.ui.Graphics g, data.Equip e, int curFrame)
+        private void DrawEquipStrengthenResult(kairo.unity.ui.Graphics g, data.Equip e, int curFrame)
         {
             g.SetOrigin(0, 0);
-            int[] i = DrawMoveWindow(g, e.name_ + " " + bririlin.unity.util.Language.LT("強化結果"), WINDOW_OFFSET_Y, 190, 109, curFrame, 5, false);
+            int[] i = DrawMoveWindow(g, e.name_ + " " + kairo.unity.util.Language.LT("強化結果"), WINDOW_OFFSET_Y, 190, 109, curFrame, 5, false);
             g.SetOrigin(i[0], i[1]);
             if (5 < curFrame)
             {
@@ -955,7 +955,7 @@ namespace form
                         continue;
                     }
                     g.SetClip(59 + x, 32 + y, 45, 20);
-                    int yy = bririlin.unity.graph.Graph.Easing((j + 1) * 10, 0, 10, frame, 80);
+                    int yy = kairo.unity.graph.Graph.Easing((j + 1) * 10, 0, 10, frame, 80);
                     g.SetColor(255, 255, 255);
                     g.DrawString("+" + val, 65 + x, 35 + y + yy);
                     g.ClearClip();
@@ -965,11 +965,11 @@ namespace form
                 if (beforeNum != afterNum)
                 {
                     g.SetClip(0, 82, 190, 24);
-                    int yy = bririlin.unity.graph.Graph.Easing(pIndexes.Length * 10, 0, 10, frame, 80);
+                    int yy = kairo.unity.graph.Graph.Easing(pIndexes.Length * 10, 0, 10, frame, 80);
                     g.SetColor(255, 255, 255);
                     // Both numbers are passed in one string separated by a tab, which fills the
                     // <0> and <1> placeholders.
-                    g.DrawString(bririlin.unity.util.Language.LT("消費ｽﾛｯﾄ数が <0>→<1> に強化!", beforeNum + "\t" + afterNum), 95, 86 + yy + 2, 2);
+                    g.DrawString(kairo.unity.util.Language.LT("消費ｽﾛｯﾄ数が <0>→<1> に強化!", beforeNum + "\t" + afterNum), 95, 86 + yy + 2, 2);
                     g.ClearClip();
                 }
                 if ((frame / 8) % 2 == 0)
@@ -979,7 +979,7 @@ namespace form
             }
         }
         /// <summary>商品が届かない場合の案内枠を表示します。</summary>
-        private void DrawFAQFrame(bririlin.unity.ui.Graphics g, int x, int y)
+        private void DrawFAQFrame(kairo.unity.ui.Graphics g, int x, int y)
         {
             apdat_.resWindowItem_.DrawSeb(g, x, y, 24);
             g.SetColor(255, 255, 255);
@@ -1000,8 +1000,8 @@ namespace form
             {
                 resEvent_.Dispose();
             }
-            resEvent_ = new bririlin.unity.ui.ResourceManager("img0.inf", "seb0.inf", null, null, null, null, null);
-            resEvent_.Load(bririlin.unity.io.RecordStore.ReadRecord(1, 7), 3);
+            resEvent_ = new kairo.unity.ui.ResourceManager("img0.inf", "seb0.inf", null, null, null, null, null);
+            resEvent_.Load(kairo.unity.io.RecordStore.ReadRecord(1, 7), 3);
         }
         /// <summary>イベントのハイスコアの更新を行います。</summary>
         private bool ProHighScore()

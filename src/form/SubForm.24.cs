@@ -1,11 +1,11 @@
 using System;
-using bririlin.common;
-using bririlin.common.cfg;
-using bririlin.unity;
-using bririlin.unity.form;
-using bririlin.unity.surface;
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.common;
+using kairo.common.cfg;
+using kairo.unity;
+using kairo.unity.form;
+using kairo.unity.surface;
+using kairo.unity.ui;
+using kairo.unity.util;
 using surface;
 using java.lang;
 using java.util;
@@ -143,7 +143,7 @@ namespace form
 						}
 					}
 				} catch (System.Exception exception) {
-					if (bririlin.common.cfg.Config.DEBUG) {
+					if (kairo.common.cfg.Config.DEBUG) {
 						Log.Info(exception);
 					}
 				}

@@ -1,14 +1,13 @@
 using System;
-using bririlin.unity;
-using bririlin.unity.form;
-using bririlin.unity.io;
-using bririlin.unity.util;
-using bririlin.unity.ui;
-using bririlin.unity.graph;
+using kairo.unity;
+using kairo.unity.form;
+using kairo.unity.io;
+using kairo.unity.util;
+using kairo.unity.ui;
+using kairo.unity.graph;
 using game;
 using data;
 using form;
-using sound;
 using surface;
 using main;
 

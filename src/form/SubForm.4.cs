@@ -1,6 +1,5 @@
 namespace form {
 using System;
-using ajf.util;
 using data;
 using game;
 using java.lang;

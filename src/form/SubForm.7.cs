@@ -1,13 +1,12 @@
 	using System;
 	
-	using bririlin;
-	using Beltelio;
+	using kairo;
 
 	using data;
 	using game;
-	using bririlin.unity.ui;
-	using bririlin.unity.util;
-	using bririlin.unity.form;
+	using kairo.unity.ui;
+	using kairo.unity.util;
+	using kairo.unity.form;
 	using main;
 	using surface;
 	using UnityEngine.Purchasing;

@@ -2,10 +2,10 @@ namespace form
 {
 	using data;
 	using game;
-	using bririlin.unity.form;
-	using bririlin.unity.graph;
-	using bririlin.unity.ui;
-	using bririlin.unity.util;
+	using kairo.unity.form;
+	using kairo.unity.graph;
+	using kairo.unity.ui;
+	using kairo.unity.util;
 	using main;
 	using surface;
 	using System;
@@ -95,7 +95,7 @@ namespace form
 				{
 					for (int i = 0; i < 31; i++)
 					{
-						int num6 = bririlin.unity.graph.Graph.Easing(139, 195, 31, i, 80);
+						int num6 = kairo.unity.graph.Graph.Easing(139, 195, 31, i, 80);
 						graphics.SetColor(num6, num6, num6);
 						graphics.FillRect(85f, TYPE_MARKET_NOTES + i, 120f, 1f);
 					}
@@ -142,7 +142,7 @@ namespace form
 					text2 = area.afterTxt_;
 					num10 = area.afterClient_;
 				}
-				bririlin.unity.ui.TextLayout.Draw(graphics, text2, 26f, 56f, 168f, 69f, AppData.COLOR_FONT_BLACK, 10, 0);
+				kairo.unity.ui.TextLayout.Draw(graphics, text2, 26f, 56f, 168f, 69f, AppData.COLOR_FONT_BLACK, 10, 0);
 				if (-1 != num10)
 				{
 					graphics.SetColor(AppData.COLOR_FONT_GRAY);
@@ -381,7 +381,7 @@ namespace form
 			int num7 = 0;
 			if (40 >= frame_)
 			{
-				num7 = bririlin.unity.graph.Graph.Easing(0, TYPE_OPEN_ROAD, 40, frame_, TYPE_TOTAL_RANK);
+				num7 = kairo.unity.graph.Graph.Easing(0, TYPE_OPEN_ROAD, 40, frame_, TYPE_TOTAL_RANK);
 			}
 			else
 			{
@@ -624,7 +624,7 @@ namespace form
 			int num5 = 0;
 			if (1 == processStep_)
 			{
-				num5 = bririlin.unity.graph.Graph.Easing(TYPE_TOTAL_RANK, 0, 10, frame_, 80);
+				num5 = kairo.unity.graph.Graph.Easing(TYPE_TOTAL_RANK, 0, 10, frame_, 80);
 			}
 			g.SetColor(AppData.COLOR_FONT_BLUE);
 			if (1 <= processStep_)

@@ -1,28 +1,10 @@
-using common.battle;
-using common.craft;
-using common.market;
-using common.util;
-using common.world;
-using bririlin.unity;
-using bririlin.unity.anime;
-using bririlin.unity.cfg;
-using bririlin.unity.util;
-using bririlin.unity.audio;
-using Extends;
-using bririlin.unity.ui;
-using bririlin.unity.io;
-using Crosstales.RTVoice;
-using bririlin.unity.form;
-using bririlin.unity.graphics;
-using bririlin.unity.input;
-using bririlin.common;
-using bririlin.common.cfg;
-using bririlin.common.data.battle;
-using bririlin.common.data.item;
-using bririlin.common.data.map;
-using bririlin.common.data.quest;
-using bririlin.common.seq;
-using Tapjoy;
+using kairo.unity;
+using kairo.unity.util;
+using kairo.unity.ui;
+using kairo.unity.io;
+using kairo.unity.form;
+using kairo.common;
+using kairo.common.cfg;
 using UnityEngine;
 using UnityEngine.Purchasing;
 
@@ -78,7 +60,7 @@ namespace form
                 AddMenu(3, 1);
                 // Entry 9 exists only when Config.DEBUG is set. In other builds this menu has five
                 // entries.
-                if (bririlin.common.cfg.Config.DEBUG)
+                if (kairo.common.cfg.Config.DEBUG)
                 {
                     AddMenu(9, 1);
                 }
@@ -91,7 +73,7 @@ namespace form
                 // 30,30,30.
                 textLay_.SetSize(146f, 124f);
                 textLay_.SetLineSpace(6);
-                textLay_.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
+                textLay_.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
                 // page_ must be a valid index into helpText_. Flush is called after size, spacing,
                 // colour and text are all set.
                 textLay_.SetText(apdat_.helpText_[page_]);
@@ -100,7 +82,7 @@ namespace form
                 int number2 = 1;
                 // Both numbers are left-padded to two digits with '0'. With 12 and 1 this gives
                 // "img12.inf" and "seb01.inf".
-                resEvent_ = new ResourceManager("img" + bririlin.unity.util.StringUtil.FormatString(number + string.Empty, 2, '0') + ".inf", "seb" + bririlin.unity.util.StringUtil.FormatString(number2 + string.Empty, 2, '0') + ".inf", null, null, null, null, null);
+                resEvent_ = new ResourceManager("img" + kairo.unity.util.StringUtil.FormatString(number + string.Empty, 2, '0') + ".inf", "seb" + kairo.unity.util.StringUtil.FormatString(number2 + string.Empty, 2, '0') + ".inf", null, null, null, null, null);
                 // Must follow the constructor above. It reads record 1 of MENU_EQUIP_SHOP and
                 // passes 3 to Load.
                 resEvent_.Load(RecordStore.ReadRecord(1, MENU_EQUIP_SHOP), 3);

@@ -1,23 +1,15 @@
 using kairo.common.cfg;
 using kairo.unity;
 using kairo.unity.form;
-using kairo.unity.graphics;
 using kairo.unity.ui;
 using kairo.unity.util;
 using data;
-using ext.io;
-using ext.system.form;
 using game;
 using java.util;
-using java.text;
 using java.lang;
 using main;
-using map;
 using ext.util;
-using ext.system;
 using system.form;
-using net;
-using util;
 using Object = System.Object;
 using Exception = System.Exception;
 

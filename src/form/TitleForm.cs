@@ -5,6 +5,7 @@ using kairo.unity.surface;
 using kairo.unity.form;
 using kairo.unity.io;
 using kairo.unity.util;
+using main;
 using Font = kairo.unity.ui.Font;
 using System.Threading;
 
@@ -30,6 +31,10 @@ private static readonly int[][] softLabels_ = {
 private const int MENU_START = 0;
 private const int MENU_HIGH_SCORE = 1;
 private const int MENU_END = 2;
+// The new-game form is SubForm type 14.
+private const int FRM_NEWGAME = 14;
+// Width of the title area the title text is centred in.
+private const int TITLE_TEXT_WIDTH = 240;
 private int selMenu_;
 private static String[] menuList_ = { "スタート", "ハイスコア" };
 

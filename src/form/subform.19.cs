@@ -7,7 +7,6 @@ using kairo.unity.form;
 using main;
 using data;
 using game;
-using cs;
 
 ///<summary>
 ///******************************************************

@@ -1,5 +1,5 @@
-using game.main;
-using game.data;
+using data;
+using main;
 using java.lang;
 using java.io;
 using java.util;

@@ -2378,10 +2378,10 @@ namespace game
 							point[i] += 100;
 						}
 						
-						int x = JMath.Abs(tx - look[0]);
-						int y = JMath.Abs(ty - look[1]);
+						int dx = JMath.Abs(tx - look[0]);
+						int dy = JMath.Abs(ty - look[1]);
 
-						point[i] += x + y;
+						point[i] += dx + dy;
 					}
 
 				}

@@ -10,7 +10,6 @@ namespace game
 	using kairo.unity.util;
 	using main;
 	using java.io;
-	using kairo.unity.unitymain;
 	using java.lang;
 	using ext.util;
 	using java.util;
@@ -1361,6 +1360,7 @@ namespace game
 			return getNextLoopFrameTmp_;
 		}
 
+		public void Draw(kairo.unity.ui.Graphics g, int x, int y, int seb) { Draw(g, x, y, seb, 0); }
 		public void Draw(kairo.unity.ui.Graphics g, int x, int y, int seb, int frame)
 		{
 			apdat_.charList_[apdat_.player_.human_.characterIndex_].Draw(g, x, y, seb, frame);

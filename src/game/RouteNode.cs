@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using KairoLibrary;
 namespace game
 {
     public class RouteNode

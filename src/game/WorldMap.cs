@@ -1,7 +1,6 @@
 using java.lang;
 using java.util;
 using ext.util;
-using ext.data;
 using main;
 using kairo.unity.ui;
 using StringUtil=kairo.unity.util.StringUtil;

@@ -7,7 +7,6 @@ using main;
 using form;
 using system;
 using system.billing;
-using system.surface;
 using System;
 using java.lang;
 using kairo.unity.io;

@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
 
-using BririlinLibrary;
-using bririlin.common.cfg;
-using bririlin.unity.form;
-using bririlin.unity.ui;
-using bririlin.unity.util;
-using bririlin.unity.system.payment;
+using kairo.common.cfg;
+using kairo.unity.form;
+using kairo.unity.ui;
+using kairo.unity.util;
+using kairo.unity.system.payment;
 
 using form;
 
@@ -58,7 +57,7 @@ namespace system.billing {
 			// 日本のみ日本語で
 			bool isJp = Language.Japanese();
 
-			BririlinService ks = BririlinService.GetInstance();
+			KairoService ks = KairoService.GetInstance();
 
 			string[][] billingTable = {
 				new string[] { "0", "0000", "ad_off_case0", "広告OFF+横回転", isJp ? "価格を見る" : "buy", "1", "月額：画面下部の広告を解除し<br>さらに横画面を設定可能です。" },
@@ -735,7 +734,7 @@ namespace system.billing {
 			// the local deduction above stays in place.
 			if (paymentInfo.Count > 0) {
 				try {
-					BririlinService.GetInstance().UsePaymentMoney(paymentInfo, false);
+					KairoService.GetInstance().UsePaymentMoney(paymentInfo, false);
 				} catch (Exception e) {
 					Log.Println("UsePaymentMoney ERROR.");
 				}
@@ -785,7 +784,7 @@ namespace system.billing {
 				}
 			}
 			
-			if (bririlin.common.cfg.Config.PRINT) {
+			if (kairo.common.cfg.Config.PRINT) {
 				Log.Info("## serializeV3HikitsugiConsumeInfo "+updateInfolist.Size(),null);
 			}
 			//アレイ数を保存しておく
@@ -795,7 +794,7 @@ namespace system.billing {
 				//書き込んだ順に読み出してチケットを設定することで対象productの更新を行う
 				StreamUtil.WriteString(baos, o_info.parent_.GetProductId());
 				StreamUtil.WriteInt(baos, o_info.GetConsumeLife());
-				if (bririlin.common.cfg.Config.PRINT) {
+				if (kairo.common.cfg.Config.PRINT) {
 					Log.Info("## ver3の課金したﾁｹｯﾄの残り枚数を引き継ぐ "+o_info.parent_.GetProductId()+" "+o_info.GetConsumeLife(),null);
 				}
 			}

@@ -2,7 +2,6 @@ namespace system.billing.ui
 {
 	using java.lang;
 	using java.io;
-	using java.text;
 	using kairo.unity.util;
 	using system.billing.util;
 	//---------------------------------------------------------------------------------------

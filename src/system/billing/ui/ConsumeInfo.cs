@@ -1,9 +1,9 @@
 using ext.util;
 using java.io;
 using java.lang;
-using bririlin.common.cfg;
-using bririlin.unity.system;
-using bririlin.unity.util;
+using kairo.common.cfg;
+using kairo.unity.system;
+using kairo.unity.util;
 using main;
 using form;
 
@@ -24,8 +24,8 @@ namespace system.billing.ui
         private ExLong purchaseTime_;
         private ExInt flag_;
 
-        private bririlin.unity.util.SecureString productId_;
-        private bririlin.unity.util.SecureString orderId_;
+        private kairo.unity.util.SecureString productId_;
+        private kairo.unity.util.SecureString orderId_;
 
         public ConsumeInfo()
         {
@@ -40,8 +40,8 @@ namespace system.billing.ui
             this.purchaseTime_ = new ExLong(purchaseTime);
             this.apply_ = new ExByte(1);
             this.flag_ = new ExInt();
-            this.productId_ = new bririlin.unity.util.SecureString(string.Empty);
-            this.orderId_ = new bririlin.unity.util.SecureString(string.Empty);
+            this.productId_ = new kairo.unity.util.SecureString(string.Empty);
+            this.orderId_ = new kairo.unity.util.SecureString(string.Empty);
 
             if (this.parent_.GetProvisionType() != null && (this.parent_.GetProvisionType()).Equals("medal"))
             {
@@ -56,7 +56,7 @@ namespace system.billing.ui
             {
                 if (parent.GetProductId() != null)
                 {
-                    this.productId_ = new bririlin.unity.util.SecureString(parent.GetProductId());
+                    this.productId_ = new kairo.unity.util.SecureString(parent.GetProductId());
                 }
 
                 if (parent.GetPurchase() != null)
@@ -64,11 +64,11 @@ namespace system.billing.ui
                     string _orderId = parent.GetPurchase().GetOrderId();
                     if (_orderId == null)
                     {
-                        this.orderId_ = new bririlin.unity.util.SecureString(string.Empty);
+                        this.orderId_ = new kairo.unity.util.SecureString(string.Empty);
                     }
                     else
                     {
-                        this.orderId_ = new bririlin.unity.util.SecureString(_orderId);
+                        this.orderId_ = new kairo.unity.util.SecureString(_orderId);
                     }
                 }
             }
@@ -311,8 +311,8 @@ namespace system.billing.ui
                 this.flag_ = new ExInt(StreamUtil.ReadInt(stream));
                 if (this.Check(FLAG_LOG_SEVER_DATA))
                 {
-                    this.productId_ = new bririlin.unity.util.SecureString(StreamUtil.ReadString(stream));
-                    this.orderId_ = new bririlin.unity.util.SecureString(StreamUtil.ReadString(stream));
+                    this.productId_ = new kairo.unity.util.SecureString(StreamUtil.ReadString(stream));
+                    this.orderId_ = new kairo.unity.util.SecureString(StreamUtil.ReadString(stream));
                 }
             }
             else
@@ -347,7 +347,7 @@ namespace system.billing.ui
 
         public void SetOrderId(string orderId)
         {
-            this.orderId_ = new bririlin.unity.util.SecureString(orderId);
+            this.orderId_ = new kairo.unity.util.SecureString(orderId);
 
             if (Config.PRINT)
             {

@@ -1,6 +1,6 @@
-using bririlin.common.cfg;
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.common.cfg;
+using kairo.unity.ui;
+using kairo.unity.util;
 
 namespace system.billing.ui
 {
@@ -39,7 +39,7 @@ namespace system.billing.ui
                 BillingManager manager = BillingManager.GetInstance();
                 manager.ClearPurchaseLog();
 
-                bririlin.unity.system.BririlinBase bririlinBase = bririlin.unity.system.BririlinBase.GetInstance();
+                kairo.unity.system.KairoBase bririlinBase = kairo.unity.system.KairoBase.GetInstance();
                 try
                 {
                     bririlinBase.Save();

@@ -1,8 +1,8 @@
-using bririlin.unity.util;
+using kairo.unity.util;
 using java.lang;
 using java.io;
 using java.util;
-using bririlin.unity.system;
+using kairo.unity.system;
 
 namespace system.billing.ui
 {

@@ -1,15 +1,16 @@
 using java.io;
-using bririlin.unity.util;
+using kairo.unity.util;
 
 namespace system.billing.ui
 {
     using System.Text;
     using java.lang;
-    using bririlin.common.cfg;
-    using bririlin.unity.system;
+    using kairo.common.cfg;
+    using kairo.unity.system;
     using main;
     using UnityEngine.Purchasing;
     using util;
+    using ext.util;
 
     /// <summary>
     /// owned は指定可能なレシートです
@@ -176,7 +177,7 @@ namespace system.billing.ui
                 return this.verificationResultTmp_;
             }
 
-            var bririlinBase = bririlin.unity.system.BririlinBase.GetInstance();
+            var bririlinBase = kairo.unity.system.KairoBase.GetInstance();
             string productId = this.GetProductID();
             string orderId = this.GetOrderId();
             string query = this.GetJson();

@@ -1,0 +1,14 @@
+// Framework: Java-style long parsing (java.lang.Long).
+using System.Globalization;
+
+namespace java.lang
+{
+	public static class JLong
+	{
+		/// Like Long.parseLong: an optional sign and decimal digits; anything else throws.
+		public static long ParseLong(string s)
+		{
+			return long.Parse(s, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture);
+		}
+	}
+}
