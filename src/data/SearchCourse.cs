@@ -465,9 +465,14 @@ namespace data
 		{
 			if (event_.Size() <= 0)
 			{
-				// Only a course without a limit runs out of rows: the next batch is laid out.
-				MakeEvents(GetPos());
-				return;
+				if (GetLength() < 0)
+				{
+					// A course without a limit runs out of rows: the next batch is laid out.
+					MakeEvents(GetPos());
+					return;
+				}
+				// A limited course always ends with its goal row; without one, the goal is here.
+				event_.AddElement(new int[] { GetPos(), KIND_END, 0, 0 });
 			}
 			int[] next = (int[])event_.ElementAt(0);
 			int target = next[EV_POS] * POS_UNIT;
@@ -753,8 +758,8 @@ namespace data
 			{
 				return;
 			}
-			apdat_.Push(f);
 			state_ = STATE_FORM;
+			apdat_.Push(f);
 		}
 
 		// ---------------------------------------------------------------- command bodies
@@ -770,6 +775,7 @@ namespace data
 				return;
 			}
 			Group group = apdat_.groupList_[groupID];
+			state_ = STATE_BATTLE;
 			if (apdat_.player_.autoBattleMode_ == 1)
 			{
 				apdat_.frmBattle_ = new form.BattleForm();
@@ -782,7 +788,6 @@ namespace data
 				apdat_.player_.frmBattle_.SetArea(course_, group, timeZone);
 				apdat_.player_.frmBattle_.Init();
 			}
-			state_ = STATE_BATTLE;
 		}
 
 		/// <summary>The first group led by the enemy, or a group chosen the course's usual way.</summary>
@@ -1114,8 +1119,8 @@ namespace data
 			obj_ = null;
 			apdat_.player_.state_ = game.Player.STATE_NORMAL;
 			SendHome();
-			apdat_.Push(form.SubForm.CreateSearchEnd(this));
 			state_ = STATE_END_FORM;
+			apdat_.Push(form.SubForm.CreateSearchEnd(this));
 		}
 
 		/// <summary>After the result screen, a still fogged area opens (SubForm type 44) before the search ends.</summary>
@@ -1124,8 +1129,8 @@ namespace data
 			Area area = course_.GetArea();
 			if (area != null && area.searchEnd_ == 1)
 			{
-				apdat_.Push(form.SubForm.CreateBreakArea(area));
 				state_ = STATE_END_BREAK;
+				apdat_.Push(form.SubForm.CreateBreakArea(area));
 				return;
 			}
 			state_ = STATE_END;

@@ -83,11 +83,13 @@ namespace form
 			processStep_ = 0;
 		}
 
-		/// <summary>Gives its place to the billing form for the ad-off item (kind 4, as the title's button).</summary>
+		/// <summary>Gives its place to the billing form for the ad-off item (kind 4, item 0, as the title's button).</summary>
 		private bool ProAdOffShop()
 		{
+			BillingForm form = new BillingForm(4, true);
+			form.item_ = system.billing.MyBilling.GetInstance().GetItem(0);
 			Pop();
-			return Push(new BillingForm(4, true));
+			return Push(form);
 		}
 
 		private void DrawAdOffShop(Graphics g)

@@ -422,6 +422,19 @@ namespace game
 			}
 			if (warp)
 			{
+				if (IsPlayer())
+				{
+					// A voyage cut short closes its strip; the trip is over.
+					if (mapMoveMode_ != 0)
+					{
+						apdat_.player_.ChangeSailingBottomState(Player.SAILING_BOTTOM_STATE_CLOSE);
+					}
+					if (apdat_.player_.state_ == Player.STATE_GOING)
+					{
+						apdat_.player_.state_ = Player.STATE_NORMAL;
+					}
+				}
+				tripIsland_ = -1;
 				mapMoveMode_ = 0;
 				moveState_ = Map.C3TYPE_DEFAULT;
 				SetMap(home);

@@ -46,7 +46,7 @@ namespace surface
 
 		private static GamePad instance_;
 
-		// Art of the pad (entry "pad.dat" of system.dat), when it is there.
+		// The pad's sprite sets (system.dat's seb.inf), drawn with GameView's images; once loaded.
 		internal static ResourceManager res_;
 
 		private int mode_ = MODE_PLAIN;
@@ -68,16 +68,26 @@ namespace surface
 			return instance_;
 		}
 
-		/// <summary>Reads the pad's art (entry "pad.dat" of system.dat), if present.</summary>
+		/// <summary>Reads the pad's sprite sets: entry seb.inf of system.dat (after GameView.Load).</summary>
 		public static void Load(JarInflater dis)
 		{
-			byte[] data = dis.GetData("pad.dat");
-			if (data == null)
+			res_ = new ResourceManager(null, "seb.inf", null, null, null, null, null);
+			res_.Load(dis.GetData("seb.inf"), 3);
+		}
+
+		// Sprite set of the pad's buttons: frame n is the control n (soft 1, soft 2, up, down, left, right, select).
+		private const int SEB_BUTTONS = 0;
+
+		// Draws control frame over the rectangle: its sprite when the art is loaded, a plain box otherwise.
+		private void DrawButton(Graphics g, float x, float y, float w, float h, int frame, int color)
+		{
+			if (res_ != null && GameView.res_ != null)
 			{
+				res_.seb[SEB_BUTTONS].DrawFrame(g, x, y, GameView.res_.img, frame, -1);
 				return;
 			}
-			res_ = new ResourceManager(null, null, null, null, null, null, null);
-			res_.Load(data, 3);
+			g.SetColor(color);
+			g.FillRect(x, y, w, h);
 		}
 
 		public int GetMode()
@@ -166,8 +176,7 @@ namespace surface
 			{
 				return;
 			}
-			g.SetColor(Graphics.GetColorOfRGB(40, 60, 90));
-			g.FillRect(rc[0], rc[1], rc[2], rc[3]);
+			DrawButton(g, rc[0], rc[1], rc[2], rc[3], id - ID_SOFT1, Graphics.GetColorOfRGB(40, 60, 90));
 			g.SetColor(Graphics.GetColorOfRGB(255, 255, 255));
 			g.DrawString(label, rc[0] + rc[2] / 2, rc[1] + rc[3] / 2 - 6, Graphics.HCENTER);
 			if (mark)
@@ -189,8 +198,7 @@ namespace surface
 			{
 				float x = cx + pos[i][0] * b - b / 2;
 				float y = cy + pos[i][1] * b - b / 2;
-				g.SetColor(Graphics.GetColorOfRGB(70, 90, 120));
-				g.FillRect(x + 1, y + 1, b - 2, b - 2);
+				DrawButton(g, x + 1, y + 1, b - 2, b - 2, 2 + i, Graphics.GetColorOfRGB(70, 90, 120));
 				AddArea(ID_PAD, x, y, b, b, keys[i]);
 			}
 		}

@@ -42,7 +42,7 @@ namespace surface
 
 		private static GameView instance_;
 
-		// Art for the view (touch marks) from system.dat, when it is there.
+		// The images of the view and the pad (system.dat's img.inf), once loaded.
 		internal static ResourceManager res_;
 
 		// The area touched last and the form it went to (a pick touched again decides).
@@ -62,16 +62,14 @@ namespace surface
 			return instance_;
 		}
 
-		/// <summary>Reads the view's art (entry "view.dat" of system.dat), if present.</summary>
+		/// <summary>
+		/// Reads the images of the view and the pad: entry img.inf of system.dat. It comes first;
+		/// GamePad.Load then reads the pad's sprite sets (seb.inf) drawn with these images.
+		/// </summary>
 		public static void Load(JarInflater dis)
 		{
-			byte[] data = dis.GetData("view.dat");
-			if (data == null)
-			{
-				return;
-			}
-			res_ = new ResourceManager(null, null, null, null, null, null, null);
-			res_.Load(data, 3);
+			res_ = new ResourceManager("img.inf", null, null, null, null, null, null);
+			res_.Load(dis.GetData("img.inf"), 3);
 		}
 
 		/* ---------------------------------------------------------

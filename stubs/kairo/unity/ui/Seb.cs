@@ -4,7 +4,7 @@ namespace kairo.unity.ui
 	public class Seb
 	{
 		// Frames per sprite set (animations divide and take modulo by it).
-		internal const int FRAMES = 4;
+		internal const int FRAMES = 20;
 		internal const int PART_SIZE = 16;
 
 		// Part layout: [0] flags, [1] image index, [2] u, [3] v, [4] width, [5] height,
