@@ -1,6 +1,5 @@
 using System;
 using kairo.unity.ui;
-using kairo.unity.util;
 using game;
 using main;
 using surface;

@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using kairo.unity.form;
 using kairo.unity.io;
 using kairo.unity.ui;
 using kairo.unity.util;

@@ -1,7 +1,4 @@
-using System;
-using kairo.unity.surface;
 using kairo.unity.ui;
-using kairo.unity.util;
 using java.lang;
 using java.util;
 using main;

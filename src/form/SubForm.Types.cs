@@ -1,5 +1,3 @@
-using System;
-using kairo.common.cfg;
 using kairo.unity.io;
 using kairo.unity.ui;
 using kairo.unity.util;

@@ -48,6 +48,8 @@ namespace main
 				return false;
 			}
 			fm.Frame();
+			// The service's per-frame work: provisioning deliveries and queued payment reports.
+			system.KairoService.GetInstance().Update();
 			return !fm.IsEmpty();
 		}
 	}

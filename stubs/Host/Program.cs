@@ -104,7 +104,7 @@ namespace Host
 			Console.WriteLine("  tap X Y      touch the screen at X,Y (two frames)");
 			Console.WriteLine("  text STRING  enter STRING into the open text entry");
 			Console.WriteLine("  wait N       run N frames");
-			Console.WriteLine("  until NAME [N]  run frames (at most N, default 2000) until the top form's name starts with NAME");
+			Console.WriteLine("  until NAME[|NAME..] [N]  run frames (at most N, default 2000) until the top form's name starts with a NAME");
 			Console.WriteLine("  show         top form, soft labels and the strings drawn in the last frame");
 			Console.WriteLine("  quit         end");
 		}
@@ -166,16 +166,17 @@ namespace Host
 				int max = 2000;
 				if (w.Length < 2 || (w.Length > 2 && !int.TryParse(w[2], out max)))
 				{
-					Console.WriteLine("usage: until NAME [N]");
+					Console.WriteLine("usage: until NAME[|NAME..] [N]");
 					break;
 				}
+				string[] names = w[1].Split('|');
 				int run = 0;
-				while (!TopName().StartsWith(w[1], StringComparison.Ordinal) && run < max)
+				while (!TopIsOneOf(names) && run < max)
 				{
 					Frame();
 					run++;
 				}
-				Console.WriteLine((TopName().StartsWith(w[1], StringComparison.Ordinal) ? "reached " : "not reached ") + TopName() + " after " + run + " frames");
+				Console.WriteLine((TopIsOneOf(names) ? "reached " : "not reached: top is ") + TopName() + " after " + run + " frames");
 				break;
 			case "show":
 				Show();
@@ -266,6 +267,19 @@ namespace Host
 		{
 			FormBase top = app_.GetFormManager().GetTopForm();
 			return top != null ? top.ToString() : "(none)";
+		}
+
+		private static bool TopIsOneOf(string[] names)
+		{
+			string top = TopName();
+			foreach (string n in names)
+			{
+				if (n.Length > 0 && top.StartsWith(n, StringComparison.Ordinal))
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		private static void Show()
