@@ -212,15 +212,19 @@ namespace tests
 			Assert.Equal(0, sc.GetSearchRatio());
 			int rows = sc.event_.Size();
 			int[] first = (int[])sc.event_.ElementAt(0);
+			int atRow = first[0] * 100 / len;
 			int ratio = 0;
+			bool between = false;
 			for (int i = 0; i < 100000 && sc.event_.Size() == rows; i++)
 			{
 				Assert.False(sc.ProSearch());
 				Assert.True(ratio <= sc.GetSearchRatio(), "progress went back");
 				ratio = sc.GetSearchRatio();
+				between |= 0 < ratio && ratio < atRow;
 			}
+			Assert.True(between, "the party walks there step by step");
 			Assert.Equal(rows - 1, sc.event_.Size());
-			Assert.Equal(first[0] * 100 / len, sc.GetSearchRatio());
+			Assert.Equal(atRow, sc.GetSearchRatio());
 
 			sc.Suspend(false);
 			Assert.True(sc.ProSearch());

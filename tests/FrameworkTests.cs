@@ -72,7 +72,7 @@ namespace tests
 			AppData apdat = GameFixture.Boot();
 			GameFixture.BackToTitle();
 			FormManager fm = FormManager.GetInstance();
-			string page1 = "おはなしです";
+			string page1 = "むかしむかしあるしまに";
 			string page2 = "にまいめ";
 			SubForm talk = SubForm.MakeTalkForm(page1 + "\t" + page2, null, 3, 0, null);
 			fm.Push(talk);

@@ -91,7 +91,38 @@ namespace tests
 			string dir = Path.Combine(Path.GetTempPath(), "game_tests_" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dir);
 			Environment.SetEnvironmentVariable("GAME_SAVE_DIR", dir);
+			lock (saveDirs_)
+			{
+				if (saveDirs_.Count == 0)
+				{
+					AppDomain.CurrentDomain.ProcessExit += (s, e) => RemoveSaveDirs();
+				}
+				saveDirs_.Add(dir);
+			}
 			return dir;
+		}
+
+		private static readonly List<string> saveDirs_ = new List<string>();
+
+		// The temp save folders go when the test run ends (a folder still in use stays).
+		private static void RemoveSaveDirs()
+		{
+			lock (saveDirs_)
+			{
+				foreach (string dir in saveDirs_)
+				{
+					try
+					{
+						Directory.Delete(dir, true);
+					}
+					catch (IOException)
+					{
+					}
+					catch (UnauthorizedAccessException)
+					{
+					}
+				}
+			}
 		}
 
 		/// <summary>Runs n frames of the booted game.</summary>
@@ -245,18 +276,18 @@ namespace tests
 			return null;
 		}
 
-		/// <summary>Reads or writes a non-public field of the game (one the form that owns it sets).</summary>
+		/// <summary>Reads or writes an internal field of a game object (as the game code that owns it does).</summary>
 		public static object Field(object obj, string name)
 		{
-			return FieldInfo(obj, name).GetValue(obj);
+			return FindField(obj, name).GetValue(obj);
 		}
 
 		public static void SetField(object obj, string name, object value)
 		{
-			FieldInfo(obj, name).SetValue(obj, value);
+			FindField(obj, name).SetValue(obj, value);
 		}
 
-		private static FieldInfo FieldInfo(object obj, string name)
+		private static FieldInfo FindField(object obj, string name)
 		{
 			for (Type t = obj.GetType(); t != null; t = t.BaseType)
 			{

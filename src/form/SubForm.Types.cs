@@ -282,8 +282,9 @@ namespace form
 	
 		/* ---------------------------------------------------------
 		 * HIGH SCORE (TYPE_HIGH_SCORE): Init and Pro are in SubForm.23
-		 * The best clear point (sysSave_.lngs[0]) and its island (strs[0]); the ranking button
-		 * (touch 34, OnTouchEvent) sends it and opens the net ranking.
+		 * The best clear point (sysSave_.lngs[0]) and its island (strs[0]), and the best money
+		 * (lngs[1], kept by Player.AddMoney) and its island (strs[1]); the ranking button
+		 * (touch 34, OnTouchEvent) sends the clear point and opens the net ranking.
 		 * --------------------------------------------------------- */
 
 		// Touch kind of the ranking button (SubForm.24's OnTouchEvent acts on it).
@@ -298,15 +299,22 @@ namespace form
 			resEvent_.DrawSeb(g, 10, 28, 0);
 			long score = apdat_.sysSave_.lngs[AppData.LNG_SYS_HIGH_SCORE];
 			string island = apdat_.sysSave_.strs[AppData.LNG_SYS_HIGH_SCORE];
+			long money = apdat_.sysSave_.lngs[AppData.LNG_SYS_MONEY_HIGH_SCORE];
+			string moneyIsland = apdat_.sysSave_.strs[AppData.LNG_SYS_MONEY_HIGH_SCORE];
 			g.SetColor(AppData.COLOR_FONT_BLACK);
-			if (score <= 0)
+			if (score <= 0 && money <= 0)
 			{
 				g.DrawString(LT("まだ記録がありません"), w / 2, 56, 2);
 			}
 			else
 			{
-				g.DrawString(island ?? string.Empty, w / 2, 40, 2);
-				g.DrawString(Comma(score) + "P", w / 2, 64, 2);
+				// Each record: its label and value on one line, the island it was made on below.
+				g.DrawString(LT("クリアポイント"), 14, 30);
+				g.DrawString(0 < score ? Comma(score) + "P" : "-", w - 14, 30, 4);
+				g.DrawString(0 < score ? (island ?? string.Empty) : string.Empty, w / 2, 46, 2);
+				g.DrawString(LT("最高所持金"), 14, 68);
+				g.DrawString(0 < money ? YEN("Ｇ", money) : "-", w - 14, 68, 4);
+				g.DrawString(0 < money ? (moneyIsland ?? string.Empty) : string.Empty, w / 2, 84, 2);
 			}
 			// The ranking button.
 			string label = LT("Netﾗﾝｷﾝｸﾞ");

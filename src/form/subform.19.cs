@@ -19,6 +19,8 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 
 void DrawTrophy(kairo.unity.ui.Graphics g)
 {
+	// An empty list is drawn once before ProTrophy closes it.
+	if( ary1_.Size() == 0 ){ return; }
 	int width = 223;
 	int height = 174;
 	

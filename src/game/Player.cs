@@ -1146,6 +1146,19 @@ namespace game
 			AddResearchPoint(1, POINT.WOOD, 0, form.SubForm.GET_COIN_TYPE.IN_GAME);
 			AddResearchPoint(1, POINT.FOOD, 0, form.SubForm.GET_COIN_TYPE.IN_GAME);
 
+			// A finished research house or shop on the home island opens its entry of the action menu.
+			if (IsReseachOk())
+			{
+				EventFlagOn(FLAG_RESEARCH_OK);
+			}
+			for (int i = 0; i < map_[0].menuShop_.Size(); i++)
+			{
+				data.ChipModel model = ((MapChip)map_[0].menuShop_.ElementAt(i)).GetModel();
+				if (model.CheckType(data.ChipModel.TYPE_ITEM_SHOP)) EventFlagOn(FLAG_ITEM_SHOP_OK);
+				if (model.CheckType(data.ChipModel.TYPE_GACHA_SHOP)) EventFlagOn(FLAG_GACHA_OK);
+				if (model.CheckType(data.ChipModel.TYPE_GOLD_SHOP)) EventFlagOn(FLAG_GOLD_SHOP_OK);
+			}
+
 			apdat_.worldMap_.UpdataMapInfo();
 			apdat_.frmGame_.ResetOffscreen();
 		}

@@ -294,6 +294,7 @@ namespace Host
 			{
 				Console.WriteLine("system save: boot count " + apdat.sysSave_.ints[main.AppData.INT_SYS_BOOT_COUNT]);
 			}
+			if (apdat != null && apdat.frmGame_ != null && fm.GetFormIndex(apdat.frmGame_) >= 0) Console.WriteLine("top bar (number images): food " + apdat.player_.GetResearchPoint(game.Player.POINT.FOOD) + ", wood " + apdat.player_.GetResearchPoint(game.Player.POINT.WOOD) + ", gold " + apdat.player_.GetResearchPoint(game.Player.POINT.GOLD) + ", year " + apdat.save_.ints[1] + " month " + apdat.save_.ints[2] + ", " + apdat.save_.ints[3] / 3600 + ":" + (apdat.save_.ints[3] % 3600 / 60).ToString("00"));
 			if (panel.MainPanel.IsOpen())
 			{
 				Console.WriteLine("text entry open: " + panel.MainPanel.GetOpenTitle() + " [" + panel.MainPanel.GetOpenText() + "]");
