@@ -106,7 +106,7 @@ namespace tests
 			built.building_.buildTime_ = 7;
 			MapChip demolished = GameFixture.Demolish(map);
 			Assert.True(built.building_.IsBuild());
-			Assert.Null(demolished.building_);
+			Assert.NotNull(demolished.building_); // the cleared lot
 
 			ByteArrayOutputStream os = new ByteArrayOutputStream();
 			map.Save(os);

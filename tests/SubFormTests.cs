@@ -1,7 +1,7 @@
 using System;
+using System.Collections.Generic;
 using form;
 using game;
-using kairo.unity.form;
 using kairo.unity.ui;
 using main;
 using Xunit;
@@ -51,7 +51,7 @@ namespace tests
 				GameFixture.Frames(2);
 				fm.Push(a.frmGame_.menu_);
 				GameFixture.Frames(1);
-				Assert.True(DrawnText("建築"), "home: " + string.Join(" | ", Graphics.GetDrawnStrings()));
+				Assert.True(DrawnText("建築"));
 				GameFixture.Press(Canvas.KEY_SELECT);
 				Assert.NotNull(FindType(16));
 
@@ -62,7 +62,7 @@ namespace tests
 				p.currentMapIndex_ = Player.MAP_SEARCH;
 				fm.Push(a.frmGame_.menu_);
 				GameFixture.Frames(1);
-				Assert.False(DrawnText("建築"), "away: " + string.Join(" | ", Graphics.GetDrawnStrings()));
+				Assert.False(DrawnText("建築"));
 				Assert.True(DrawnText("仲間"));
 				GameFixture.Press(Canvas.KEY_SELECT);
 				Assert.Null(FindType(16));
@@ -85,7 +85,7 @@ namespace tests
 		{
 			AppData a = GameFixture.NewGame();
 			FormManager fm = FormManager.GetInstance();
-			System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
+			List<string> names = new List<string>();
 			foreach (data.Consumables c in a.consList_)
 			{
 				if (c.find_ != 1)
@@ -137,7 +137,7 @@ namespace tests
 			SubForm dialog = fm.GetTopForm() as SubForm;
 			Assert.Equal(1, dialog.type_);
 			GameFixture.Frames(1);
-			Assert.True(DrawnText("今のセーブデータは"), string.Join(" | ", Graphics.GetDrawnStrings()));
+			Assert.True(DrawnText("今のセーブデータは"));
 			GameFixture.Press(Canvas.KEY_SELECT);
 			Assert.Equal(1, dialog.result_);
 			Assert.Same(slotMenu, fm.GetTopForm());

@@ -128,7 +128,7 @@ namespace data
 		/// <summary>Guests that may be met so far (the first addGuestNum_ of guest_).</summary>
 		public int addGuestNum_;
 
-		/// <summary>Extra guests the island sends on each visit.</summary>
+		/// <summary>Extra shops each of the island's guests tours on a visit (the 商店 investment).</summary>
 		public int addGuestMove_;
 
 		public Island()
@@ -511,9 +511,44 @@ namespace data
 		/// <summary>
 		/// Sends a tour vehicle of the given move type (0 ship, 1 car, 2 train, 3 aircraft) from
 		/// this island to the player's island: the model whose level equals the island's route
-		/// level for that type, or the first model of the type.
+		/// level for that type, or the first model of the type, with the island's guests aboard.
 		/// </summary>
 		public void AddNewVehicle(int moveType)
+		{
+			int model = GetVehicleModel(moveType);
+			if (model == -1)
+			{
+				return;
+			}
+			// A route keeps the one vehicle that shuttles on it; opening it again adds none.
+			for (int i = 0; i < apdat_.player_.tourVehicle_.Size(); i++)
+			{
+				game.Vehicle old = (game.Vehicle)apdat_.player_.tourVehicle_.ElementAt(i);
+				if (old.islandID_ == id_ && apdat_.vehicleList_[old.modelID_].moveType_ == moveType)
+				{
+					return;
+				}
+			}
+			game.Vehicle v = new game.Vehicle();
+			v.modelID_ = model;
+			v.islandID_ = id_;
+			v.state_ = game.Vehicle.STATE_COME;
+			v.guest_ = GetVisitGuestNum();
+			// It sets out from this island's port (the point is a shared array, read at once).
+			int[] port = apdat_.worldMap_.GetPortPoint(this);
+			if (port != null)
+			{
+				v.mapX_ = port[0];
+				v.mapY_ = port[1];
+			}
+			apdat_.player_.tourVehicle_.AddElement(v);
+		}
+
+		/// <summary>
+		/// The vehicle model (vehicleList_ index) on this island's route of a move type: the one
+		/// whose level equals the route level, or the first of the type; -1 when there is none.
+		/// </summary>
+		public int GetVehicleModel(int moveType)
 		{
 			int lv = GetVisitLv(moveType);
 			int model = -1;
@@ -533,22 +568,21 @@ namespace data
 					break;
 				}
 			}
-			if (model == -1)
+			return model;
+		}
+
+		/// <summary>Guests a vehicle brings on a trip: the island's persons met so far (find_ 0).</summary>
+		public int GetVisitGuestNum()
+		{
+			int n = 0;
+			for (int i = 0; i < guest_.Length; i++)
 			{
-				return;
+				if (apdat_.charList_[guest_[i]].find_ == 0)
+				{
+					n++;
+				}
 			}
-			game.Vehicle v = new game.Vehicle();
-			v.modelID_ = model;
-			v.islandID_ = id_;
-			v.state_ = game.Vehicle.STATE_COME;
-			// It sets out from this island's port (the point is a shared array, read at once).
-			int[] port = apdat_.worldMap_.GetPortPoint(this);
-			if (port != null)
-			{
-				v.mapX_ = port[0];
-				v.mapY_ = port[1];
-			}
-			apdat_.player_.tourVehicle_.AddElement(v);
+			return n;
 		}
 
 		/// <summary>The route level for a vehicle move type.</summary>

@@ -1078,13 +1078,13 @@ namespace game
 		}
 
 		/// <summary>
-		/// Enemy AI. A badly hurt enemy of an ordinary group may run. Otherwise it uses a skill it
+		/// Enemy AI. A badly hurt enemy of an ordinary group (eventGroup_ 1) may run. Otherwise it uses a skill it
 		/// has MP for, more often the higher its AI type, else it attacks a random party member.
 		/// Helping skills go to the ally worst off.
 		/// </summary>
 		private void DecideEnemyAction()
 		{
-			if (form_.group_ != null && form_.group_.eventGroup_ != 1 && GetParamRatio(PARAM_HP) <= 20 && AppData.GetRandInt(100) < 10)
+			if (form_.group_ != null && form_.group_.eventGroup_ == 1 && GetParamRatio(PARAM_HP) <= 20 && AppData.GetRandInt(100) < 10)
 			{
 				actKind_ = 3;
 				return;

@@ -18,8 +18,10 @@ namespace game
 	///
 	/// States (state_): 0 companion life, 1 islander life, 2 back to life (a companion leaves the
 	/// party), 3 islander resting at home, 4 companion joins the party (walks to the wharf and
-	/// waits there hidden), 5 guest visit, 6 voyage to the island being searched (or home),
-	/// 7 walk to the area being searched and start the search, 8 free on a search island.
+	/// waits there hidden), 5 guest visit (ashore from a tour vehicle: tours shops and sights,
+	/// queueing and paying at each, a hotel by night, then boards again), 6 voyage to the island
+	/// being searched (or home), 7 walk to the area being searched and start the search, 8 free
+	/// on a search island.
 	/// The script (script_) queues {WAIT n}, {HIDE v} and {STATE s}; it runs while the state is a
 	/// resting one (0, 1, 3, 5, 8), so a queued state starts once a trip in progress has ended.
 	/// Positions: x_,y_ are map pixels of the feet (world-map pixels while mapMoveMode_ is 1).
@@ -65,7 +67,7 @@ namespace game
 
 		/// <summary>Pixels walked per update on an island and sailed per update on the world map.</summary>
 		private const int WALK_SPEED = 2;
-		private const float SAIL_SPEED = 0.5f;
+		private const float SAIL_SPEED = 0.3f;
 
 		/// <summary>resBody_ animations of people: standing, walking by DIRECT1 direction, working, sailing.</summary>
 		private const int BODY_STAND = 1;
@@ -82,8 +84,18 @@ namespace game
 		private const int FUKIDASHI_HARVEST = 1;
 		private const int FUKIDASHI_NO_HOUSE = 2;
 
-		/// <summary>Guests stay this many updates before leaving.</summary>
+		/// <summary>Guests stay this many updates (not counting a night in a hotel) before leaving.</summary>
 		private const int GUEST_STAY = 1200;
+
+		// Steps of a guest's visit: choose where to go, walk (to a spot, or back to the vehicle
+		// when goingHome_), wait in the spot's line, stay in a hotel.
+		private const int GUEST_DECIDE = 0;
+		private const int GUEST_WALK = 1;
+		private const int GUEST_QUEUE = 2;
+		private const int GUEST_HOTEL = 3;
+
+		/// <summary>Updates the guest at the head of a line is served before paying.</summary>
+		private const int GUEST_SERVE = 20;
 
 		public int type_;
 		public int id_;
@@ -132,6 +144,12 @@ namespace game
 		public int visitChipAy_ = -1;
 		public int visitQueueIndex_ = -1;
 
+		/// <summary>Side of the shop the guest's line runs to (AppData.GetVisitOrderPosition dir).</summary>
+		private int visitDir_;
+
+		/// <summary>Spots a guest has still to tour.</summary>
+		private int visitNum_;
+
 		/// <summary>DIRECT1 direction faced: 0 up, 1 right, 2 down, 3 left.</summary>
 		private int dir_ = 2;
 		private int seb_ = BODY_STAND;
@@ -152,7 +170,7 @@ namespace game
 		private float oldX_;
 		private float oldY_;
 
-		/// <summary>Island travelled to by state 6.</summary>
+		/// <summary>Island travelled to by state 6; a guest's own island.</summary>
 		private int tripIsland_ = -1;
 
 		/// <summary>The walk in progress leads home, for a rest.</summary>
@@ -524,9 +542,13 @@ namespace game
 					fukidashi_ = -1;
 				}
 			}
-			if (state_ == STATE_ENEMY_LIFE || state_ == STATE_LIFE || state_ == STATE_GUEST)
+			if (state_ == STATE_ENEMY_LIFE || state_ == STATE_LIFE)
 			{
 				ControlLife();
+			}
+			else if (state_ == STATE_GUEST)
+			{
+				ControlGuest();
 			}
 		}
 
@@ -537,15 +559,12 @@ namespace game
 			{
 				case STATE_ENEMY_LIFE:
 				case STATE_LIFE:
-				case STATE_GUEST:
 					UpdateLife();
-					if (state_ == STATE_GUEST)
+					break;
+				case STATE_GUEST:
+					if (!UpdateGuest())
 					{
-						wait_--;
-						if (wait_ <= 0 && processStep_ == LIFE_DECIDE)
-						{
-							return false;
-						}
+						return false;
 					}
 					break;
 				case STATE_BACK_LIFE:
@@ -608,7 +627,7 @@ namespace game
 			{
 				return;
 			}
-			if (0 < wait_ && type_ != (int)SEB_TYPE.GUEST)
+			if (0 < wait_)
 			{
 				wait_--;
 				return;
@@ -619,14 +638,14 @@ namespace game
 				return;
 			}
 			bool night = apdat_.GetTimeZone() == 3;
-			if (type_ != (int)SEB_TYPE.GUEST && (moveHP_ <= 0 || night))
+			if (moveHP_ <= 0 || night)
 			{
 				if (GoHomeWalk())
 				{
 					return;
 				}
 			}
-			if (type_ != (int)SEB_TYPE.GUEST && 0 < moveHP_ && FindWork())
+			if (0 < moveHP_ && FindWork())
 			{
 				return;
 			}
@@ -788,8 +807,9 @@ namespace game
 		}
 
 		/// <summary>
-		/// Fills route_ with the cells from here to ax,ay using the map's walking route search. The
-		/// goal cell is added after the end cell next to it that the search settles on.
+		/// Fills route_ with the cells from here to ax,ay using the map's walking route search (the
+		/// guests' search for a guest). The goal cell is added after the end cell next to it that
+		/// the search settles on.
 		/// </summary>
 		private bool PlanRoute(int ax, int ay)
 		{
@@ -806,7 +826,8 @@ namespace game
 				return true;
 			}
 			int[] goal = new int[2];
-			RouteNode[][] nodes = map_.GetRouteMap(Map.C3TYPE_DEFAULT, start[0], start[1], ax, ay, dir_, false, goal);
+			int c3Type = (type_ == (int)SEB_TYPE.GUEST) ? Map.C3TYPE_GUEST : Map.C3TYPE_DEFAULT;
+			RouteNode[][] nodes = map_.GetRouteMap(c3Type, start[0], start[1], ax, ay, dir_, false, goal);
 			if (goal[0] == -1)
 			{
 				return false;
@@ -850,8 +871,21 @@ namespace game
 			}
 			int[] cell = (int[])route_.ElementAt(routeIndex_);
 			int[] c = Map.GetCellCenter(cell[0], cell[1]);
-			float tx = c[0];
-			float ty = c[1] + 8;
+			if (StepTo(c[0], c[1] + 8))
+			{
+				routeIndex_++;
+				if (0 < moveHP_ && type_ != (int)SEB_TYPE.GUEST)
+				{
+					moveHP_--;
+				}
+				return route_.Size() <= routeIndex_;
+			}
+			return false;
+		}
+
+		/// <summary>Walks a step straight towards the map pixel tx,ty; true once there.</summary>
+		private bool StepTo(float tx, float ty)
+		{
 			float dx = tx - x_;
 			float dy = ty - y_;
 			float dist = (float)Math.Sqrt(dx * dx + dy * dy);
@@ -859,12 +893,7 @@ namespace game
 			{
 				x_ = tx;
 				y_ = ty;
-				routeIndex_++;
-				if (0 < moveHP_ && type_ != (int)SEB_TYPE.GUEST)
-				{
-					moveHP_--;
-				}
-				return route_.Size() <= routeIndex_;
+				return true;
 			}
 			x_ += dx * WALK_SPEED / dist;
 			y_ += dy * WALK_SPEED / dist;
@@ -912,11 +941,6 @@ namespace game
 			}
 			if (processStep_ == LIFE_IDLE)
 			{
-				if (type_ == (int)SEB_TYPE.GUEST)
-				{
-					processStep_ = LIFE_DECIDE;
-					return;
-				}
 				// A pause also gives a little stamina back, half as fast as a rest at home.
 				workSec_ += STEP_SEC;
 				if (120 <= workSec_)
@@ -1061,6 +1085,221 @@ namespace game
 			{
 				workSec_ = 0;
 				ChangeState(STATE_LIFE);
+			}
+		}
+
+		// ---------------------------------------------------------------- guests
+
+		/// <summary>
+		/// Puts a guest ashore at the port cell ax,ay of map, where its vehicle from island waits
+		/// (the cell is the guest's home: it boards there again); it tours visitNum spots.
+		/// </summary>
+		public void Disembark(Map map, int ax, int ay, int island, int visitNum)
+		{
+			SetMap(map);
+			SetCellPosition(ax, ay);
+			homeX_ = ax;
+			homeY_ = ay;
+			tripIsland_ = island;
+			visitNum_ = visitNum;
+			hide_ = 1;
+			ChangeState(STATE_GUEST);
+		}
+
+		/// <summary>
+		/// Where a guest goes next: into a hotel by night, else to the next spot to tour while its
+		/// stay lasts, else back to its vehicle.
+		/// </summary>
+		private void ControlGuest()
+		{
+			if (processStep_ != GUEST_DECIDE || map_ == null)
+			{
+				return;
+			}
+			if (apdat_.GetTimeZone() == AppData.TIME_ZONE_NIGHT && GoVisit(map_.hotelPos_))
+			{
+				return;
+			}
+			if (0 < wait_ && 0 < visitNum_ && GoVisit(map_.tourPos_))
+			{
+				return;
+			}
+			goingHome_ = true;
+			if (!PlanRoute(homeX_, homeY_))
+			{
+				// No way back on foot: the vehicle takes the guest aboard where it stands.
+				route_.RemoveAllElements();
+			}
+			processStep_ = GUEST_WALK;
+		}
+
+		/// <summary>Sets off for a random spot of the list whose line has room; false when none can be reached.</summary>
+		private bool GoVisit(Vector spots)
+		{
+			int n = spots.Size();
+			int first = (0 < n) ? AppData.GetRandInt(n) : 0;
+			for (int i = 0; i < n; i++)
+			{
+				MapChip chip = (MapChip)spots.ElementAt((first + i) % n);
+				int ax = chip.GetAX();
+				int ay = chip.GetAY();
+				if (Building.GUEST_QUEUE_MAX <= apdat_.GetGoVisitNum(type_, ax, ay) || !PlanRoute(ax, ay))
+				{
+					continue;
+				}
+				// The walk ends next to the spot, where its line starts.
+				int[] last = (int[])route_.LastElement();
+				if (last[0] == ax && last[1] == ay)
+				{
+					route_.RemoveElementAt(route_.Size() - 1);
+				}
+				visitChipAx_ = ax;
+				visitChipAy_ = ay;
+				visitQueueIndex_ = -1;
+				goingHome_ = false;
+				processStep_ = GUEST_WALK;
+				return true;
+			}
+			return false;
+		}
+
+		/// <summary>One step of a guest's visit; false once it has boarded its vehicle again.</summary>
+		private bool UpdateGuest()
+		{
+			if (processStep_ != GUEST_HOTEL && 0 < wait_)
+			{
+				wait_--;
+			}
+			if (processStep_ == GUEST_WALK)
+			{
+				if (!Walk())
+				{
+					return true;
+				}
+				route_.RemoveAllElements();
+				if (goingHome_)
+				{
+					goingHome_ = false;
+					Vehicle.Board(tripIsland_, homeX_, homeY_);
+					return false;
+				}
+				JoinLine();
+			}
+			else if (processStep_ == GUEST_QUEUE)
+			{
+				UpdateLine();
+			}
+			else if (processStep_ == GUEST_HOTEL && apdat_.GetTimeZone() != AppData.TIME_ZONE_NIGHT)
+			{
+				// Out of the hotel in the morning.
+				hide_ = 1;
+				processStep_ = GUEST_DECIDE;
+			}
+			return true;
+		}
+
+		/// <summary>The building of the spot visited while it still takes guests (a price or a hotel), else null.</summary>
+		private Building GetVisitBuilding()
+		{
+			MapChip chip = (map_ == null) ? null : map_.GetAryMapChip(visitChipAx_, visitChipAy_, true);
+			if (chip == null || chip.building_ == null || chip.building_.IsBuild())
+			{
+				return null;
+			}
+			Building b = chip.building_;
+			return (b.IsShopChip() || b.GetModel().CheckType(ChipModel.TYPE_HOTEL)) ? b : null;
+		}
+
+		/// <summary>At the spot: joins the end of its line, which runs out on the side the guest came from.</summary>
+		private void JoinLine()
+		{
+			if (GetVisitBuilding() == null)
+			{
+				LeaveLine();
+				processStep_ = GUEST_DECIDE;
+				return;
+			}
+			int[] cell = GetCell();
+			int dx = cell[0] - visitChipAx_;
+			int dy = cell[1] - visitChipAy_;
+			if (Math.Abs(dy) <= Math.Abs(dx))
+			{
+				visitDir_ = (0 <= dx) ? 0 : 2;
+			}
+			else
+			{
+				visitDir_ = (0 < dy) ? 1 : 3;
+			}
+			visitQueueIndex_ = apdat_.GetVisitLastLineQueueIndex(type_, visitChipAx_, visitChipAy_) + 1;
+			workSec_ = 0;
+			processStep_ = GUEST_QUEUE;
+		}
+
+		/// <summary>
+		/// In a spot's line: moves up to its place; at the head it is served (workSec_ counts the
+		/// updates), pays the building's guest price as guest money and leaves the line, into the
+		/// hotel for the night when the spot is one.
+		/// </summary>
+		private void UpdateLine()
+		{
+			Building b = GetVisitBuilding();
+			if (b == null)
+			{
+				LeaveLine();
+				processStep_ = GUEST_DECIDE;
+				return;
+			}
+			int[] pos = apdat_.GetVisitOrderPosition(visitChipAx_, visitChipAy_, visitQueueIndex_, visitDir_);
+			if (!StepTo(pos[0], pos[1]) || 0 < visitQueueIndex_)
+			{
+				return;
+			}
+			workSec_++;
+			if (workSec_ < GUEST_SERVE)
+			{
+				return;
+			}
+			workSec_ = 0;
+			int price = b.GetGuestPrice();
+			if (0 < price)
+			{
+				apdat_.player_.AddMoney(Player.MONEY_TYPE_GUEST, price);
+			}
+			bool hotel = b.GetModel().CheckType(ChipModel.TYPE_HOTEL);
+			LeaveLine();
+			if (hotel)
+			{
+				hide_ = 0;
+				processStep_ = GUEST_HOTEL;
+			}
+			else
+			{
+				visitNum_--;
+				processStep_ = GUEST_DECIDE;
+			}
+		}
+
+		/// <summary>Leaves the line of the spot visited; those behind move up a place.</summary>
+		private void LeaveLine()
+		{
+			int ax = visitChipAx_;
+			int ay = visitChipAy_;
+			int index = visitQueueIndex_;
+			visitChipAx_ = -1;
+			visitChipAy_ = -1;
+			visitQueueIndex_ = -1;
+			if (index < 0)
+			{
+				return;
+			}
+			Vector list = apdat_.humans_[type_];
+			for (int i = 0; i < list.Size(); i++)
+			{
+				Human h = (Human)list.ElementAt(i);
+				if (h.visitChipAx_ == ax && h.visitChipAy_ == ay && index < h.visitQueueIndex_)
+				{
+					h.visitQueueIndex_--;
+				}
 			}
 		}
 
@@ -1272,6 +1511,7 @@ namespace game
 		private void Land()
 		{
 			Player p = apdat_.player_;
+			bool bySea = moveState_ != WorldMap.C3TYPE_SKY;
 			mapMoveMode_ = 0;
 			moveState_ = Map.C3TYPE_DEFAULT;
 			route_.RemoveAllElements();
@@ -1315,6 +1555,12 @@ namespace game
 			else
 			{
 				ChangeState(STATE_SEARCH_ISLAND);
+				if (this == p.human_)
+				{
+					// The explorer's arrival: the banner (type 50), then the view moves to the search map.
+					apdat_.Push(form.SubForm.CreateArriveSearchIsland());
+					apdat_.Push(form.SubForm.CreateArriveIsland(apdat_.islandList_[target.id_], bySea));
+				}
 			}
 		}
 
@@ -1409,7 +1655,7 @@ namespace game
 				{
 					seb = BODY_WALK[dir_];
 				}
-				else if (state_ == GetLifeState() && processStep_ == LIFE_WORK)
+				else if (state_ == STATE_LIFE && processStep_ == LIFE_WORK)
 				{
 					seb = BODY_WORK;
 				}
@@ -1527,6 +1773,8 @@ namespace game
 			StreamUtil.WriteInt(os, visitChipAx_);
 			StreamUtil.WriteInt(os, visitChipAy_);
 			StreamUtil.WriteInt(os, visitQueueIndex_);
+			StreamUtil.WriteInt(os, visitDir_);
+			StreamUtil.WriteInt(os, visitNum_);
 			StreamUtil.WriteInt(os, wait_);
 			StreamUtil.WriteInt(os, workSec_);
 			StreamUtil.WriteInt(os, tripIsland_);
@@ -1569,6 +1817,8 @@ namespace game
 			visitChipAx_ = StreamUtil.ReadInt(var_in);
 			visitChipAy_ = StreamUtil.ReadInt(var_in);
 			visitQueueIndex_ = StreamUtil.ReadInt(var_in);
+			visitDir_ = StreamUtil.ReadInt(var_in);
+			visitNum_ = StreamUtil.ReadInt(var_in);
 			wait_ = StreamUtil.ReadInt(var_in);
 			workSec_ = StreamUtil.ReadInt(var_in);
 			tripIsland_ = StreamUtil.ReadInt(var_in);

@@ -273,8 +273,9 @@ namespace game
 		/// <summary>
 		/// Whether model may go here. The demolish model (removeChip_ 0) needs a removable building;
 		/// any other model needs explored ground that takes it: sea, beach and river by the
-		/// model's build-place bits, other ground by its BUILD_OK bit, and an existing removable
-		/// building only when the model may be built over buildings.
+		/// model's build-place bits, other ground by its BUILD_OK bit (a cleared lot counts as its
+		/// ground), and an existing removable building only when the model may be built over
+		/// buildings.
 		/// </summary>
 		public bool CheckBuild(ChipModel model)
 		{
@@ -300,7 +301,9 @@ namespace game
 			{
 				return false;
 			}
-			if (building_ != null)
+			// A cleared lot takes a new building as bare ground does.
+			bool standing = building_ != null && !IsLot();
+			if (standing)
 			{
 				if (!cur.CheckBuildInfo(ChipModel.BUILD_INFO_REMOVE) || !model.CheckBuildPlace(ChipModel.BUILD_PLACE_BUILD))
 				{
@@ -320,11 +323,17 @@ namespace game
 			{
 				return model.CheckBuildPlace(ChipModel.BUILD_PLACE_RIVER);
 			}
-			if (building_ != null)
+			if (standing)
 			{
 				return true;
 			}
 			return ground.CheckBuildInfo(ChipModel.BUILD_INFO_BUILD_OK);
+		}
+
+		/// <summary>A cleared lot: the building left by demolition, of the demolish model (removeChip_ 0).</summary>
+		private bool IsLot()
+		{
+			return building_ != null && building_.GetModel().removeChip_ == 0;
 		}
 
 		/// <summary>
@@ -343,7 +352,8 @@ namespace game
 		/// <summary>
 		/// Clears the cell. With build set (laying a road) modelID is placed at once as a finished
 		/// building. Otherwise the building goes and land ground becomes modelID, the cleared-lot
-		/// model; sea, beach and river ground stay.
+		/// model, left standing as a finished lot building (GameForm's REPLACE moves a building
+		/// onto it, and Map.RebuildCheck looks around it); sea, beach and river ground stay bare.
 		/// </summary>
 		public void Destruct(Map map, int modelID, bool build)
 		{
@@ -358,6 +368,7 @@ namespace game
 				if (!IsWaterGround())
 				{
 					groundModelID_ = modelID;
+					building_ = new Building(this, model, (sbyte)1);
 				}
 				frame_ = initFrame_;
 			}

@@ -12,8 +12,9 @@ namespace game
 	/// <summary>
 	/// A tour vehicle (Player.tourVehicle_) bringing guests from another island: it travels the
 	/// world map to the home island, stays at the matching port of the home map while its guests
-	/// look around, then travels back and is gone.
-	/// States: 0 coming (world map), 1 at the home port, 2 going back (world map), 3 gone.
+	/// look around (they go ashore as Human type 1), travels back once all are aboard, rests at
+	/// its island and sets out again with the island's guests, on the route's current model.
+	/// States: 0 coming (world map), 1 at the home port, 2 going back (world map), 3 at its island.
 	/// The kind of port follows the model's moveType_: 0 ship to a wharf, 1 bus to a bus stop,
 	/// 2 train to a station, 3 aircraft to a heliport.
 	/// </summary>
@@ -24,10 +25,10 @@ namespace game
 		public const int STATE_COME = 0;
 		public const int STATE_STAY = 1;
 		public const int STATE_BACK = 2;
-		public const int STATE_END = 3;
+		public const int STATE_HOME = 3;
 
-		/// <summary>Updates spent at the port.</summary>
-		private const int STAY_TIME = 600;
+		/// <summary>Updates spent at its own island between trips.</summary>
+		private const int REST_TIME = 600;
 
 		/// <summary>World-map pixels per update.</summary>
 		private const int SPEED = 1;
@@ -62,7 +63,7 @@ namespace game
 		private int frame_;
 		private int wait_;
 
-		/// <summary>Guests on board.</summary>
+		/// <summary>Guests on board; at the home port, the guests still ashore.</summary>
 		public int guest_;
 
 		public Vehicle()
@@ -93,14 +94,9 @@ namespace game
 			return ChipModel.VEHICLE_PORT_WHARF;
 		}
 
-		/// <summary>Sets the travel goal for the state and removes the vehicle once it is gone.</summary>
+		/// <summary>Sets the travel goal for the state.</summary>
 		public void Control()
 		{
-			if (state_ == STATE_END)
-			{
-				apdat_.player_.tourVehicle_.RemoveElement(this);
-				return;
-			}
 			int[] goal = null;
 			if (state_ == STATE_COME)
 			{
@@ -121,7 +117,7 @@ namespace game
 			}
 		}
 
-		/// <summary>One step: travel, or count the stay down; guests are counted on arrival.</summary>
+		/// <summary>One step: travel, wait at the port for the guests, or rest at its island.</summary>
 		public void Updata(int index)
 		{
 			frame_ = (frame_ + 1) % int.MaxValue;
@@ -140,7 +136,8 @@ namespace game
 					}
 					else
 					{
-						state_ = STATE_END;
+						state_ = STATE_HOME;
+						wait_ = REST_TIME;
 					}
 					return;
 				}
@@ -161,36 +158,93 @@ namespace game
 			}
 			else if (state_ == STATE_STAY)
 			{
-				wait_--;
-				if (wait_ <= 0)
+				if (guest_ <= 0)
 				{
 					state_ = STATE_BACK;
 				}
 			}
+			else if (state_ == STATE_HOME)
+			{
+				wait_--;
+				if (wait_ <= 0)
+				{
+					SetOff();
+				}
+			}
 		}
 
-		/// <summary>Docks at the home port of its kind and counts its guests as visitors.</summary>
+		/// <summary>
+		/// At its island: takes the route's model for the current level and the island's guests
+		/// aboard, and sets out; with nobody to bring it rests again.
+		/// </summary>
+		private void SetOff()
+		{
+			data.Island island = apdat_.islandList_[islandID_];
+			int model = island.GetVehicleModel(GetModel().moveType_);
+			if (0 <= model)
+			{
+				modelID_ = model;
+			}
+			guest_ = island.GetVisitGuestNum();
+			if (guest_ <= 0)
+			{
+				wait_ = REST_TIME;
+				return;
+			}
+			state_ = STATE_COME;
+		}
+
+		/// <summary>
+		/// Docks at the home port of its kind; its guests go ashore there (each a person of the
+		/// island met so far, touring 1 + addGuestMove_ spots) and count as visitors.
+		/// </summary>
 		private void Arrive()
 		{
 			state_ = STATE_STAY;
-			wait_ = STAY_TIME;
 			Map home = apdat_.player_.GetHomeMap();
 			Vector ports = home.ports_[GetPortType()];
-			if (0 < ports.Size())
-			{
-				MapChip port = (MapChip)ports.ElementAt(0);
-				int[] c = Map.GetCellCenter(port.GetAX(), port.GetAY());
-				mainX_ = c[0];
-				mainY_ = c[1];
-			}
-			else
+			if (ports.Size() <= 0)
 			{
 				// No port of this kind at home any more: the visit is called off.
 				state_ = STATE_BACK;
 				return;
 			}
+			MapChip port = (MapChip)ports.ElementAt(0);
+			int[] c = Map.GetCellCenter(port.GetAX(), port.GetAY());
+			mainX_ = c[0];
+			mainY_ = c[1];
+			data.Island island = apdat_.islandList_[islandID_];
+			int num = 0;
+			for (int i = 0; i < island.guest_.Length && num < guest_; i++)
+			{
+				if (apdat_.charList_[island.guest_[i]].find_ != 0)
+				{
+					continue;
+				}
+				Human h = new Human((int)Human.SEB_TYPE.GUEST, island.guest_[i]);
+				h.Disembark(home, port.GetAX(), port.GetAY(), islandID_, 1 + island.addGuestMove_);
+				apdat_.humans_[(int)Human.SEB_TYPE.GUEST].AddElement(h);
+				num++;
+			}
+			guest_ = num;
 			apdat_.player_.guestNum_[1] += guest_;
 			apdat_.player_.allGuestVisitNum_ += guest_;
+		}
+
+		/// <summary>A guest of the island is back at the port cell ax,ay: it boards the vehicle docked there.</summary>
+		public static void Board(int islandID, int ax, int ay)
+		{
+			int[] c = Map.GetCellCenter(ax, ay);
+			Vector list = apdat_.player_.tourVehicle_;
+			for (int i = 0; i < list.Size(); i++)
+			{
+				Vehicle v = (Vehicle)list.ElementAt(i);
+				if (v.state_ == STATE_STAY && v.islandID_ == islandID && v.mainX_ == c[0] && v.mainY_ == c[1] && 0 < v.guest_)
+				{
+					v.guest_--;
+					return;
+				}
+			}
 		}
 
 		public void RecordPosition()

@@ -282,6 +282,9 @@ namespace Host
 			return false;
 		}
 
+		private static int shownCalls_;
+		private static int shownUrls_;
+
 		private static void Show()
 		{
 			FormManagerBase fm = app_.GetFormManager();
@@ -299,6 +302,10 @@ namespace Host
 			{
 				Console.WriteLine("text entry open: " + panel.MainPanel.GetOpenTitle() + " [" + panel.MainPanel.GetOpenText() + "]");
 			}
+			// The device calls (plug-in, browser) made since the last show.
+			string[] calls = UnityEngine.AndroidJavaClass.GetCalls();
+			for (; shownCalls_ < calls.Length; shownCalls_++) Console.WriteLine("device: " + calls[shownCalls_]);
+			lock (Canvas.openedUrls_) for (; shownUrls_ < Canvas.openedUrls_.Count; shownUrls_++) Console.WriteLine("device: browser " + Canvas.openedUrls_[shownUrls_]);
 			List<string> drawn = Graphics.GetDrawnStrings();
 			Console.WriteLine("drawn (" + drawn.Count + "):");
 			foreach (string s in drawn)

@@ -95,6 +95,8 @@ namespace system.install
 			// Seen: the members screen tells of it at once.
 			ins.new_ = 1;
 			Sync();
+			// The service shows the install-bonus notice (SubForm 84) at the next start.
+			apdat.sysSave_.ints[AppData.INT_SYS_INSTALL_BONUS] = 1;
 		}
 
 		public void Load(byte[] data)
