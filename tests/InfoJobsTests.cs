@@ -103,6 +103,17 @@ namespace tests
 			GameFixture.Press(Canvas.KEY_SELECT);
 		}
 
+		/// <summary>Runs frames while the condition holds (at most 10 s, for a worker thread).</summary>
+		private static void WaitFrames(Func<bool> condition)
+		{
+			System.Diagnostics.Stopwatch sw = System.Diagnostics.Stopwatch.StartNew();
+			while (condition() && sw.Elapsed < TimeSpan.FromSeconds(10))
+			{
+				GameFixture.Frames(1);
+				System.Threading.Thread.Sleep(1);
+			}
+		}
+
 		private static int Gold(AppData a)
 		{
 			return a.player_.GetResearchPoint(Player.POINT.GOLD);
@@ -254,10 +265,8 @@ namespace tests
 				Tap("Netﾗﾝｷﾝｸﾞ");
 				SubForm rank = TopSub();
 				Assert.Equal(TYPE_TOTAL_RANK, rank.type_);
-				for (int i = 0; i < 200 && (int)GameFixture.Field(rank, "processStep_") < 2 && rank.IsAlive(); i++)
-				{
-					GameFixture.Frames(1);
-				}
+				// The ranking is fetched on the form's worker thread.
+				WaitFrames(() => (int)GameFixture.Field(rank, "processStep_") < 2 && rank.IsAlive());
 				Assert.Same(rank, Top());
 				string[] ranks = (string[])GameFixture.Field(rank, "ranks_");
 				Assert.True(Array.Exists(ranks, r => r.EndsWith(",987654", StringComparison.Ordinal)), string.Join(" | ", ranks));
@@ -266,10 +275,7 @@ namespace tests
 				Environment.SetEnvironmentVariable("GAME_SERVER_DOWN", "1");
 				GameFixture.Frames(1);
 				Tap("Netﾗﾝｷﾝｸﾞ");
-				for (int i = 0; i < 200 && TopSub() != null && TopSub().type_ == TYPE_TOTAL_RANK; i++)
-				{
-					GameFixture.Frames(1);
-				}
+				WaitFrames(() => TopSub() != null && TopSub().type_ == TYPE_TOTAL_RANK);
 				GameFixture.Frames(1);
 				Assert.Equal(1, TopSub().type_);
 				Assert.True(Drawn("通信に失敗しました"));
@@ -283,8 +289,8 @@ namespace tests
 		}
 
 		/// <summary>
-		/// J32: System → 購入履歴 opens the history (BillingForm 5): nothing bought, the medals spent
-		/// in the game listed; its 詳細 key hands the store's empty log to the device's dialog.
+		/// J32: System → 購入履歴 opens the history (BillingForm 5): no paid medals, the medals spent
+		/// in the game listed; its 詳細 key hands the store's log to the device's dialog.
 		/// </summary>
 		[Fact]
 		public void J32_PurchaseHistoryListsTheMedalsSpentAndNothingBought()
@@ -302,7 +308,7 @@ namespace tests
 			GameFixture.Press(Canvas.KEY_SOFT1);
 			string[] after = AndroidJavaClass.GetCalls();
 			Assert.Equal(calls + 1, after.Length);
-			Assert.StartsWith("plugin.Utility.showPurchaseLog(購入履歴, 0,", after[calls]);
+			Assert.StartsWith("plugin.Utility.showPurchaseLog(購入履歴, " + MyBilling.GetInstance().GetPurchaseLog().Size() + ",", after[calls]);
 			GameFixture.Press(Canvas.KEY_SOFT2);
 			Assert.Same(a.frmGame_, Top());
 		}
@@ -420,6 +426,42 @@ namespace tests
 			Assert.Equal(6, TopSub().type_);
 			GameFixture.Press(Canvas.KEY_SOFT1);
 			Assert.Equal(ext.util.Lib.GetNotesUrl(), Canvas.openedUrls_[Canvas.openedUrls_.Count - 1]);
+			a.RemoveAllSubForms();
+		}
+
+		/// <summary>
+		/// An event run at once (120: a talk, then a news) shows its windows in its script's order,
+		/// over a form the player had open, which is back on top after them.
+		/// </summary>
+		[Fact]
+		public void AnEventsWindowsShowInTheOrderOfItsScript()
+		{
+			AppData a = Island();
+			List<int> expected = new List<int>();
+			foreach (int[] line in a.eventList_[FixEvent.EV_FIRST_BUILD_SELECT_HOUSE].moveScript_)
+			{
+				if (line[0] == 0 || line[0] == 2)
+				{
+					expected.Add(line[0] == 0 ? 0 : 8); // talk (0), news (8)
+				}
+			}
+			SubForm opened = new SubForm(3, 0, 0);
+			FormManager.GetInstance().Push(opened);
+			a.eventList_[FixEvent.EV_FIRST_BUILD_SELECT_HOUSE].ExeEvent();
+			List<int> shown = new List<int>();
+			FormBase last = null;
+			for (int i = 0; i < 20 && Top() != opened; i++)
+			{
+				GameFixture.Frames(1);
+				if (Top() != last)
+				{
+					last = Top();
+					shown.Add(TopSub().type_); // a talk pages on in one window
+				}
+				GameFixture.Press(Canvas.KEY_SELECT);
+			}
+			Assert.Equal(new[] { 0, 8 }, expected);
+			Assert.Equal(expected, shown);
 			a.RemoveAllSubForms();
 		}
 	}

@@ -1558,8 +1558,8 @@ namespace game
 				if (this == p.human_)
 				{
 					// The explorer's arrival: the banner (type 50), then the view moves to the search map.
-					apdat_.Push(form.SubForm.CreateArriveSearchIsland());
 					apdat_.Push(form.SubForm.CreateArriveIsland(apdat_.islandList_[target.id_], bySea));
+					apdat_.Push(form.SubForm.CreateArriveSearchIsland());
 				}
 			}
 		}

@@ -274,6 +274,8 @@ public partial class AppData
                 if (partner != null)
                 {
                         partner.SetForceID(0);
+                        // The partner is a companion from the start: the encyclopedia and the agency know it.
+                        enemyList_[partner.id_].isCapture_ = 0;
                         player_.AddEnemyBox(partner);
                         player_.AddMapEnemy(partner);
                 }

@@ -298,9 +298,21 @@ public partial class AppData
         // Form stack
         //===============================================================
 
+        // Forms put on the stack by Push: while such windows wait on top, a new one goes beneath them,
+        // so windows pushed in a row show in the order pushed.
+        private readonly System.Collections.Generic.HashSet<FormBase> pushed_ = new System.Collections.Generic.HashSet<FormBase>();
+
         public bool Push(SubForm form)
         {
-                return FormManager.GetInstance().Push(form);
+                FormManager fm = FormManager.GetInstance();
+                pushed_.RemoveWhere(f => fm.GetFormIndex(f) < 0);
+                int at = fm.GetFormsNum();
+                while (0 < at && pushed_.Contains(fm.GetForm(at - 1)))
+                {
+                        at--;
+                }
+                pushed_.Add(form);
+                return at == fm.GetFormsNum() ? fm.Push(form) : fm.Insert(at, form);
         }
 
         public bool IsTopForm(FormBase form)

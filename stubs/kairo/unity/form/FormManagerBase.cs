@@ -98,6 +98,24 @@ namespace kairo.unity.form
 			return ok;
 		}
 
+		/// <summary>Puts form at index (counted from the bottom, clamped to the stack) and starts it.</summary>
+		public bool Insert(int index, FormBase form)
+		{
+			if (form == null)
+			{
+				return false;
+			}
+			lock (forms_)
+			{
+				forms_.Remove(form);
+				forms_.Insert(Math.Max(0, Math.Min(index, forms_.Count)), form);
+			}
+			form.alive_ = true;
+			bool ok = form.Init();
+			TopChanged();
+			return ok;
+		}
+
 		/// <summary>Ends and removes the top form.</summary>
 		public void Pop()
 		{
