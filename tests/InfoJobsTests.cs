@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using data;
 using form;
 using game;
@@ -236,6 +237,18 @@ namespace tests
 			Assert.Equal(money, a.player_.GetMoney());
 			Read(a);
 			Assert.Equal(money + 500, a.player_.GetMoney());
+
+			// An event-message step (command 4, message kind 0) opens the event window (4) after the talk.
+			a.eventList_[212].ExeEvent();
+			shown.Clear();
+			for (int i = 0; i < 20 && TopSub() != null; i++)
+			{
+				GameFixture.Frames(1);
+				shown.Add(TopSub().type_);
+				GameFixture.Press(Canvas.KEY_SELECT);
+			}
+			Assert.Equal(new[] { 0, 4 }, shown.Distinct());
+			Assert.Same(a.frmGame_, Top());
 		}
 
 		/// <summary>
