@@ -330,6 +330,8 @@ namespace tests
 				}
 			}
 			Assert.True(0 < upkeep);
+			Clear(a); // a window that opened meanwhile would hold the island's time
+			a.humans_[1].RemoveAllElements(); // and no guest pays in the day's first frame
 			long money = a.player_.GetMoney();
 			int month = a.save_.ints[2];
 			a.save_.ints[3] = 86400 - 13;
