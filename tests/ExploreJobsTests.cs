@@ -311,21 +311,18 @@ namespace tests
 			Assert.Equal(1, TopType());
 			Fire(); // はい
 			bool battle = false, arrived = false;
-			System.Text.StringBuilder dbg = new System.Text.StringBuilder();
-			string last = "";
 			Assert.True(Play(a, () =>
 			{
-				if (a.player_.human_.mapMoveMode_ != 0 && a.player_.mapApperEnemyCount_ > 1)
+				if (!battle && a.player_.human_.mapMoveMode_ != 0 && a.player_.mapApperEnemyCount_ > 1)
 				{
-					a.player_.mapApperEnemyCount_ = 1; // the encounter timer runs out at sea
+					// The encounter timer runs out at sea until the first battle; after it the game's
+					// own 200-400 frame timer runs (forcing every encounter makes ~30 battles).
+					a.player_.mapApperEnemyCount_ = 1;
 				}
 				battle |= Top() is BattleForm;
 				arrived |= TopType() == 50;
-				string now = "top " + Top() + "/" + TopType() + " pst " + a.player_.state_ + " hst " + a.player_.human_.state_ + " mm " + a.player_.human_.mapMoveMode_ + " ms " + a.player_.human_.moveState_ + " cur " + a.player_.currentMapIndex_ + " sii " + a.player_.searchIslandIndex_ + " fst " + a.frmGame_.state_ + " me " + a.player_.mapEnemy_.Size() + " mac " + a.player_.mapApperEnemyCount_;
-				if (now != last) { dbg.Append(now).Append('\n'); last = now; }
-				foreach (string d in Graphics.GetDrawnStrings()) { if (d.Contains("全滅") || d.Contains("逃")) dbg.Append("  drawn " + d).Append('\n'); }
 				return a.player_.currentMapIndex_ == 1 && Top() == a.frmGame_;
-			}, 3000), "not on the island: " + Top() + "\n" + dbg);
+			}, 3000), "not on the island: " + Top());
 			Assert.True(battle, "no sea battle");
 			Assert.True(arrived);
 			Assert.Equal(1, a.player_.GetCurrentMap().id_);
