@@ -125,29 +125,6 @@ namespace tests
 			}
 		}
 
-		/// <summary>Fires on the cursor cell; the islanders step aside, since fire on one by the cursor follows that person.</summary>
-		private static void FireOnChip(AppData a)
-		{
-			java.util.Vector shown = new java.util.Vector();
-			foreach (java.util.Vector list in a.humans_)
-			{
-				for (int i = 0; i < list.Size(); i++)
-				{
-					Human h = (Human)list.ElementAt(i);
-					if (h.hide_ != 0)
-					{
-						h.hide_ = 0;
-						shown.AddElement(h);
-					}
-				}
-			}
-			Fire();
-			for (int i = 0; i < shown.Size(); i++)
-			{
-				((Human)shown.ElementAt(i)).hide_ = 1;
-			}
-		}
-
 		/// <summary>Puts GameForm's cursor on cell ax,ay of the map shown (as the arrow keys would).</summary>
 		private static void At(AppData a, int ax, int ay)
 		{
@@ -181,7 +158,7 @@ namespace tests
 			AppData a = NewGame(40);
 			Area forest = a.areaList_[0];
 			At(a, 6, 15); // はじまりの森's parent chip
-			FireOnChip(a);
+			GameFixture.FireOnChip(a);
 			FireUntil(a, 22);
 			Assert.True(Play(a, () => TopType() == 22, 20), "area select: " + Top());
 			int food = Point(a, Player.POINT.FOOD);

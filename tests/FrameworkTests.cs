@@ -13,11 +13,6 @@ namespace tests
 	/// </summary>
 	public class FrameworkTests
 	{
-		private static bool DrawnText(string text)
-		{
-			return Graphics.GetDrawnStrings().Exists(s => s.EndsWith(": " + text, StringComparison.Ordinal));
-		}
-
 		/// <summary>
 		/// FormManager.PreUpdate: when a talk window follows another with a different speaker, the
 		/// new one waits 5 frames (drawing nothing of its own) before it shows; the same speaker
@@ -37,7 +32,7 @@ namespace tests
 			SubForm first = SubForm.MakeTalkForm("こんにちは", null, 3, 0, null);
 			fm.Push(first);
 			GameFixture.Frames(1);
-			Assert.True(DrawnText(mayor), "the first talk window shows on its first frame");
+			Assert.True(GameFixture.Drawn(mayor), "the first talk window shows on its first frame");
 			fm.Pop();
 
 			SubForm next = SubForm.MakeTalkForm("やあ", null, 3, 1, null);
@@ -46,17 +41,17 @@ namespace tests
 			for (int i = 0; i < 4; i++)
 			{
 				GameFixture.Frames(1);
-				Assert.False(DrawnText(fisher), "frame " + (i + 1) + " of the wait drew the new speaker");
+				Assert.False(GameFixture.Drawn(fisher), "frame " + (i + 1) + " of the wait drew the new speaker");
 			}
 			GameFixture.Frames(1);
-			Assert.True(DrawnText(fisher), "the new speaker shows after the wait");
+			Assert.True(GameFixture.Drawn(fisher), "the new speaker shows after the wait");
 			Assert.Equal(loops + 5, fm.loopCounter_);
 			fm.Pop();
 
 			SubForm same = SubForm.MakeTalkForm("またね", null, 3, 1, null);
 			fm.Push(same);
 			GameFixture.Frames(1);
-			Assert.True(DrawnText(fisher), "the same speaker goes on without a wait");
+			Assert.True(GameFixture.Drawn(fisher), "the same speaker goes on without a wait");
 			fm.Pop();
 			Assert.Same(apdat.frmTitle_, fm.GetTopForm());
 		}
@@ -77,15 +72,15 @@ namespace tests
 			SubForm talk = SubForm.MakeTalkForm(page1 + "\t" + page2, null, 3, 0, null);
 			fm.Push(talk);
 			GameFixture.Frames(1);
-			Assert.False(DrawnText(page1), "a page is revealed a few characters a frame");
+			Assert.False(GameFixture.Drawn(page1), "a page is revealed a few characters a frame");
 
 			GameFixture.Press(Canvas.KEY_SELECT);
-			Assert.True(DrawnText(page1), "SELECT while revealing shows the page whole");
+			Assert.True(GameFixture.Drawn(page1), "SELECT while revealing shows the page whole");
 
 			GameFixture.Press(Canvas.KEY_SELECT);
 			GameFixture.Frames(1);
 			Assert.Same(talk, fm.GetTopForm());
-			Assert.True(DrawnText(page2), "the next SELECT turns to the second page");
+			Assert.True(GameFixture.Drawn(page2), "the next SELECT turns to the second page");
 
 			GameFixture.Press(Canvas.KEY_SELECT);
 			Assert.False(talk.IsAlive());

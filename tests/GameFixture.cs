@@ -150,6 +150,53 @@ namespace tests
 			Frames(1);
 		}
 
+		/// <summary>
+		/// Fires on GameForm's cursor cell. The islanders step aside for the press, since fire on
+		/// one walking by the cursor follows that person instead.
+		/// </summary>
+		public static void FireOnChip(AppData a)
+		{
+			java.util.Vector shown = new java.util.Vector();
+			foreach (java.util.Vector list in a.humans_)
+			{
+				for (int i = 0; i < list.Size(); i++)
+				{
+					game.Human h = (game.Human)list.ElementAt(i);
+					if (h.hide_ != 0)
+					{
+						h.hide_ = 0;
+						shown.AddElement(h);
+					}
+				}
+			}
+			Press(Canvas.KEY_SELECT);
+			for (int i = 0; i < shown.Size(); i++)
+			{
+				((game.Human)shown.ElementAt(i)).hide_ = 1;
+			}
+		}
+
+		/// <summary>Whether this frame drew exactly text (the recorded lines read "x,y: text").</summary>
+		public static bool Drawn(string text)
+		{
+			return Graphics.GetDrawnStrings().Exists(s => s.EndsWith(": " + text, StringComparison.Ordinal));
+		}
+
+		/// <summary>The SubForm of type on the form stack, or null.</summary>
+		public static SubForm FindType(int type)
+		{
+			FormManager fm = FormManager.GetInstance();
+			for (int i = 0; i < fm.GetFormsNum(); i++)
+			{
+				SubForm sub = fm.GetForm(i) as SubForm;
+				if (sub != null && sub.type_ == type)
+				{
+					return sub;
+				}
+			}
+			return null;
+		}
+
 		/// <summary>Leaves only the title on the form stack, as after the boot.</summary>
 		public static void BackToTitle()
 		{

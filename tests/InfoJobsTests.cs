@@ -46,11 +46,6 @@ namespace tests
 			return Top() as SubForm;
 		}
 
-		private static bool Drawn(string text)
-		{
-			return Graphics.GetDrawnStrings().Exists(s => s.EndsWith(": " + text, StringComparison.Ordinal));
-		}
-
 		/// <summary>Taps the centre of the drawn text (as the host's tap: touch, then the frames it takes).</summary>
 		private static void Tap(string text)
 		{
@@ -183,7 +178,7 @@ namespace tests
 			Pick(42, 4);
 			Assert.Equal(TYPE_TROPHY, TopSub().type_);
 			GameFixture.Frames(1);
-			Assert.True(Drawn(a.trophyList_[0].name_));
+			Assert.True(GameFixture.Drawn(a.trophyList_[0].name_));
 			GameFixture.Press(Canvas.KEY_SOFT2);
 			Assert.Same(a.frmGame_, Top());
 		}
@@ -206,7 +201,7 @@ namespace tests
 				shown.Add(TopSub().type_);
 				if (TopSub().type_ == 8)
 				{
-					Assert.True(Drawn(a.newsList_[0].title_));
+					Assert.True(GameFixture.Drawn(a.newsList_[0].title_));
 				}
 				GameFixture.Press(Canvas.KEY_SELECT);
 			}
@@ -271,9 +266,9 @@ namespace tests
 				GameFixture.BackToTitle();
 				fm.Push(new SubForm(TYPE_HIGH_SCORE));
 				GameFixture.Frames(1);
-				Assert.True(Drawn("最高所持金"));
-				Assert.True(Drawn(MyFormBase.YEN("Ｇ", best)));
-				Assert.True(Drawn("987,654P"));
+				Assert.True(GameFixture.Drawn("最高所持金"));
+				Assert.True(GameFixture.Drawn(MyFormBase.YEN("Ｇ", best)));
+				Assert.True(GameFixture.Drawn("987,654P"));
 
 				Tap("Netﾗﾝｷﾝｸﾞ");
 				SubForm rank = TopSub();
@@ -291,7 +286,7 @@ namespace tests
 				WaitFrames(() => TopSub() != null && TopSub().type_ == TYPE_TOTAL_RANK);
 				GameFixture.Frames(1);
 				Assert.Equal(1, TopSub().type_);
-				Assert.True(Drawn("通信に失敗しました"));
+				Assert.True(GameFixture.Drawn("通信に失敗しました"));
 			}
 			finally
 			{
@@ -314,9 +309,9 @@ namespace tests
 			Pick(3, 1);
 			Assert.IsType<BillingForm>(Top());
 			GameFixture.Frames(1);
-			Assert.True(Drawn("有料ﾒﾀﾞﾙ 0枚  所持ﾒﾀﾞﾙ " + (gold - 1) + "枚"));
-			Assert.True(Drawn(SubForm.GET_COIN_TYPE_STR[0]));
-			Assert.True(Drawn(gold + "→" + (gold - 1)));
+			Assert.True(GameFixture.Drawn("有料ﾒﾀﾞﾙ 0枚  所持ﾒﾀﾞﾙ " + (gold - 1) + "枚"));
+			Assert.True(GameFixture.Drawn(SubForm.GET_COIN_TYPE_STR[0]));
+			Assert.True(GameFixture.Drawn(gold + "→" + (gold - 1)));
 			int calls = AndroidJavaClass.GetCalls().Length;
 			GameFixture.Press(Canvas.KEY_SOFT1);
 			string[] after = AndroidJavaClass.GetCalls();
@@ -344,7 +339,7 @@ namespace tests
 			Assert.IsType<BillingForm>(Top());
 			GameFixture.Press(Canvas.KEY_SELECT);
 			Assert.Equal(1, TopSub().type_);
-			Assert.True(Drawn("購入されませんでした"));
+			Assert.True(GameFixture.Drawn("購入されませんでした"));
 			Assert.Equal(BillingItem.STATE_SALE, MyBilling.GetInstance().GetItem(MyBilling.ITEM_AD_OFF).GetState());
 			Assert.Equal(1, a.sysSave_.ints[AppData.INT_SYS_AD]);
 			Assert.True(system.KairoService.GetInstance().IsAdmobSale());
@@ -381,14 +376,14 @@ namespace tests
 				GameFixture.Press(Canvas.KEY_SOFT2);
 				GameFixture.Frames(3);
 				Assert.Equal(7, TopSub().type_);
-				Assert.True(Drawn("ゲームセーブ完了"));
+				Assert.True(GameFixture.Drawn("ゲームセーブ完了"));
 				Assert.True(a.LoadSystem());
 				Assert.Equal(1, a.sysSave_.ints[AppData.INT_SYS_INSTALL_BONUS]);
 				a.RemoveAllSubForms();
 
 				FormManager.GetInstance().Push(new SubForm(TYPE_INSTALL_BONUS));
 				GameFixture.Frames(1);
-				Assert.True(Drawn("インストールボーナス"));
+				Assert.True(GameFixture.Drawn("インストールボーナス"));
 				GameFixture.Press(Canvas.KEY_SELECT);
 				Assert.Same(a.frmGame_, Top());
 				Assert.Equal(0, a.sysSave_.ints[AppData.INT_SYS_INSTALL_BONUS]);

@@ -104,41 +104,10 @@ namespace tests
 			Assert.NotNull(a.player_.GetSurvival(place));
 		}
 
-		/// <summary>
-		/// Fires on the cursor cell in MAIN. The islanders step aside for the press, since fire on
-		/// one walking by the cursor follows that person instead.
-		/// </summary>
-		private static void FireOnChip(AppData a)
-		{
-			java.util.Vector shown = new java.util.Vector();
-			foreach (java.util.Vector list in a.humans_)
-			{
-				for (int i = 0; i < list.Size(); i++)
-				{
-					Human h = (Human)list.ElementAt(i);
-					if (h.hide_ != 0)
-					{
-						h.hide_ = 0;
-						shown.AddElement(h);
-					}
-				}
-			}
-			Fire();
-			for (int i = 0; i < shown.Size(); i++)
-			{
-				((Human)shown.ElementAt(i)).hide_ = 1;
-			}
-		}
-
 		/// <summary>A cleared lot: the finished building demolition leaves, of the demolish model.</summary>
 		private static bool IsLot(AppData a, MapChip c)
 		{
 			return c.building_ != null && !c.building_.IsBuild() && c.GetModelID() == LotModel(a);
-		}
-
-		private static bool Drawn(string text)
-		{
-			return Graphics.GetDrawnStrings().Exists(s => s.EndsWith(": " + text, StringComparison.Ordinal));
 		}
 
 		/// <summary>
@@ -171,7 +140,7 @@ namespace tests
 			MapChip other = At(a, 5, 3);
 			Fire();
 			Assert.Null(other.building_);
-			Assert.True(Drawn("木材が足りません"));
+			Assert.True(GameFixture.Drawn("木材が足りません"));
 
 			// A companion without a home moves into the nearest free companion house.
 			Human pet = (Human)a.humans_[2].ElementAt(0);
@@ -289,7 +258,7 @@ namespace tests
 			Clear(a);
 			MapChip house = At(a, 4, 4);
 			Assert.Equal(0, house.building_.rebuild_);
-			FireOnChip(a);
+			GameFixture.FireOnChip(a);
 			SubForm info = Assert.IsType<SubForm>(Top());
 			Assert.Equal(53, info.type_);
 			Fire(); // 改築する
@@ -300,7 +269,7 @@ namespace tests
 			Clear(a);
 
 			At(a, 12, 9);
-			FireOnChip(a);
+			GameFixture.FireOnChip(a);
 			Assert.Equal(65, Assert.IsType<SubForm>(Top()).type_);
 		}
 

@@ -25,27 +25,9 @@ namespace tests
 			return FormManager.GetInstance();
 		}
 
-		private static bool DrawnText(string text)
-		{
-			return Graphics.GetDrawnStrings().Exists(s => s.EndsWith(": " + text, StringComparison.Ordinal));
-		}
-
 		private static SubForm Top()
 		{
 			return Fm().GetTopForm() as SubForm;
-		}
-
-		private static SubForm FindType(int type)
-		{
-			for (int i = 0; i < Fm().GetFormsNum(); i++)
-			{
-				SubForm sub = Fm().GetForm(i) as SubForm;
-				if (sub != null && sub.type_ == type)
-				{
-					return sub;
-				}
-			}
-			return null;
 		}
 
 		// Opens the island's main menu (GameForm's soft key) on a new game.
@@ -93,11 +75,11 @@ namespace tests
 		// Presses fire until the form of type closes (its animations skip on fire).
 		private static void FireUntilClosed(int type)
 		{
-			for (int i = 0; i < 30 && FindType(type) != null; i++)
+			for (int i = 0; i < 30 && GameFixture.FindType(type) != null; i++)
 			{
 				GameFixture.Press(Canvas.KEY_SELECT);
 			}
-			Assert.Null(FindType(type));
+			Assert.Null(GameFixture.FindType(type));
 		}
 
 		private static int Point(AppData a, Player.POINT p)
@@ -116,7 +98,7 @@ namespace tests
 			AppData a = OpenMenu();
 			try
 			{
-				Assert.True(DrawnText("行動"));
+				Assert.True(GameFixture.Drawn("行動"));
 				Choose(MAIN_ACTIONS);
 				Choose(ACT_RESEARCH);
 				Assert.Equal(17, Top().type_);
@@ -138,7 +120,7 @@ namespace tests
 				bool finishedForm = false;
 				for (int i = 0; i < 5000 && res.end_ == 0; i++)
 				{
-					finishedForm |= FindType(39) != null;
+					finishedForm |= GameFixture.FindType(39) != null;
 					if (Fm().GetTopForm() is GameForm)
 					{
 						GameFixture.Frames(1);
@@ -171,11 +153,11 @@ namespace tests
 			{
 				Choose(MAIN_ACTIONS);
 				Choose(ACT_ITEM_SHOP);
-				Assert.NotNull(FindType(51));
+				Assert.NotNull(GameFixture.FindType(51));
 				Assert.Equal(50, a.player_.GetMoney());
 				GameFixture.Press(Canvas.KEY_SELECT);
-				Assert.True(DrawnText("木の棒"));
-				Assert.False(DrawnText("炎の剣"));
+				Assert.True(GameFixture.Drawn("木の棒"));
+				Assert.False(GameFixture.Drawn("炎の剣"));
 				GameFixture.Press(Canvas.KEY_SELECT);
 				Assert.Equal(0, a.player_.GetMoney());
 				Assert.Equal(1, a.equipList_[0].GetNum());
@@ -223,7 +205,7 @@ namespace tests
 				Choose(2);
 				GameFixture.Press(Canvas.KEY_SELECT);
 				GameFixture.Press(Canvas.KEY_SELECT);
-				Assert.NotNull(FindType(68));
+				Assert.NotNull(GameFixture.FindType(68));
 				FireUntilClosed(68);
 				CloseTalks();
 				Assert.Equal(2, Point(a, Player.POINT.GOLD));
@@ -296,7 +278,7 @@ namespace tests
 				Assert.IsType<system.form.BillingForm>(Fm().GetTopForm());
 				GameFixture.Press(Canvas.KEY_SELECT);
 				GameFixture.Frames(5);
-				Assert.True(DrawnText("購入されませんでした"));
+				Assert.True(GameFixture.Drawn("購入されませんでした"));
 				Assert.Equal(5, Point(a, Player.POINT.GOLD));
 
 				Fm().ChangeCurrentForm(a.frmGame_, false);

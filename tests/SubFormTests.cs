@@ -14,26 +14,6 @@ namespace tests
 	/// </summary>
 	public class SubFormTests
 	{
-		private static bool DrawnText(string text)
-		{
-			return Graphics.GetDrawnStrings().Exists(s => s.EndsWith(": " + text, StringComparison.Ordinal));
-		}
-
-		// The SubForm of type on the stack, or null.
-		private static SubForm FindType(int type)
-		{
-			FormManager fm = FormManager.GetInstance();
-			for (int i = 0; i < fm.GetFormsNum(); i++)
-			{
-				SubForm sub = fm.GetForm(i) as SubForm;
-				if (sub != null && sub.type_ == type)
-				{
-					return sub;
-				}
-			}
-			return null;
-		}
-
 		/// <summary>
 		/// The main menu (type 2, GameForm's menu_) offers Build (建築) as its first row only on the
 		/// home island; choices go by entry, not by row, so the first row away from home opens the
@@ -51,9 +31,9 @@ namespace tests
 				GameFixture.Frames(2);
 				fm.Push(a.frmGame_.menu_);
 				GameFixture.Frames(1);
-				Assert.True(DrawnText("建築"));
+				Assert.True(GameFixture.Drawn("建築"));
 				GameFixture.Press(Canvas.KEY_SELECT);
-				Assert.NotNull(FindType(16));
+				Assert.NotNull(GameFixture.FindType(16));
 
 				fm.ChangeCurrentForm(a.frmGame_, false);
 				int away = p.GetHomeMap().id_ == 0 ? 1 : 0;
@@ -62,11 +42,11 @@ namespace tests
 				p.currentMapIndex_ = Player.MAP_SEARCH;
 				fm.Push(a.frmGame_.menu_);
 				GameFixture.Frames(1);
-				Assert.False(DrawnText("建築"));
-				Assert.True(DrawnText("仲間"));
+				Assert.False(GameFixture.Drawn("建築"));
+				Assert.True(GameFixture.Drawn("仲間"));
 				GameFixture.Press(Canvas.KEY_SELECT);
-				Assert.Null(FindType(16));
-				Assert.NotNull(FindType(18));
+				Assert.Null(GameFixture.FindType(16));
+				Assert.NotNull(GameFixture.FindType(18));
 			}
 			finally
 			{
@@ -98,15 +78,15 @@ namespace tests
 			GameFixture.Frames(1);
 			fm.Push(new SubForm(23));
 			GameFixture.Frames(1);
-			Assert.True(DrawnText(names[5]) && !DrawnText(names[6]));
+			Assert.True(GameFixture.Drawn(names[5]) && !GameFixture.Drawn(names[6]));
 
 			GameFixture.Press(Canvas.KEY_UP);
-			Assert.True(DrawnText(names[7]) && DrawnText(names[2]));
-			Assert.False(DrawnText(names[1]));
+			Assert.True(GameFixture.Drawn(names[7]) && GameFixture.Drawn(names[2]));
+			Assert.False(GameFixture.Drawn(names[1]));
 
 			GameFixture.Press(Canvas.KEY_DOWN);
-			Assert.True(DrawnText(names[0]));
-			Assert.False(DrawnText(names[7]));
+			Assert.True(GameFixture.Drawn(names[0]));
+			Assert.False(GameFixture.Drawn(names[7]));
 			fm.ChangeCurrentForm(a.frmGame_, false);
 		}
 
@@ -137,7 +117,7 @@ namespace tests
 			SubForm dialog = fm.GetTopForm() as SubForm;
 			Assert.Equal(1, dialog.type_);
 			GameFixture.Frames(1);
-			Assert.True(DrawnText("今のセーブデータは"));
+			Assert.True(GameFixture.Drawn("今のセーブデータは"));
 			GameFixture.Press(Canvas.KEY_SELECT);
 			Assert.Equal(1, dialog.result_);
 			Assert.Same(slotMenu, fm.GetTopForm());

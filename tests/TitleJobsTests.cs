@@ -16,6 +16,9 @@ namespace tests
 	/// </summary>
 	public class TitleJobsTests
 	{
+		/// <summary>System-save slot of the first-boot mark (BootForm.SAVE_INT_FIRST_BOOT).</summary>
+		private const int INT_SYS_FIRST_BOOT = 19;
+
 		private static FormManager Fm()
 		{
 			return FormManager.GetInstance();
@@ -106,7 +109,7 @@ namespace tests
 		{
 			AppData a = FreshTitle();
 			a.sysSave_.ints[AppData.INT_SYS_SAVE + 1] = AppData.PackSaveTime(2, 5, 3600);
-			a.sysSave_.ints[AppData.INT_SYS_FIRST_BOOT] = 1;
+			a.sysSave_.ints[INT_SYS_FIRST_BOOT] = 1;
 			a.sysSave_.ints[AppData.INT_SYS_BOOT_COUNT] = 4;
 			a.SaveSystem();
 			a.sysSave_.ints[AppData.INT_SYS_SAVE + 1] = AppData.NO_SAVE;
@@ -124,7 +127,7 @@ namespace tests
 			Assert.Same(a.frmTitle_, Top());
 			Assert.Equal(5, a.sysSave_.ints[AppData.INT_SYS_BOOT_COUNT]);
 			Assert.Equal(AppData.PackSaveTime(2, 5, 3600), a.sysSave_.ints[AppData.INT_SYS_SAVE + 1]);
-			Assert.Equal(1, a.sysSave_.ints[AppData.INT_SYS_FIRST_BOOT]);
+			Assert.Equal(1, a.sysSave_.ints[INT_SYS_FIRST_BOOT]);
 			Assert.Equal(215, a.sysSave_.ints[AppData.INT_SYS_VERSION]);
 		}
 

@@ -41,10 +41,6 @@ namespace cfg
 		/// <summary>Set by the battle while it draws its sprites at double size.</summary>
 		public static bool sebScaleDraw_ = false;
 
-		/// <summary>Ranking modes of GetRanking.</summary>
-		public const bool RANKING_WEEKLY = true;
-		public const bool RANKING_TOTAL = false;
-
 		private static string GetUserId()
 		{
 			string uid = KairoService.GetInstance().GetUserId();

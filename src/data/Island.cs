@@ -19,14 +19,14 @@ namespace data
 		/// <summary>Number of investment kinds.</summary>
 		public const int INVEST_MAX = 4;
 
-		/// <summary>Achievement types that SearchCourse.AddAchievePoint records.</summary>
-		public const int ACHIEVE_FIRST_CLEAR = 0;
+		/// <summary>
+		/// Achievement types that SearchCourse.AddAchievePoint records. Types 0 (first clear),
+		/// 2 (casket) and 6 (event) are passed as numbers by SubForm 11, Player and SearchEvent.
+		/// </summary>
 		public const int ACHIEVE_CLEAR = 1;
-		public const int ACHIEVE_CASKET = 2;
 		public const int ACHIEVE_BATTLE = 3;
 		public const int ACHIEVE_DESTRUCT = 4;
 		public const int ACHIEVE_DIG = 5;
-		public const int ACHIEVE_EVENT = 6;
 		public const int ACHIEVE_PERFECT = 7;
 
 		/// <summary>Coin slots: one coin for each 20% of achievement.</summary>

@@ -12,7 +12,6 @@ namespace data
 		public const int MOVE_TYPE_SHIP = 0;
 		public const int MOVE_TYPE_CAR = 1;
 		public const int MOVE_TYPE_TRAIN = 2;
-		public const int MOVE_TYPE_SKY = 3;
 
 		/// <summary>Name of the vehicle.</summary>
 		public string name_ = string.Empty;

@@ -766,7 +766,7 @@ namespace form
 				{
 					sound_ = SoundList[0];
 					apdat_.PlayBgm(sound_[0]);
-					// Ordinary groups (0 marks an event battle): about 81% normal start, otherwise about half each for a
+					// Special groups: about 81% normal start, otherwise about half each for a
 					// party first strike (value 1, enemies get motion 11) and an enemy surprise
 					// (value 2, party gets motion 11).
 					if (AppData.GetRandInt(100) <= 80)

@@ -390,11 +390,6 @@ namespace form
 			return SubForm.MakeDialog(text);
 		}
 
-		internal SubForm MakeDialog(string text, string cmds, params object[] none)
-		{
-			return SubForm.MakeDialog(text, cmds);
-		}
-
 		internal SubForm MakeDialog(string text, string cmds, int defaultSelect, params object[] none)
 		{
 			return SubForm.MakeDialog(text, cmds, defaultSelect);

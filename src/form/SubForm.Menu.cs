@@ -14,15 +14,10 @@ namespace form
 	{
 		// Menu layout: rows of 19 px (child menus open 19 px lower per row of the main menu).
 		internal const int MENU_ROW_HEIGHT = 19;
-		// The main menu is 74 px wide: child menus open 74 px to its right.
+		// The main menu is 70 px wide (child menus open 74 px to its right).
 		internal const int MENU_MAIN_WIDTH = 70;
 		private const int MENU_PADDING_X = 8;
 		private const int MENU_PADDING_Y = 5;
-
-		// Touch kinds (GameView): 3 picks and decides, 4 decides, 11 picks (again: decides).
-		private const int TOUCH_PICK_DECIDE = 3;
-		private const int TOUCH_DECIDE = 4;
-		private const int TOUCH_PICK = 11;
 
 		// Touch values: the high half names what SetTouchValue sets.
 		private const int TOUCHVALUE_SELECT = 131072;
@@ -162,7 +157,7 @@ namespace form
 				g.DrawString(LT(MENU_STR[entry[0]]), left + MENU_PADDING_X, rowY + 3);
 				if (active)
 				{
-					GameView.AddTouch(g, TOUCH_PICK_DECIDE, left, rowY, width, MENU_ROW_HEIGHT, ((kind == 0) ? TOUCHVALUE_MAIN_MENU : TOUCHVALUE_SELECT) | i);
+					GameView.AddTouch(g, GameView.KIND_PICK_DECIDE, left, rowY, width, MENU_ROW_HEIGHT, ((kind == 0) ? TOUCHVALUE_MAIN_MENU : TOUCHVALUE_SELECT) | i);
 				}
 			}
 			// The hand points at the chosen row, bobbing with the draw count.
@@ -267,25 +262,25 @@ namespace form
 		/// <summary>A touch that sets value (the high half names it) and decides at once.</summary>
 		internal TouchAction Drug(int value)
 		{
-			return new TouchAction(TOUCH_PICK_DECIDE, value);
+			return new TouchAction(GameView.KIND_PICK_DECIDE, value);
 		}
 
 		/// <summary>As Drug(value); the flag only marks a button drawn with its own frame.</summary>
 		internal TouchAction Drug(int value, int flag)
 		{
-			return new TouchAction(TOUCH_PICK_DECIDE, value);
+			return new TouchAction(GameView.KIND_PICK_DECIDE, value);
 		}
 
 		/// <summary>A touch that only sets value; touched again it decides.</summary>
 		internal TouchAction Drug_sel(int value, int flag)
 		{
-			return new TouchAction(TOUCH_PICK, value);
+			return new TouchAction(GameView.KIND_PICK, value);
 		}
 
 		/// <summary>A touch that decides (as the select key) without changing anything.</summary>
 		internal TouchAction Click()
 		{
-			return new TouchAction(TOUCH_DECIDE, 0);
+			return new TouchAction(GameView.KIND_DECIDE, 0);
 		}
 
 		/// <summary>Registers action over the rectangle (x, y, w, h); a null action registers nothing.</summary>

@@ -54,7 +54,6 @@ namespace game
 		public const int MOTION_DAMAGE = 5;
 		public const int MOTION_DOWN = 6;
 		public const int MOTION_DODGE = 7;
-		public const int MOTION_ENTER = 9;
 		public const int MOTION_NET = 37;
 
 		public const int AURA_MAX = 100;
@@ -934,11 +933,6 @@ namespace game
 		}
 
 		// ---------------------------------------------------------------- turn
-
-		private Vector GetOwnForce()
-		{
-			return force_[forceType_];
-		}
 
 		private Vector GetOpponentForce()
 		{

@@ -218,7 +218,6 @@ public partial class AppData
         public const int COLOR_SELECT_BG = 0x9FBDFF;
         public const int DEF_COLOR_BLACK = 0x000000;
         public const int COLOR_WINDOW_FRAME = 0x4C5BA2;
-        public const int COLOR_WINDOW_TITLE = 0x47829F;
         public const int COLOR_WINDOW_BG = 0xF4F0E0;
         public const int COLOR_BOX_FRAME = 0x7D9E74;
         public const int COLOR_BOX_BG = 0xFFFFF4;
@@ -294,23 +293,17 @@ public partial class AppData
         public const int INT_SYS_SAVE = 6;
         /// <summary>State of the suspend (auto) save of slot n at 8 + n.</summary>
         public const int INT_SYS_SAVE_AUTO = 8;
-        /// <summary>Set to 1 by the ending (Player.FLAG_ENDING); unlocks the high speed.</summary>
-        public const int INT_SYS_ENDING = 11;
         public const int INT_SYS_PLAY_BONUS = 13;
-        public const int INT_SYS_FIRST_BOOT = 19;
         /// <summary>Screen orientation (-1 turns with the device); the game form applies it.</summary>
         public const int INT_SYS_ORIENTATION = 20;
         /// <summary>The orientation that fits the ad banner is kept in the applied slot.</summary>
         public const int INT_SYS_AD_ORIENTATION = INT_SYS_ORIENTATION;
-        public const int INT_SYS_YEN_STYLE = 21;
         public const int INT_SYS_PAD_MODE = 22;
         public const int INT_SYS_BOOT_COUNT = 23;
         public const int INT_SYS_ORIENTATION_USER = 26;
         /// <summary>1 while ads are shown; the ad-off purchase sets 0.</summary>
         public const int INT_SYS_AD = 27;
         public const int INT_SYS_INSTALL_BONUS = 28;
-        /// <summary>1 once billing data of the current form has been written.</summary>
-        public const int INT_SYS_BILLING_FORMAT = 30;
         public const int INT_SYS_END = 32;
 
         /// <summary>Clear-point high score (and its island name in strs[0]).</summary>
@@ -325,7 +318,6 @@ public partial class AppData
         /// <summary>Money of slot n's normal save at 4 + n, of its suspend save at 8 + n.</summary>
         public const int STR_SYS_SAVE_MONEY = 4;
         public const int STR_SYS_SAVE_AUTO_MONEY = 8;
-        public const int STR_SYS_TIME_ZONE = 12;
         public const int STR_SYS_END = 16;
 
         /// <summary>Carry-over data for the next game, written by SaveNextGame in bins 1..14.
@@ -335,7 +327,6 @@ public partial class AppData
         public const int BIN_SYS_SERVICE = 12;
         /// <summary>Enemies that may walk on the title: a count, then one byte each (0 = may).</summary>
         public const int BIN_SYS_TITLE_SCENE = 15;
-        public const int BIN_SYS_CHIP_SHOP = 16;
         public const int BIN_SYS_END = 20;
 
         /// <summary>Save-state value of an empty slot.</summary>

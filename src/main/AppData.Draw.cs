@@ -347,10 +347,6 @@ public partial class AppData
                 DrawNumText(g, seb, value, x, y, padding, anchor);
         }
 
-        public void DrawNumImage(Graphics g, int seb, object value, int x, int y, int padding, int anchor)
-        {
-                DrawNumText(g, seb, "" + value, x, y, padding, anchor);
-        }
 
         /// <summary>value between a prefix and a suffix, e.g. ":" 12 "" as ":12".</summary>
         public void DrawNumImage(Graphics g, int seb, string prefix, int value, string suffix, int x, int y, int padding, int anchor)

@@ -39,7 +39,6 @@ public partial class AppData
         public const int ZOBJ_VEHICLE = 11;
         /// <summary>Mask of every object type.</summary>
         public const int ZOBJ_ALL = 0x0FFFFFFF;
-        public const int ZSORT_LAYER_NUM = 2;
 
         private const int ZO_TYPE = 0;
         private const int ZO_ID = 1;

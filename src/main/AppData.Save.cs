@@ -28,9 +28,6 @@ public partial class AppData
         public const int SAVE_INT_YEAR = 1;
         public const int SAVE_INT_MONTH = 2;
         public const int SAVE_INT_TIME = 3;
-        /// <summary>Home cursor of the main character (Player.MASTER_HOME_X/Y).</summary>
-        public const int SAVE_INT_HOME_X = 4;
-        public const int SAVE_INT_HOME_Y = 5;
         /// <summary>Screen: 1 draws with quality (the linear filter and the sky, lights, effects), 0 for speed.</summary>
         public const int SAVE_INT_QUALITY = 6;
         /// <summary>Speed: 1 runs the island twice per frame (unlocked by the ending), 0 normal.</summary>
@@ -118,7 +115,7 @@ public partial class AppData
                 {
                         data = RecordStore.ReadRecord(0, 0);
                 }
-                catch (Exception e)
+                catch (System.IO.IOException e)
                 {
                         if (Config.PRINT)
                         {

@@ -127,14 +127,6 @@ public partial class AppData
                 return (int)((long)value * 100 / max);
         }
 
-        public static int GetRatio(long value, long max)
-        {
-                if (max == 0)
-                {
-                        return 0;
-                }
-                return (int)(value * 100 / max);
-        }
 
         /// <summary>Pages needed for num entries at perPage a page; at least one.</summary>
         public static int GetPageMax(int num, int perPage)

@@ -32,7 +32,6 @@ namespace surface
 		// Width of each soft key strip at the sides of a wide full-screen view.
 		public const int SIDE_SOFT_WIDTH = 40;
 
-		public const int KIND_KEY = 1;
 		public const int KIND_PICK_DECIDE = 3;
 		public const int KIND_DECIDE = 4;
 		public const int KIND_PICK = 11;

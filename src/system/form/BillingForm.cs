@@ -58,9 +58,6 @@ namespace system.form
 			MyBilling billing = MyBilling.GetInstance();
 			select_ = 0;
 			scroll_ = 0;
-			if (type_ == TYPE_AD_OFF && item_ == null) {
-				item_ = billing.GetItem(MyBilling.ITEM_AD_OFF);
-			}
 			list_ = new Vector();
 			if (IsShop()) {
 				// The packs sold now are the consumable medals; the numbered ones only restore

@@ -92,8 +92,8 @@ namespace system.install
 				break;
 			}
 			ins.getTime_.Set(ClockTime.GetTime());
-			// Seen: the members screen tells of it at once.
-			ins.new_ = 1;
+			// Received and not yet seen: the install-bonus notice lists it.
+			ins.new_ = 0;
 			Sync();
 			// The service shows the install-bonus notice (SubForm 84) at the next start.
 			apdat.sysSave_.ints[AppData.INT_SYS_INSTALL_BONUS] = 1;

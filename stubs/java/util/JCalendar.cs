@@ -14,7 +14,6 @@ namespace java.util
 		public const int HOUR_OF_DAY = 11;
 		public const int MINUTE = 12;
 		public const int SECOND = 13;
-		public const int MILLISECOND = 14;
 
 		private long millis_;
 		private JTimeZone zone_;
@@ -77,7 +76,6 @@ namespace java.util
 				case HOUR_OF_DAY: return t.Hour;
 				case MINUTE: return t.Minute;
 				case SECOND: return t.Second;
-				case MILLISECOND: return t.Millisecond;
 			}
 			throw new ArgumentException("unsupported calendar field " + field);
 		}

@@ -5,17 +5,12 @@ namespace system.billing.util
 	/// </summary>
 	public class Purchase
 	{
-		private string itemType_;	// "inapp" or "subs"
-		private string json_;
-		private string signature_;
 		private string orderId_;
 		private long purchaseTime_;
 
+		// The item type ("inapp" or "subs") and the signature are not read by the game.
 		public Purchase(string itemType, string json, string signature)
 		{
-			this.itemType_ = itemType;
-			this.json_ = json;
-			this.signature_ = signature;
 			this.orderId_ = Json.ReadJSon(json, "orderId");
 			// A missing or unreadable time counts as 0, before every cutoff date.
 			long.TryParse(Json.ReadJSon(json, "purchaseTime"), out this.purchaseTime_);

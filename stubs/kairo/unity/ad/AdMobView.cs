@@ -3,12 +3,10 @@ namespace kairo.unity.ad
 {
 	public static class AdMobView
 	{
-		private static int adHeight_;
-
 		/// <summary>Height of the loaded banner (0: none loads on the stand-in).</summary>
 		public static int GetAdHeight()
 		{
-			return adHeight_;
+			return 0;
 		}
 	}
 }

@@ -13,12 +13,10 @@ namespace kairo.unity.form
 
 		private readonly List<FormBase> forms_ = new List<FormBase>();
 		private int targetFps_ = 30;
-		private long frameCount_;
 		private readonly Stopwatch clock_ = Stopwatch.StartNew();
 		private long lastFrameTicks_ = -1;
 		private double fps_;
 		private bool drawing_;
-		private bool capturing_;
 
 		/// <summary>The newest manager made is the one forms push onto.</summary>
 		public FormManagerBase()
@@ -235,15 +233,10 @@ namespace kairo.unity.form
 			return (long)fps_;
 		}
 
-		public long GetFrameCount()
-		{
-			return frameCount_;
-		}
-
 		/// <summary>Whether the screen is being recorded (never on the stand-in device).</summary>
 		public bool IsCapturing()
 		{
-			return capturing_;
+			return false;
 		}
 
 		/// <summary>Asks for a full repaint: every form, and the static layers of offscreen buffers.</summary>
@@ -290,7 +283,6 @@ namespace kairo.unity.form
 				fps_ = (double)Stopwatch.Frequency / (now - lastFrameTicks_);
 			}
 			lastFrameTicks_ = now;
-			frameCount_++;
 			Graphics.BeginFrame();
 
 			IApplication app = IApplication.GetCurrentApp();

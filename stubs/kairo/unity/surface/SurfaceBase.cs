@@ -16,7 +16,6 @@ namespace kairo.unity.surface
 		protected int height_;
 		// Percent: 100 draws one surface pixel as one canvas pixel.
 		protected float scaleRatio_ = 100f;
-		protected bool visible_ = true;
 
 		// Touch areas registered since the last frame began drawing, in order.
 		protected readonly List<TouchComponent> components_ = new List<TouchComponent>();
@@ -29,7 +28,6 @@ namespace kairo.unity.surface
 		private TouchComponent firstComponent_;
 		private int downX_;
 		private int downY_;
-		private bool moved_;
 
 		public SurfaceBase()
 		{
@@ -69,11 +67,6 @@ namespace kairo.unity.surface
 			height_ = height;
 		}
 
-		public void SetWidth(int width)
-		{
-			width_ = width;
-		}
-
 		public void SetHeight(int height)
 		{
 			height_ = height;
@@ -87,16 +80,6 @@ namespace kairo.unity.surface
 		public void SetScaleRatio(float ratio)
 		{
 			scaleRatio_ = ratio > 0 ? ratio : 100f;
-		}
-
-		public bool IsVisible()
-		{
-			return visible_;
-		}
-
-		public void SetVisible(bool visible)
-		{
-			visible_ = visible;
 		}
 
 		/// <summary>Canvas x to surface x.</summary>
@@ -143,11 +126,6 @@ namespace kairo.unity.surface
 		public void ClearComponents()
 		{
 			components_.Clear();
-		}
-
-		public List<TouchComponent> GetComponents()
-		{
-			return components_;
 		}
 
 		/// <summary>The area registered with id and value this frame, or null.</summary>
@@ -204,28 +182,8 @@ namespace kairo.unity.surface
 			firstComponent_ = c;
 			downX_ = lastTouchX = sx;
 			downY_ = lastTouchY = sy;
-			moved_ = false;
 			OnTouch(new TouchEvent(TouchEvent.TYPE_DOWN, sx, sy, 0, 0, c));
 			return true;
-		}
-
-		public void TouchMove(float canvasX, float canvasY)
-		{
-			if (!touching_)
-			{
-				return;
-			}
-			int sx = (int)Math.Floor(ToSurfaceX(canvasX));
-			int sy = (int)Math.Floor(ToSurfaceY(canvasY));
-			int dx = sx - lastTouchX;
-			int dy = sy - lastTouchY;
-			if (Math.Abs(sx - downX_) >= TAP_SLOP || Math.Abs(sy - downY_) >= TAP_SLOP)
-			{
-				moved_ = true;
-			}
-			lastTouchX = sx;
-			lastTouchY = sy;
-			OnTouch(new TouchEvent(TouchEvent.TYPE_MOVE, sx, sy, dx, dy, firstComponent_));
 		}
 
 		/// <summary>The finger lifts: a tap if it hardly moved, then the release.</summary>
@@ -242,7 +200,7 @@ namespace kairo.unity.surface
 			lastTouchX = sx;
 			lastTouchY = sy;
 			TouchComponent c = firstComponent_;
-			if (!moved_ && Math.Abs(sx - downX_) < TAP_SLOP && Math.Abs(sy - downY_) < TAP_SLOP)
+			if (Math.Abs(sx - downX_) < TAP_SLOP && Math.Abs(sy - downY_) < TAP_SLOP)
 			{
 				OnTouch(new TouchEvent(TouchEvent.TYPE_TAP, sx, sy, 0, 0, c));
 			}

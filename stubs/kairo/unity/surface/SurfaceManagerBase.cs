@@ -12,7 +12,6 @@ namespace kairo.unity.surface
 		private int layoutWidth_ = -1;
 		private int layoutHeight_ = -1;
 		private int layoutOrientation_ = -1;
-		private bool layoutRequested_ = true;
 		// The surface the current gesture went down on.
 		private SurfaceBase captured_;
 
@@ -20,13 +19,7 @@ namespace kairo.unity.surface
 		{
 		}
 
-		/// <summary>Asks for a layout on the next check.</summary>
-		public void RequestLayout()
-		{
-			layoutRequested_ = true;
-		}
-
-		/// <summary>Lays the surfaces out again when forced, asked for, or the canvas size or orientation changed.</summary>
+		/// <summary>Lays the surfaces out again when forced, the first time, or when the canvas size or orientation changed.</summary>
 		public virtual void CheckScreenRotation(bool force)
 		{
 			Canvas canvas = Canvas.GetInstance();
@@ -34,11 +27,10 @@ namespace kairo.unity.surface
 			int w = canvas.GetWidth2();
 			int h = canvas.GetHeight2();
 			int o = app != null ? app.GetOrientation() : 0;
-			if (!force && !layoutRequested_ && w == layoutWidth_ && h == layoutHeight_ && o == layoutOrientation_)
+			if (!force && w == layoutWidth_ && h == layoutHeight_ && o == layoutOrientation_)
 			{
 				return;
 			}
-			layoutRequested_ = false;
 			AdjustSurfaceLayout();
 			// Read again: the layout may change the canvas (fullscreen).
 			layoutWidth_ = canvas.GetWidth2();
@@ -66,15 +58,12 @@ namespace kairo.unity.surface
 			}
 		}
 
-		/// <summary>Draws the visible surfaces in order, then their touch areas.</summary>
+		/// <summary>Draws the surfaces in order, then their touch areas.</summary>
 		public virtual void Draw(Graphics g)
 		{
 			foreach (SurfaceBase s in surfaceList_)
 			{
-				if (s.IsVisible())
-				{
-					s.Draw(g);
-				}
+				s.Draw(g);
 			}
 			DrawComponents(g);
 		}
@@ -83,10 +72,7 @@ namespace kairo.unity.surface
 		{
 			foreach (SurfaceBase s in surfaceList_)
 			{
-				if (s.IsVisible())
-				{
-					s.DrawComponents(g);
-				}
+				s.DrawComponents(g);
 			}
 		}
 
@@ -97,19 +83,11 @@ namespace kairo.unity.surface
 			for (int i = surfaceList_.Count - 1; i >= 0; i--)
 			{
 				SurfaceBase s = surfaceList_[i];
-				if (s.IsVisible() && s.TouchDown(x, y))
+				if (s.TouchDown(x, y))
 				{
 					captured_ = s;
 					return;
 				}
-			}
-		}
-
-		public void TouchMove(float x, float y)
-		{
-			if (captured_ != null)
-			{
-				captured_.TouchMove(x, y);
 			}
 		}
 

@@ -7,7 +7,6 @@ namespace kairo.unity.surface
 		public const int TYPE_UP = 1;
 		public const int TYPE_TAP = 5;
 		public const int TYPE_MOVE = 8;
-		public const int TYPE_PINCH = 12;
 
 		public int type;
 		// The point, and the move since the previous event.

@@ -71,11 +71,6 @@ namespace kairo.unity.surface
 			return this;
 		}
 
-		public bool CheckFlag(int flag)
-		{
-			return (flags_ & flag) != 0;
-		}
-
 		/// <summary>Widens the hit area by the margins.</summary>
 		public TouchOption Margin(int left, int right, int top, int bottom)
 		{

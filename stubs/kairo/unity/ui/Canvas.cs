@@ -59,8 +59,7 @@ namespace kairo.unity.ui
 		// Touch steps waiting for the next frames: {type, x, y}.
 		private readonly Queue<int[]> touchQueue_ = new Queue<int[]>();
 		private const int STEP_DOWN = 0;
-		private const int STEP_MOVE = 1;
-		private const int STEP_UP = 2;
+		private const int STEP_UP = 1;
 
 		private SurfaceManagerBase surfaceManager_;
 		private readonly Graphics graphics_ = new Graphics();
@@ -69,13 +68,10 @@ namespace kairo.unity.ui
 		private readonly string[] shownSoftLabels_ = new string[4];
 
 		private bool fullscreen_;
-		private int adViewHeight_;
 		private bool statusBarHeightGot_;
 		private bool statusBarPositionGot_;
-		private int statusBarHeight_;
-		private int background_;
-		private bool linearFilter_;
-		private string imeText_;
+		// The stand-in device has no status bar.
+		private const int STATUS_BAR_HEIGHT = 0;
 
 		private Canvas()
 		{
@@ -130,14 +126,6 @@ namespace kairo.unity.ui
 			}
 		}
 
-		public void TouchMove(int x, int y)
-		{
-			lock (lock_)
-			{
-				touchQueue_.Enqueue(new int[] { STEP_MOVE, x, y });
-			}
-		}
-
 		public void TouchUp(int x, int y)
 		{
 			lock (lock_)
@@ -176,9 +164,6 @@ namespace kairo.unity.ui
 			case STEP_DOWN:
 				UnityEngine.Input.touchCount = 1;
 				surfaceManager_.TouchDown(step[1], step[2]);
-				break;
-			case STEP_MOVE:
-				surfaceManager_.TouchMove(step[1], step[2]);
 				break;
 			default:
 				surfaceManager_.TouchUp(step[1], step[2]);
@@ -329,7 +314,7 @@ namespace kairo.unity.ui
 		{
 			IApplication app = IApplication.GetCurrentApp();
 			int h = app != null ? app.GetHeight() : 400;
-			return fullscreen_ ? h : h - statusBarHeight_;
+			return fullscreen_ ? h : h - STATUS_BAR_HEIGHT;
 		}
 
 		public void Fullscreen(bool enable)
@@ -346,7 +331,7 @@ namespace kairo.unity.ui
 		public int GetStatusBarHeight()
 		{
 			statusBarHeightGot_ = true;
-			return statusBarHeight_;
+			return STATUS_BAR_HEIGHT;
 		}
 
 		public bool IsGetStatusBarHeight()
@@ -364,42 +349,25 @@ namespace kairo.unity.ui
 			return statusBarPositionGot_;
 		}
 
-		/// <summary>Re-places the ad view: it takes the banner's height (none loads on the stand-in).</summary>
+		/// <summary>Re-places the ad view (stand-in: no banner loads, so nothing moves).</summary>
 		public void UpdateAdMobView()
 		{
-			adViewHeight_ = kairo.unity.ad.AdMobView.GetAdHeight();
 		}
 
-		public int GetAdViewHeight()
-		{
-			return adViewHeight_;
-		}
-
+		/// <summary>Renderer setting (stand-in: nothing is drawn).</summary>
 		public void SetBackground(int color)
 		{
-			background_ = color;
 		}
 
+		/// <summary>Renderer setting (stand-in: nothing is drawn).</summary>
 		public void SetLinearFilterEnable(bool enable)
 		{
-			linearFilter_ = enable;
 		}
 
-		public bool IsLinearFilterEnable()
-		{
-			return linearFilter_;
-		}
-
-		/// <summary>The device's text box (stand-in: the text is kept and recorded as drawn).</summary>
+		/// <summary>The device's text box (stand-in: the text is recorded as drawn).</summary>
 		public void ImeOnBlock(string text, int maxLength, int mode)
 		{
-			imeText_ = text;
 			Graphics.Record("ime: " + (text ?? string.Empty).Replace("\n", " "));
-		}
-
-		public string GetImeText()
-		{
-			return imeText_;
 		}
 
 		/// <summary>Opens a URL in the device browser (stand-in: recorded in openedUrls_).</summary>

@@ -3,15 +3,9 @@ namespace kairo.unity.ui
 {
 	public class Dialog
 	{
-		public const int DIALOG_INFO = 0;
-		public const int DIALOG_WARNING = 1;
-		public const int DIALOG_ERROR = 2;
 		public const int DIALOG_YESNO = 3;
-		public const int DIALOG_YESNOCANCEL = 4;
 
 		public const int BUTTON_OK = 1;
-		public const int BUTTON_CANCEL = 2;
-		public const int BUTTON_YES = 4;
 		public const int BUTTON_NO = 8;
 
 		private readonly int type_;
@@ -33,7 +27,7 @@ namespace kairo.unity.ui
 		public int Show()
 		{
 			Graphics.Record("dialog: [" + title_ + "] " + text_.Replace("\n", " "));
-			if (type_ == DIALOG_YESNO || type_ == DIALOG_YESNOCANCEL)
+			if (type_ == DIALOG_YESNO)
 			{
 				return BUTTON_NO;
 			}

@@ -14,10 +14,8 @@ namespace kairo.unity.ui
 		public const int TOP = 16;
 		public const int VCENTER = 32;
 		public const int BOTTOM = 64;
-		public const int BASELINE = 128;
 
 		public static readonly int WHITE = 0xFFFFFF;
-		public static readonly int BLACK = 0x000000;
 
 		// Every string drawn since the last BeginFrame, as "x,y: text"; x,y is the centre of the
 		// string's box on the canvas, after origin and anchor.
@@ -25,9 +23,6 @@ namespace kairo.unity.ui
 
 		// Frame number, so an offscreen renders at most once per frame.
 		internal static int frameNo_;
-
-		private static bool autoTextLayout_ = true;
-		private static float outlineWidth_;
 
 		// Where (0, 0) of this graphics lies on the canvas (an offscreen's draw position).
 		private readonly float baseX_;
@@ -40,11 +35,6 @@ namespace kairo.unity.ui
 		private readonly Stack<float[]> clipStack_ = new Stack<float[]>();
 		private int fontSize_ = Font.DEFAULT_SIZE;
 		private readonly Stack<int> fontStack_ = new Stack<int>();
-		private int renderMode_;
-		private int renderSrc_ = 255;
-		private int renderDst_;
-		private int flipMode_;
-		private int[] imageClip_;
 		private Matrix matrix_ = new Matrix();
 		private bool linearFilter_;
 
@@ -78,7 +68,7 @@ namespace kairo.unity.ui
 			}
 		}
 
-		/// <summary>Restores the state a frame starts with (origin, clip, font, modes).</summary>
+		/// <summary>Restores the state a frame starts with (origin, clip, font, transform).</summary>
 		public void Reset()
 		{
 			originX_ = baseX_;
@@ -88,11 +78,6 @@ namespace kairo.unity.ui
 			clipStack_.Clear();
 			fontSize_ = Font.DEFAULT_SIZE;
 			fontStack_.Clear();
-			renderMode_ = 0;
-			renderSrc_ = 255;
-			renderDst_ = 0;
-			flipMode_ = 0;
-			imageClip_ = null;
 			matrix_ = new Matrix();
 		}
 
@@ -119,7 +104,7 @@ namespace kairo.unity.ui
 			{
 				top -= h * lines.Length / 2f;
 			}
-			else if ((anchor & (BOTTOM | BASELINE)) != 0)
+			else if ((anchor & BOTTOM) != 0)
 			{
 				top -= h * lines.Length;
 			}
@@ -169,14 +154,13 @@ namespace kairo.unity.ui
 			return true;
 		}
 
+		// Settings of the real renderer: nothing here draws, so they change nothing.
 		public static void SetAutoTextLayout(bool enable)
 		{
-			autoTextLayout_ = enable;
 		}
 
 		public static void SetOutlineWidth(float width)
 		{
-			outlineWidth_ = width;
 		}
 
 		// --- state ---
@@ -251,14 +235,13 @@ namespace kairo.unity.ui
 			clip_ = null;
 		}
 
+		// Image clip, blending and flipping only affect pixels, which the stand-in never draws.
 		public void SetImageClip(int x, int y, int w, int h)
 		{
-			imageClip_ = new int[] { x, y, w, h };
 		}
 
 		public void ClearImageClip()
 		{
-			imageClip_ = null;
 		}
 
 		public void PushFont(int size)
@@ -297,24 +280,18 @@ namespace kairo.unity.ui
 
 		public void SetRenderMode()
 		{
-			SetRenderMode(0, 255, 0);
 		}
 
 		public void SetRenderMode(int mode, int src)
 		{
-			SetRenderMode(mode, src, 255 - src);
 		}
 
 		public void SetRenderMode(int mode, int src, int dst)
 		{
-			renderMode_ = mode;
-			renderSrc_ = src;
-			renderDst_ = dst;
 		}
 
 		public void SetFlipMode(int mode)
 		{
-			flipMode_ = mode;
 		}
 
 		/// <summary>The current transform, copied into m (or a new matrix when m is null).</summary>

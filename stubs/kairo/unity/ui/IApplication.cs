@@ -17,11 +17,8 @@ namespace kairo.unity.ui
 
 		private int width_ = 240;
 		private int height_ = 400;
-		// Requested orientation: -1 follows the sensor, 0..3 quarter turns.
-		private int requestedOrientation_ = -1;
+		// Quarter turns 0..3 the screen is locked to.
 		private int orientation_;
-		private bool focus_ = true;
-		private string packageName_ = "app.example.island";
 		private readonly Queue<Action> uiQueue_ = new Queue<Action>();
 
 		/// <summary>The newest application made is the current one.</summary>
@@ -85,42 +82,26 @@ namespace kairo.unity.ui
 		/// <summary>Locks the screen to a quarter-turn orientation 0..3, or -1 to follow the sensor.</summary>
 		public void SetOrientation(int orientation)
 		{
-			requestedOrientation_ = orientation;
 			if (orientation >= 0)
 			{
 				orientation_ = orientation % 4;
 			}
 		}
 
-		public int GetRequestedOrientation()
-		{
-			return requestedOrientation_;
-		}
-
-		/// <summary>Back to the sensor-following orientation.</summary>
+		/// <summary>Back to following the sensor (the stand-in device has none: the screen stays as it is).</summary>
 		public void ResetOrientation()
 		{
-			requestedOrientation_ = -1;
 		}
 
+		/// <summary>Whether the app has the focus (the stand-in device never takes it away).</summary>
 		public bool Focus()
 		{
-			return focus_;
-		}
-
-		public void SetFocus(bool focus)
-		{
-			focus_ = focus;
+			return true;
 		}
 
 		public string GetPackageName()
 		{
-			return packageName_;
-		}
-
-		public void SetPackageName(string name)
-		{
-			packageName_ = name;
+			return "app.example.island";
 		}
 
 		/// <summary>Runs the action now (wait) or on the next frame.</summary>

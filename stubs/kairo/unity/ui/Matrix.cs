@@ -20,12 +20,6 @@ namespace kairo.unity.ui
 			ty_ = m.ty_;
 		}
 
-		public void Reset()
-		{
-			a_ = d_ = 1;
-			b_ = c_ = tx_ = ty_ = 0;
-		}
-
 		/// <summary>Then translates by (dx, dy).</summary>
 		public void PostTranslate(float dx, float dy)
 		{
@@ -42,16 +36,6 @@ namespace kairo.unity.ui
 			b_ *= sy;
 			d_ *= sy;
 			ty_ = (ty_ - py) * sy + py;
-		}
-
-		public float MapX(float x, float y)
-		{
-			return a_ * x + c_ * y + tx_;
-		}
-
-		public float MapY(float x, float y)
-		{
-			return b_ * x + d_ * y + ty_;
 		}
 	}
 }

@@ -3,8 +3,6 @@ namespace kairo.unity.ui
 {
 	public class ResourceManager
 	{
-		public const int SOUND_STATE_NONE = 0;
-		public const int SOUND_STATE_READY = 1;
 		public const int SOUND_STATE_PLAY = 2;
 		public const int SOUND_STATE_END = 3;
 
@@ -12,7 +10,6 @@ namespace kairo.unity.ui
 		public static class mediaState
 		{
 			public const int STATE_PREFETCHED = SOUND_STATE_END;
-			public const int STATE_STARTED = SOUND_STATE_PLAY;
 		}
 
 		internal const int IMAGES = 64;
@@ -23,17 +20,9 @@ namespace kairo.unity.ui
 		public Seb[] seb;
 		public Sound[] sound;
 
-		private readonly string imgList_;
-		private readonly string sebList_;
-		private readonly string soundList_;
-		private bool disposed_;
-
-		/// <summary>Names the image, sprite and sound lists inside the data Load reads (null: the defaults).</summary>
+		/// <summary>Names the image, sprite and sound lists inside the data Load reads (the placeholders need none).</summary>
 		public ResourceManager(string imgList, string sebList, string soundList, object option4, object option5, object option6, object option7)
 		{
-			imgList_ = imgList;
-			sebList_ = sebList;
-			soundList_ = soundList;
 		}
 
 		/// <summary>
@@ -76,12 +65,6 @@ namespace kairo.unity.ui
 					seb = new Seb[0];
 				}
 			}
-			disposed_ = false;
-		}
-
-		public bool IsDisposed()
-		{
-			return disposed_;
 		}
 
 		/// <summary>Releases the set: sounds stop; the blank art stays readable.</summary>
@@ -97,7 +80,6 @@ namespace kairo.unity.ui
 					}
 				}
 			}
-			disposed_ = true;
 		}
 
 		public void DrawSeb(Graphics g, float x, float y)

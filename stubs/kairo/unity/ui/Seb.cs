@@ -9,7 +9,6 @@ namespace kairo.unity.ui
 
 		// Part layout: [0] flags, [1] image index, [2] u, [3] v, [4] width, [5] height,
 		// [6] x offset, [7] y offset, [8] [9] spare.
-		internal const int PART_LENGTH = 10;
 
 		private readonly ResourceManager manager_;
 		// sprites_[frame][part]

@@ -30,11 +30,6 @@ namespace kairo.unity.ui
 			loop_ = loop;
 		}
 
-		public int GetLoop()
-		{
-			return loop_;
-		}
-
 		/// <summary>A silent clip: a looping one stays playing, any other has ended already.</summary>
 		public void Play()
 		{
@@ -44,11 +39,6 @@ namespace kairo.unity.ui
 		public void Stop()
 		{
 			state_ = ResourceManager.SOUND_STATE_END;
-		}
-
-		public bool IsPlaying()
-		{
-			return state_ == ResourceManager.SOUND_STATE_PLAY;
 		}
 
 		public int GetState()

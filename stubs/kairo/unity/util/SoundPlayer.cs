@@ -1,4 +1,4 @@
-// Stand-in for the sound player: channels 0 (BGM) and 1 (SE) with volume and mute; plays silent clips and reports what it played.
+// Stand-in for the sound player: channels 0 (BGM) and 1 (SE) with volume and mute; plays silent clips.
 using kairo.unity.ui;
 
 namespace kairo.unity.util
@@ -16,7 +16,6 @@ namespace kairo.unity.util
 		private readonly int[] outVolume_ = { VOLUME_MAX, VOLUME_MAX };
 		private readonly bool[] outMute_ = new bool[CHANNELS];
 		private readonly Sound[] playing_ = new Sound[CHANNELS];
-		private int playCount_;
 
 		private SoundPlayer()
 		{
@@ -72,29 +71,12 @@ namespace kairo.unity.util
 			}
 			sound.Play();
 			playing_[ch] = sound;
-			playCount_++;
 		}
 
-		public int GetVolume(int channel)
-		{
-			return outVolume_[channel];
-		}
-
+		/// Whether the channel is muted on the output (tests read it).
 		public bool IsMute(int channel)
 		{
 			return outMute_[channel];
-		}
-
-		/// The clip last played on the channel, or null.
-		public Sound GetPlaying(int channel)
-		{
-			return playing_[channel];
-		}
-
-		/// Clips played so far.
-		public int GetPlayCount()
-		{
-			return playCount_;
 		}
 	}
 }

@@ -11,11 +11,6 @@ namespace kairo.unity.m3d4.util3d
 		{
 		}
 
-		public Vector3D(float x, float y, float z)
-		{
-			Set(x, y, z);
-		}
-
 		public float GetX()
 		{
 			return x_;
@@ -34,11 +29,6 @@ namespace kairo.unity.m3d4.util3d
 		public void SetX(float x)
 		{
 			x_ = x;
-		}
-
-		public void SetY(float y)
-		{
-			y_ = y;
 		}
 
 		public void SetZ(float z)
