@@ -177,6 +177,10 @@ namespace tests
 			Assert.True(searched);
 			// Confirming the result ends the search.
 			Assert.True(Play(a, () => a.player_.searchCourse_ == null, 300));
+			// The person rescued on the way moved into a house: 住民1人.
+			Assert.Equal(2, a.humans_[0].Size());
+			Human resident = (Human)a.humans_[0].ElementAt(1);
+			Assert.Equal(resident.id_, a.player_.GetHomeMap().mapchips_[resident.homeY_][resident.homeX_].building_.humanHouseID_);
 		}
 
 		[Fact]
@@ -331,32 +335,18 @@ namespace tests
 			Assert.True(0 < sea);
 		}
 
-		/// <summary>A full-screen battle against group gid, as a sea encounter starts one.</summary>
-		private static BattleForm Battle(AppData a, int gid, int lv)
-		{
-			Course course = new Course();
-			course.areaTmpLv_ = lv;
-			course.attribute_ = 2;
-			course.battleBack_ = 12;
-			course.areaIndex_ = -1;
-			a.frmBattle_ = new BattleForm();
-			a.frmBattle_.SetArea(course, a.groupList_[gid], -1);
-			FormManager.GetInstance().ChangeCurrentForm(a.frmBattle_, false);
-			return a.frmBattle_;
-		}
-
 		[Fact]
 		public void J26_WinningGivesExperienceAndLosingWipesOut()
 		{
 			AppData a = NewGame(5);
 			Enemy partner = (Enemy)a.player_.enemyBox_.ElementAt(0);
 			int exp = partner.exp_;
-			Battle(a, 0, 1);
+			GameFixture.Battle(a, 0, 1);
 			Assert.True(Play(a, () => Top() == a.frmGame_, 600), "battle did not end: " + Top());
 			Assert.True(exp < partner.exp_);
 			// A level 1 companion against the pirates wipes out and the game goes back to the island.
 			AppData b = NewGame(1);
-			Battle(b, 7, 30);
+			GameFixture.Battle(b, 7, 30);
 			bool wiped = false;
 			Assert.True(Play(b, () =>
 			{
@@ -373,7 +363,7 @@ namespace tests
 			// The net in an event battle (the pirates) is refused; in an ordinary one it is thrown.
 			foreach (int gid in new int[] { 7, 0 })
 			{
-				Battle(a, gid, 1);
+				GameFixture.Battle(a, gid, 1);
 				Assert.True(WaitDrawn("どうぐ", 400));
 				bool refused = false, thrown = false;
 				foreach (int k in new int[] { Canvas.KEY_DOWN, Canvas.KEY_SELECT, Canvas.KEY_DOWN, Canvas.KEY_SELECT, Canvas.KEY_SELECT })
@@ -421,7 +411,7 @@ namespace tests
 			Fire(); // with slot 1
 			Assert.Equal(0, second.GetForceID());
 			Assert.Equal(1, first.GetForceID());
-			BattleForm battle = Battle(a, 0, 1);
+			BattleForm battle = GameFixture.Battle(a, 0, 1);
 			GameFixture.Frames(2);
 			Assert.Equal(second, ((Fighter)battle.force_[0].ElementAt(0)).model_);
 		}
@@ -466,6 +456,22 @@ namespace tests
 			Key(Canvas.KEY_LEFT);
 			Fire(); // はい
 			Assert.Equal(box - 1, a.player_.enemyBox_.Size());
+			// A master house built on the island opens 師匠へ: the one parted with that way becomes a master.
+			const int MASTER_HOUSE = 22;
+			a.player_.AddResearchPoint(1, Player.POINT.WOOD, 100);
+			Idle(a);
+			At(a, 3, 3);
+			a.frmGame_.BuildMode(MASTER_HOUSE);
+			Fire();
+			Assert.Equal(MASTER_HOUSE, a.player_.GetHomeMap().mapchips_[3][3].GetModelID());
+			Assert.True(Play(a, () => a.player_.CheckEventFlag(Player.FLAG_MASTER_OK), 3000), "the master house did not open the masters");
+			a.Push(SubForm.CreateEnemyGoodBay(1));
+			GameFixture.Frames(1);
+			Fire();
+			ReadTalks();
+			Fire(); // 師匠へ
+			Assert.Equal(box - 2, a.player_.enemyBox_.Size());
+			Assert.Equal(1, a.player_.GetMasterSize());
 		}
 
 		[Fact]

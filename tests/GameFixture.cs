@@ -227,6 +227,20 @@ namespace tests
 			return apdat;
 		}
 
+		/// <summary>A full-screen battle against group gid, as a sea encounter starts one.</summary>
+		public static BattleForm Battle(AppData a, int gid, int lv)
+		{
+			Course course = new Course();
+			course.areaTmpLv_ = lv;
+			course.attribute_ = 2;
+			course.battleBack_ = 12;
+			course.areaIndex_ = -1;
+			a.frmBattle_ = new BattleForm();
+			a.frmBattle_.SetArea(course, a.groupList_[gid], -1);
+			FormManager.GetInstance().ChangeCurrentForm(a.frmBattle_, false);
+			return a.frmBattle_;
+		}
+
 		/// <summary>Starts building, on the first empty cell that takes one, the first model it can (as GameForm's build mode does).</summary>
 		public static game.MapChip Build(game.Map map)
 		{

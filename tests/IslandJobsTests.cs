@@ -417,7 +417,7 @@ namespace tests
 				Clear(a);
 			}
 			Assert.True(ashore, "no guest came ashore");
-			Assert.Equal(1, a.player_.guestNum_[1]);
+			Assert.Equal(new[] { 1, 1 }, a.player_.guestNum_); // this year, this month
 			Assert.True(money < a.player_.GetMoney(), "no guest paid");
 			Assert.Equal(a.player_.GetMoney() - money, guestMoney[0]);
 			for (int i = 0; i < 80 && ship.state_ == Vehicle.STATE_STAY; i++)

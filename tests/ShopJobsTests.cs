@@ -118,9 +118,18 @@ namespace tests
 
 				Fm().ChangeCurrentForm(a.frmGame_, false);
 				bool finishedForm = false;
-				for (int i = 0; i < 5000 && res.end_ == 0; i++)
+				// The completion talk names the research, once: count the windows that show it.
+				int talks = 0;
+				kairo.unity.form.FormBase talk = null;
+				for (int i = 0, after = 0; i < 5000 && after < 100; i++, after += res.end_)
 				{
 					finishedForm |= GameFixture.FindType(39) != null;
+					if (Graphics.GetDrawnStrings().Exists(s => s.Contains("研究『")) && talk != Fm().GetTopForm())
+					{
+						Assert.Contains(Graphics.GetDrawnStrings(), s => s.Contains("研究『" + res.name_ + "』"));
+						talk = Fm().GetTopForm();
+						talks++;
+					}
 					if (Fm().GetTopForm() is GameForm)
 					{
 						GameFixture.Frames(1);
@@ -131,6 +140,7 @@ namespace tests
 					}
 				}
 				Assert.True(finishedForm);
+				Assert.Equal(1, talks);
 				Assert.Equal(1, res.end_);
 				Assert.Equal(chips + 1, travel.num_);
 			}

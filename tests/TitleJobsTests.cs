@@ -412,10 +412,11 @@ namespace tests
 
 		/// <summary>
 		/// The ending (year 6, April) writes the carry-over; a new game then asks
-		/// 引継データを使用しますか and offers the force's companions first.
+		/// 引継データを使用しますか and offers the force's companions first. Started in hard
+		/// mode, its battles meet stronger enemies.
 		/// </summary>
 		[Fact]
-		public void J9_TheEndingCarriesTheCompanionsIntoTheNextGame()
+		public void J3_ANewGameWithTheCarryOverOfTheEndingTakesItsCompanionsAndHardMode()
 		{
 			AppData a = GameFixture.NewGame();
 			a.SaveSystem();
@@ -456,10 +457,22 @@ namespace tests
 			Key(Canvas.KEY_LEFT); // the carried companion
 			Key(Canvas.KEY_DOWN);
 			Key(Canvas.KEY_DOWN);
-			Fire(); // 冒険スタート
+			Key(Canvas.KEY_RIGHT); // ハードモード
+			Fire();
 			GameFixture.Frames(2);
 			Assert.Equal(1, a.save_.ints[AppData.SAVE_INT_TAKE]);
 			Assert.Equal(partner.id_, ((Enemy)a.player_.enemyBox_.ElementAt(0)).id_);
+			Assert.True(a.player_.CheckEventFlag(Player.FLAG_HARD_MODE));
+			int hardHp = FirstEnemyHp(GameFixture.Battle(a, 0, 1));
+			// A normal game with the same carry-over meets weaker enemies.
+			a.NewGame(1, a.enemyList_[partner.id_].GetInitEnemy(1), "テスト島", true, false);
+			Assert.False(a.player_.CheckEventFlag(Player.FLAG_HARD_MODE));
+			Assert.True(FirstEnemyHp(GameFixture.Battle(a, 0, 1)) < hardHp);
+		}
+
+		private static int FirstEnemyHp(BattleForm battle)
+		{
+			return ((Fighter)battle.force_[1].ElementAt(0)).model_.GetParam(Enemy.PARAM_HP_MAX);
 		}
 	}
 }

@@ -1146,7 +1146,8 @@ namespace game
 			AddResearchPoint(1, POINT.WOOD, 0, form.SubForm.GET_COIN_TYPE.IN_GAME);
 			AddResearchPoint(1, POINT.FOOD, 0, form.SubForm.GET_COIN_TYPE.IN_GAME);
 
-			// A finished research house or shop on the home island opens its entry of the action menu.
+			// A finished research house or shop on the home island opens its entry of the action
+			// menu; a finished master house opens the masters.
 			if (IsReseachOk())
 			{
 				EventFlagOn(FLAG_RESEARCH_OK);
@@ -1154,9 +1155,29 @@ namespace game
 			for (int i = 0; i < map_[0].menuShop_.Size(); i++)
 			{
 				data.ChipModel model = ((MapChip)map_[0].menuShop_.ElementAt(i)).GetModel();
-				if (model.CheckType(data.ChipModel.TYPE_ITEM_SHOP)) EventFlagOn(FLAG_ITEM_SHOP_OK);
-				if (model.CheckType(data.ChipModel.TYPE_GACHA_SHOP)) EventFlagOn(FLAG_GACHA_OK);
-				if (model.CheckType(data.ChipModel.TYPE_GOLD_SHOP)) EventFlagOn(FLAG_GOLD_SHOP_OK);
+				if (model.CheckType(data.ChipModel.TYPE_ITEM_SHOP))
+				{
+					EventFlagOn(FLAG_ITEM_SHOP_OK);
+				}
+				if (model.CheckType(data.ChipModel.TYPE_GACHA_SHOP))
+				{
+					EventFlagOn(FLAG_GACHA_OK);
+				}
+				if (model.CheckType(data.ChipModel.TYPE_GOLD_SHOP))
+				{
+					EventFlagOn(FLAG_GOLD_SHOP_OK);
+				}
+			}
+			for (int i = 0; i < map_[0].mapchips_.Length; i++)
+			{
+				for (int j = 0; j < map_[0].mapchips_[i].Length; j++)
+				{
+					MapChip chip = map_[0].mapchips_[i][j];
+					if (chip.building_ != null && !chip.building_.IsBuild() && chip.GetModel().CheckType(data.ChipModel.TYPE_DOJO))
+					{
+						EventFlagOn(FLAG_MASTER_OK);
+					}
+				}
 			}
 
 			apdat_.worldMap_.UpdataMapInfo();

@@ -227,6 +227,7 @@ namespace game
 				num++;
 			}
 			guest_ = num;
+			apdat_.player_.guestNum_[0] += guest_;
 			apdat_.player_.guestNum_[1] += guest_;
 			apdat_.player_.allGuestVisitNum_ += guest_;
 		}

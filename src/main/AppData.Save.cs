@@ -33,8 +33,6 @@ public partial class AppData
         /// <summary>Speed: 1 runs the island twice per frame (unlocked by the ending), 0 normal.</summary>
         public const int SAVE_INT_SPEED = 7;
         public const int SAVE_INT_SLOT = 8;
-        /// <summary>1 for a game started in hard mode from carried-over data.</summary>
-        public const int SAVE_INT_HARD = 9;
         /// <summary>1 for a game started with carried-over data.</summary>
         public const int SAVE_INT_TAKE = 10;
         /// <summary>1: saved with coin history and full consume records (Player/ConsumeInfo read it as index 14).</summary>
@@ -244,12 +242,11 @@ public partial class AppData
         /// Starts a game in slot: fresh tables, world, player and the chosen partner. With take
         /// the carried-over data of the last game is applied; hard mode then keeps only the
         /// records (picture books, trophies, masters, purchases) and starts with the first
-        /// survival levels and no carried items.
+        /// survival levels and no carried items, and turns on the hard-mode flag (stronger enemies).
         /// </summary>
         public void NewGame(int slot, Enemy partner, string islandName, bool take, bool hard)
         {
                 save_ = CreateGameSave(slot);
-                save_.ints[SAVE_INT_HARD] = hard ? 1 : 0;
                 save_.ints[SAVE_INT_TAKE] = take ? 1 : 0;
                 sysSave_.ints[INT_SYS_SELECT_SAVE] = slot;
                 frmBattle_ = null;
@@ -266,6 +263,10 @@ public partial class AppData
                         {
                                 ResetCarriedStock();
                         }
+                }
+                if (hard)
+                {
+                        player_.EventFlagOn(Player.FLAG_HARD_MODE);
                 }
                 player_.InitHuman();
                 if (partner != null)
