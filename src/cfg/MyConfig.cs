@@ -44,7 +44,7 @@ namespace cfg
 		private static string GetUserId()
 		{
 			string uid = KairoService.GetInstance().GetUserId();
-			return uid ?? string.Empty;
+			return uid != null ? uid : string.Empty;
 		}
 
 		/// <summary>One request; null when the server cannot be reached or refuses it.</summary>

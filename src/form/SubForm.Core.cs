@@ -371,7 +371,7 @@ namespace form
 		/// <summary>Sets the message and the buttons (tab-separated; none gives one acknowledge button).</summary>
 		internal void InitDialog(string text, string cmds)
 		{
-			text_ = LT(text ?? string.Empty);
+			text_ = LT(text != null ? text : string.Empty);
 			if (cmds == null || cmds.Length == 0)
 			{
 				cmds = BUTTONSTR_OK;
@@ -572,13 +572,13 @@ namespace form
 		{
 			AppData apdat = AppData.GetInstance();
 			News news = apdat.newsList_[newsId];
-			string text = news.text_ ?? string.Empty;
+			string text = news.text_ != null ? news.text_ : string.Empty;
 			if (rep != null && rep.Length != 0)
 			{
 				text = StringUtil.Replace(text, rep);
 			}
 			SubForm form = new SubForm(8);
-			form.newsHeadLine_ = LT(news.title_ ?? string.Empty);
+			form.newsHeadLine_ = LT(news.title_ != null ? news.title_ : string.Empty);
 			form.text_ = LT(text);
 			form.textLay_ = new TextLayout();
 			form.textLay_.SetSize(NEWS_WIDTH, NEWS_LINES * NEWS_LINE_HEIGHT);

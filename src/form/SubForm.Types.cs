@@ -49,7 +49,7 @@ namespace form
 			for (int i = scrollValue_; i < scrollValue_ + RANK_ROWS && i < ranks_.Length; i++)
 			{
 				int y = 30 + (i - scrollValue_) * RANK_ROW_HEIGHT;
-				string[] row = StringUtil.Split(ranks_[i] ?? string.Empty, ",", false);
+				string[] row = StringUtil.Split(ranks_[i] != null ? ranks_[i] : string.Empty, ",", false);
 				string rank = (0 < row.Length && row[0].Length != 0) ? row[0] : JString.ValueOf(i + 1);
 				string name = (1 < row.Length) ? row[1] : string.Empty;
 				string score = (2 < row.Length) ? row[2] : string.Empty;
@@ -311,10 +311,10 @@ namespace form
 				// Each record: its label and value on one line, the island it was made on below.
 				g.DrawString(LT("クリアポイント"), 14, 30);
 				g.DrawString(0 < score ? Comma(score) + "P" : "-", w - 14, 30, 4);
-				g.DrawString(0 < score ? (island ?? string.Empty) : string.Empty, w / 2, 46, 2);
+				g.DrawString(0 < score && island != null ? island : string.Empty, w / 2, 46, 2);
 				g.DrawString(LT("最高所持金"), 14, 68);
 				g.DrawString(0 < money ? YEN("Ｇ", money) : "-", w - 14, 68, 4);
-				g.DrawString(0 < money ? (moneyIsland ?? string.Empty) : string.Empty, w / 2, 84, 2);
+				g.DrawString(0 < money && moneyIsland != null ? moneyIsland : string.Empty, w / 2, 84, 2);
 			}
 			// The ranking button.
 			string label = LT("Netﾗﾝｷﾝｸﾞ");

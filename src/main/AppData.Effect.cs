@@ -80,14 +80,17 @@ public partial class AppData
         /// <summary>Orders a layer by depth; objects at the same depth keep the order they were queued in.</summary>
         public void Zsort(int layer)
         {
-                zsort_[layer].Sort((a, b) =>
+                zsort_[layer].Sort(CompareZsort);
+        }
+
+        // Depth first, then queue order (unique in a layer).
+        private static int CompareZsort(int[] a, int[] b)
+        {
+                if (a[ZO_Z] != b[ZO_Z])
                 {
-                        if (a[ZO_Z] != b[ZO_Z])
-                        {
-                                return a[ZO_Z] < b[ZO_Z] ? -1 : 1;
-                        }
-                        return a[ZO_ORDER].CompareTo(b[ZO_ORDER]);
-                });
+                        return a[ZO_Z] < b[ZO_Z] ? -1 : 1;
+                }
+                return a[ZO_ORDER].CompareTo(b[ZO_ORDER]);
         }
 
         public void DrawZSortObjects(Graphics g, int layer)
@@ -231,7 +234,13 @@ public partial class AppData
         {
                 lock (effects_)
                 {
-                        effects_.RemoveAll(e => e[EF_KIND] == EFFECT_KIND_SET_CHIP);
+                        for (int i = effects_.Count - 1; 0 <= i; i--)
+                        {
+                                if (effects_[i][EF_KIND] == EFFECT_KIND_SET_CHIP)
+                                {
+                                        effects_.RemoveAt(i);
+                                }
+                        }
                 }
         }
 
@@ -240,7 +249,15 @@ public partial class AppData
         {
                 lock (effects_)
                 {
-                        return effects_.Exists(e => e[EF_KIND] == EFFECT_KIND_SEB && e[EF_TYPE] == type);
+                        for (int i = 0; i < effects_.Count; i++)
+                        {
+                                int[] e = effects_[i];
+                                if (e[EF_KIND] == EFFECT_KIND_SEB && e[EF_TYPE] == type)
+                                {
+                                        return true;
+                                }
+                        }
+                        return false;
                 }
         }
 

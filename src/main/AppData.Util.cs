@@ -292,12 +292,19 @@ public partial class AppData
 
         // Forms put on the stack by Push: while such windows wait on top, a new one goes beneath them,
         // so windows pushed in a row show in the order pushed.
-        private readonly System.Collections.Generic.HashSet<FormBase> pushed_ = new System.Collections.Generic.HashSet<FormBase>();
+        private readonly System.Collections.Generic.List<FormBase> pushed_ = new System.Collections.Generic.List<FormBase>();
 
         public bool Push(SubForm form)
         {
                 FormManager fm = FormManager.GetInstance();
-                pushed_.RemoveWhere(f => fm.GetFormIndex(f) < 0);
+                // Forgets the pushed forms that have left the stack.
+                for (int i = pushed_.Count - 1; 0 <= i; i--)
+                {
+                        if (fm.GetFormIndex(pushed_[i]) < 0)
+                        {
+                                pushed_.RemoveAt(i);
+                        }
+                }
                 int at = fm.GetFormsNum();
                 while (0 < at && pushed_.Contains(fm.GetForm(at - 1)))
                 {

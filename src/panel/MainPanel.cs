@@ -31,8 +31,8 @@ namespace panel
 
 		public MainPanel(string title, string initial, int maxLength)
 		{
-			title_ = title ?? string.Empty;
-			initial_ = initial ?? string.Empty;
+			title_ = title != null ? title : string.Empty;
+			initial_ = initial != null ? initial : string.Empty;
 			maxLength_ = maxLength;
 		}
 
@@ -96,7 +96,7 @@ namespace panel
 			{
 				return false;
 			}
-			panel.Deliver(panel.Fit(text ?? string.Empty));
+			panel.Deliver(panel.Fit(text != null ? text : string.Empty));
 			return true;
 		}
 

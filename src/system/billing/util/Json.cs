@@ -14,12 +14,18 @@ namespace system.billing.util
 		/// </summary>
 		public static string AdjustJson(string receipt, string productId, string purchaseTime)
 		{
-			JsonObject data = Parse(receipt) ?? new JsonObject();
+			JsonObject data = Parse(receipt);
+			if (data == null) {
+				data = new JsonObject();
+			}
 			JsonObject payload = Parse(ReadJSon(receipt, "Payload"));
 			string signature = null;
 			if (payload != null) {
 				signature = ReadJSon(payload.ToJsonString(), "signature");
-				data = Parse(ReadJSon(payload.ToJsonString(), "json")) ?? payload;
+				data = Parse(ReadJSon(payload.ToJsonString(), "json"));
+				if (data == null) {
+					data = payload;
+				}
 			}
 			if (signature != null && !data.ContainsKey("signature")) {
 				data["signature"] = signature;
