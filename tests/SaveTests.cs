@@ -58,63 +58,6 @@ namespace tests
 			Assert.False(a.LoadSystem());
 		}
 
-		private static void SetMoney(Player p, long money)
-		{
-			p.AddMoney(Player.MONEY_TYPE_OTHER, money - p.GetMoney());
-		}
-
-		/// <summary>
-		/// SaveGame then LoadGame gives back the player's money, island name and home map (a
-		/// building started before the save), and the system save keeps the slot's title texts.
-		/// </summary>
-		[Fact]
-		public void SavedGameLoadsBackWithItsMoneyAndMap()
-		{
-			AppData a = GameFixture.NewGame();
-			SetMoney(a.player_, 1284);
-			MapChip built = GameFixture.Build(a.player_.GetHomeMap());
-			int model = built.GetModelID();
-			a.SaveGame(false);
-
-			SetMoney(a.player_, 7);
-			a.player_.islandName_ = "べつの島";
-			a.InitSystemSaveData();
-			Assert.True(a.LoadSystem());
-			Assert.Equal(AppData.PackSaveTime(AppData.START_YEAR, AppData.START_MONTH, AppData.START_TIME), a.sysSave_.ints[AppData.INT_SYS_SAVE]);
-			Assert.Equal("テスト島", a.sysSave_.strs[AppData.STR_SYS_SAVE_NAME]);
-			Assert.Equal("1284", a.sysSave_.strs[AppData.STR_SYS_SAVE_MONEY]);
-			Assert.Equal(AppData.NO_SAVE, a.sysSave_.ints[AppData.INT_SYS_SAVE_AUTO]);
-
-			a.LoadGame(0, false);
-			Assert.Equal(1284, a.player_.GetMoney());
-			Assert.Equal("テスト島", a.player_.islandName_);
-			MapChip back = a.player_.GetHomeMap().mapchips_[built.GetAY()][built.GetAX()];
-			Assert.Equal(model, back.GetModelID());
-			Assert.True(back.building_.IsBuild());
-		}
-
-		/// <summary>
-		/// A slot's normal and suspend saves are separate records, each loaded by its own kind;
-		/// an empty slot cannot be loaded.
-		/// </summary>
-		[Fact]
-		public void NormalAndSuspendSavesOfASlotAreKeptApart()
-		{
-			AppData a = GameFixture.NewGame();
-			SetMoney(a.player_, 100);
-			a.SaveGame(false);
-			SetMoney(a.player_, 200);
-			a.SaveGame(true);
-			Assert.Equal("100", a.sysSave_.strs[AppData.STR_SYS_SAVE_MONEY]);
-			Assert.Equal("200", a.sysSave_.strs[AppData.STR_SYS_SAVE_AUTO_MONEY]);
-
-			a.LoadGame(0, false);
-			Assert.Equal(100, a.player_.GetMoney());
-			a.LoadGame(0, true);
-			Assert.Equal(200, a.player_.GetMoney());
-			Assert.ThrowsAny<IOException>(() => a.LoadGame(1, false));
-		}
-
 		/// <summary>
 		/// Player.AddMoney raises the money high score (with the island's name) and tallies gains
 		/// and losses per kind; after the ending the high score stays. Points stay within 0..max.

@@ -261,6 +261,8 @@ namespace tests
 			Assert.Equal(second.id_, ((Enemy)p.enemyBox_.ElementAt(1)).id_);
 			MapChip back = p.GetHomeMap().mapchips_[built.GetAY()][built.GetAX()];
 			Assert.Equal(model, back.GetModelID());
+			Assert.True(back.building_.IsBuild());
+			Assert.ThrowsAny<System.IO.IOException>(() => a.LoadGame(1, false)); // the empty slot
 
 			Title();
 			Fire(); // スタート

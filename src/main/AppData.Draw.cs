@@ -304,32 +304,11 @@ public partial class AppData
 
         /// <summary>
         /// Draws text with digit images of resCom_ seb, padding pixels between characters.
-        /// anchor 2 centres on x, 4 ends at x, otherwise it starts at x. Returns the width.
+        /// anchor 2 centres on x, 4 ends at x, otherwise it starts at x.
         /// </summary>
-        private static int DrawNumText(Graphics g, int seb, string text, int x, int y, int padding, int anchor)
+        private static void DrawNumText(Graphics g, int seb, string text, int x, int y, int padding, int anchor)
         {
-                ResourceManager res = apdat_.resCom_;
-                int cellWidth = res.seb[seb].GetSprite(0, 0)[4];
-                int len = StringEx.Length(text);
-                int w = len * (cellWidth + padding) - padding;
-                if ((anchor & 2) != 0)
-                {
-                        x -= w / 2;
-                }
-                else if ((anchor & 4) != 0)
-                {
-                        x -= w;
-                }
-                for (int i = 0; i < len; i++)
-                {
-                        int frame = NumFrame(StringEx.CharAt(text, i));
-                        if (0 <= frame)
-                        {
-                                res.DrawSeb(g, x, y, seb, frame);
-                        }
-                        x += cellWidth + padding;
-                }
-                return w;
+                DrawNumAnime(g, text, seb, x, y, padding, anchor, new int[0], 0, true, 0);
         }
 
         public void DrawNumImage(Graphics g, int seb, long value, int x, int y)
