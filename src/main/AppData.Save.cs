@@ -130,7 +130,7 @@ public partial class AppData
                 {
                         p.Load(data);
                 }
-                catch (Exception e)
+                catch (System.IO.IOException e)
                 {
                         // A cut-off record is treated like a missing one.
                         if (Config.PRINT)
