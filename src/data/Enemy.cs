@@ -732,6 +732,7 @@ namespace data
 				for (int i = 0; i < sp.Length; i++)
 				{
 					int[] parts = sp[i];
+					reverse = false;
 
 					// 画像エフェクト
 					if (parts[1] < 0)
@@ -860,7 +861,7 @@ namespace data
 							{
 								g.SetFlipMode(1);
 								// When scaled and mirrored, x is shifted by the part width, and
-								// that shift persists for later parts in this call.
+								// that shift is undone after this part is drawn.
 								x += parts[4];
 							}
 							g.DrawScaledImage(argb[imgID_], (x + (parts[6]*2)), (y + (parts[7]*2) + height + 2), (parts[4]*2),
@@ -868,6 +869,7 @@ namespace data
 							if (reverse)
 							{
 								g.SetFlipMode(PARAM_HP_MAX);
+								x -= parts[4];
 							}
 
 							if (flash)
