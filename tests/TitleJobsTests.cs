@@ -140,6 +140,7 @@ namespace tests
 		public void J3_TheNewGameFormStartsTheIslandWithTheTypedNamesAndTheChosenCompanion()
 		{
 			AppData a = FreshTitle();
+			a.equipList_[4].strengthen_ = 2; // strengthened in an earlier game of this run
 			Fire(); // スタート
 			Fire(); // the empty slot
 			SubForm form = Assert.IsType<SubForm>(Top());
@@ -183,6 +184,7 @@ namespace tests
 			Assert.Equal(expect[2], partner.id_);
 			Assert.Equal("ポチ", partner.name_);
 			Assert.Same(partner, a.player_.GetForce().ElementAt(0));
+			Assert.Equal(0, a.equipList_[4].strengthen_);
 		}
 
 		/// <summary>Soft key 7 on the island saves the game; the title's slot then shows its island, money and time.</summary>

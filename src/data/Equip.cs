@@ -114,7 +114,7 @@ namespace data
 		}
 		
 		/// <summary>
-		/// strengthen_ is left untouched here, so it is not reset by this method.
+		/// strengthen_ is also reset here, so a new game starts without upgrades.
 		/// </summary>
 		public override void  NewGame()
 		{
@@ -122,6 +122,7 @@ namespace data
 			find_ = 1 ;
 			num_ = 0 ;
 			compOk_ = 1 ;
+			strengthen_ = 0 ;
 		}
 		
 		public int  GetNum()
