@@ -402,10 +402,9 @@ namespace data
                         else
                         {
                             int maxFrame_ = apdat_.GetEffectMaxFrame(data[seb]);
-                            // This overwrites rather than ORs. With several SEB effects running,
-                            // the last one checked in this backward loop, which is the earliest
-                            // added, decides hitTiming_.
-                            hitTiming_ = apdat_.CheckEffectHit(data[seb],data[sebFrame]);
+                            // This ORs rather than overwrites. With several SEB effects running,
+                            // any one that reaches its hit frame sets hitTiming_.
+                            hitTiming_ |= apdat_.CheckEffectHit(data[seb],data[sebFrame]);
                             // Adding maxFrame keeps the value non-negative. The effect is removed
                             // when the frame wraps back to 0. For example, with maxFrame 4 it
                             // shows frames 0 to 3 and is removed on the step after 3. A maxFrame
