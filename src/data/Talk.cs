@@ -42,7 +42,7 @@ namespace data
                 // the tab free to act as the line separator.
                 data.txt_ += ss.GetString().Replace('\t', '\n') + "\t";
             }
-            data.txt_.Replace(',', ';');
+            data.txt_ = data.txt_.Replace(',', ';');
             return data;
 
         }
