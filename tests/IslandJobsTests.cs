@@ -237,6 +237,11 @@ namespace tests
 			Assert.Same(history, lot.building_.buildHistory_);
 			Assert.Same(harvest, lot.building_.shopHarvest_);
 			Assert.Equal(LotModel(a), source.GetModelID());
+
+			// 戻る leaves the swap also with the cursor on a free cell.
+			Assert.Null(At(a, 3, 3).building_);
+			GameFixture.Press(Canvas.KEY_SOFT2);
+			Assert.Equal(GameForm.STATE_MAIN, gf.state_);
 		}
 
 		/// <summary>

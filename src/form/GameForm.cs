@@ -2232,7 +2232,13 @@ namespace form
 				MapChip cursor = this.GetCursorChip();
 
 				if (cursor == null || cursor.building_ == null || !cursor.IsSelectChip())
+				{
+					if (apdat_.IsPushSoftLabel(3))
+					{
+						ChangeState(STATE_MAIN);
+					}
 					return true;
+				}
 
 				if (canvas_.CheckKeyPulse(1048576))
 				{
