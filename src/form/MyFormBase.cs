@@ -487,7 +487,7 @@ namespace form
 			this.apdat_.DrawWindow(g, width, height, top, title, origin);
 			if (this.apdat_.IsTopForm(this))
 			{
-				GameView.AddTouch(g, 1, 10 + this.draw_ / 20 % 2, 10, this.apdat_.resCom_.seb[27], 3, 16);
+				GameView.AddTouch(g, 1, 10 + this.draw_ / 20 % 2, 10, this.apdat_.resCom_.seb[27], 0, 16);
 				GameView.AddTouch(g, 1, width - 10 - this.draw_ / 20 % 2, 13, this.apdat_.resCom_.seb[27], 1, 18);
 			}
 		}

@@ -854,7 +854,7 @@ private void DrawSaveSlot (Graphics g) {
   
   apdat_.DrawWindow (g, 198, 151, y, title + " " + (selectSave_+1) + "/2", false);
   if (Active ()) {
-    surface.GameView.AddTouch (g, 1, 34-frame_%20/5, 54 + height + 1, apdat_.resCom_.seb[27], 3, 16);
+    surface.GameView.AddTouch (g, 1, 34-frame_%20/5, 54 + height + 1, apdat_.resCom_.seb[27], 0, 16);
     surface.GameView.AddTouch (g, 1, 203+frame_%20/5, 54 + height + 4, apdat_.resCom_.seb[27], 1, 18);
   }
   int basey = y + 74;
