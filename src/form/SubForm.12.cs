@@ -37,6 +37,7 @@ namespace form
 				g.SetColor(246, 230, 10);
 				g.PushFont(Language.Japanese() ? 20 : 11);
 				g.DrawStringBold("探検終了", num3 - g.GetFont(null).GetWidth() * 4, y + 4, Graphics.GetColorOfRGB(146, 104, 73));
+				g.PopFont();
 			}
 			if (processStep_ == 1)
 			{
