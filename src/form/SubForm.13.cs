@@ -399,9 +399,8 @@ namespace form
                 if (canvas_.CheckKeyPulse(1048576) || apdat_.IsPushSoftLabel(3))
                 {
                     // Back to the list with the cursor on the creature being viewed; page, column
-                    // and row come from value1_, assuming GetPageMax(value1_, 12) - 1 gives
-                    // value1_'s page.
-                    this.page_ = main.AppData.GetPageMax(value1_, 12) - 1;
+                    // and row come from value1_, with value1_ / 12 giving value1_'s page.
+                    this.page_ = value1_ / 12;
                     this.selectX_ = (value1_ - page_ * 12) / 6;
                     this.selectY_ = (value1_ - page_ * 12) % 6;
                     processStep_ = 0;

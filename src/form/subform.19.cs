@@ -594,7 +594,7 @@ bool ProRebuildPictureBook()
 		
 		if( canvas_.CheckKeyPulse( 1048576 ) || apdat_.IsPushSoftLabel( 3 ) ){
 			//選択中の項目のページへ
-			page_ = AppData.GetPageMax( value1_ , 6 ) - 1;
+			page_ = value1_ / 6;
 			selectY_ = ( value1_ - page_*6 ) % 6;
 			
 			//INへ戻す
