@@ -827,9 +827,8 @@ namespace form
 					SubForm.apdat_.frmGame_.SetCursor(num17, num18, false);
 				}
 				// Completion runs once: setting every chip to state 4 stops flag from being true
-				// on later frames. The frame_ bound only holds when frame_ is still below 15 per
-				// chip at the moment all chips land.
-				if (flag && this.frame_ < this.ary1_.Size() * 15)
+				// on later frames.
+				if (flag)
 				{
 					for (int k = 0; k < this.ary2_.Size(); k++)
 					{
