@@ -373,10 +373,12 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 						// reloaded so the running game uses it.
 						ScratchPad.WriteByteArray(0, 0, receiveData_);
 						apdat_.LoadSystem();
-					} catch (System.Exception) {
+					} catch (System.Exception ex) {
+						Log.Info(ex);
+						Pop();
+						return Push(MakeDialog("復旧データの上書きに\n失敗しました"));
 					}
-					// Any exception during the write is swallowed, so the completion message
-					// appears even if the write failed.
+					// The completion message appears only when the write and reload succeed.
 					Pop();
 					return Push(MakeDialog("復旧データの上書きが\n完了しました"));
 				} else {
