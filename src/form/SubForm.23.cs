@@ -45,13 +45,12 @@ namespace form
         /// <summary>謝礼を表示する画面の更新を行います。</summary>
         private bool ProBonusOldPurchase()
         {
-            if (frame_ == 0)
+            if (processStep_ == 0 && frame_ == 0)
             {
                 apdat_.PlaySe((int)AppData.Se.SE_REWARD);
             }
             // frame_ is first advanced modulo int.MaxValue, and the step-0 branch then advances it
-            // again by the effect length. As a result, step 0 moves two frames per update and
-            // SE_REWARD can play from both checks.
+            // again by the effect length. As a result, step 0 moves two frames per update.
             frame_ = (frame_+1)%int.MaxValue;
             // From step 1 onward, frame2_ grows once per update and is capped at
             // TYPE_RECOVERY_RECEIVE. It acts as the reveal height for the text, and it also tells
