@@ -503,7 +503,7 @@ namespace form
 					if (canvas_.CheckKeyRepeat(262144))
 					{
 						bool canAdd = true;
-						for (int m = 0; m < createPoint.Size(); m++)
+						for (int m = 0; createPoint != null && m < createPoint.Size(); m++)
 						{
 							int[] pointData = (int[])createPoint.ElementAt(m);
 							// Checks whether one more unit can be afforded, so the cost is
