@@ -171,7 +171,7 @@ public override Boolean Init () {
     for (int i = 0; i < apdat_.enemyList_.Length; i++) {
       data.Enemy enemy = apdat_.enemyList_[i];
       // Enemies flagged as the first friend are never used in the default walk-on.
-      if (enemy.firstFriend_ == 1)
+      if (enemy == null || enemy.firstFriend_ == 1)
         continue;
       if (count == 0)
         AddObject (OBJTYPE_ENEMY, 260, 740, 189, 693, 4, 0, i);
