@@ -273,15 +273,18 @@ namespace game {
                     int yd	= chip.GetDrawY() + ofY;
 
                     // Every ClipRect pushed here is popped in both branches below. The
-                    // hidden-island continue comes after the push, so such a tile leaves its clip
-                    // pushed.
+                    // hidden-island continue comes after the push, so it pops the clip before
+                    // skipping the tile.
                     if ( chip.clip_ != null ) {
                         g.ClipRect( chip.clip_[ 0 ] + ofX, chip.clip_[ 1 ] + ofY, chip.clip_[ 2 ], chip.clip_[ 3 ], true );
                     }
 
                     bool sea_	= model.sea_ == 0;
                     if (island != null) {
-                        if (island.IsHide()) continue;
+                        if (island.IsHide()) {
+                            if ( chip.clip_ != null ) g.PopClip();
+                            continue;
+                        }
                         if (island.IsHideSea()) sea_ = true;
                     }
                     if (model.road_ == 0 && !apdat_.player_.CheckEventFlag(2)) sea_=true;
