@@ -148,6 +148,7 @@ public partial class AppData
                         suffix = 2;
                 }
                 int w = (StringEx.Length(value) + suffix) * (cellWidth + padding) - padding;
+                int startX = x;
                 // 右詰の場合は位置調整
                 if ((anchor & 2) != 0)
                 {
@@ -174,6 +175,7 @@ public partial class AppData
                 if (type == 0)
                 {
                         apdat_.resCom_.DrawSeb(g, x, y, seb, 12);
+                        x = startX;
                         w = (StringEx.Length(value) + 2) * (cellWidth + padding) - padding;
                         // 右詰の場合は位置調整
                         if ((anchor & 2) != 0)
@@ -233,14 +235,20 @@ public partial class AppData
                 byte[] ans = Base64.Decode(src);
                 Encrypter.Decode(ans, enc_key);
                 byte[] l_decrc_blockData = new byte[ans.Length - 8];
+                bool l_crcMatch = false;
                 for (int i = 0; i < 2; i++)
                 {
                         long l_encCrcSum = EncodeUtil.ByteAryToLong(ans, i == 1);
                         JSystem.Arraycopy(ans, 8, l_decrc_blockData, 0, l_decrc_blockData.Length);
                         if (CRC64.GetValue(l_decrc_blockData) == l_encCrcSum)
                         {
+                                l_crcMatch = true;
                                 break;
                         }
+                }
+                if (!l_crcMatch)
+                {
+                        return null;
                 }
                 return Compressor.Expand(l_decrc_blockData);
         }
@@ -429,7 +437,7 @@ public partial class AppData
                 // 装備
                 @is = new ByteArrayInputStream(sysSave_.bins[4]);
                 len = StreamUtil.ReadInt(@is);
-                for (int i = 0; i < equipList_.Length; i++)
+                for (int i = 0; i < len && i < equipList_.Length; i++)
                 {
                     equipList_[i].Add(StreamUtil.ReadByte(@is));
                 }
@@ -437,7 +445,7 @@ public partial class AppData
                 // 増改築
                 @is = new ByteArrayInputStream(sysSave_.bins[8]);
                 len = StreamUtil.ReadInt(@is);
-                for (int i = 0; i < rebuildList_.Length; i++)
+                for (int i = 0; i < len && i < rebuildList_.Length; i++)
                 {
                     rebuildList_[i].find_ = StreamUtil.ReadByte(@is);
                 }
@@ -467,7 +475,7 @@ public partial class AppData
                 @is = null;
                 @is = new ByteArrayInputStream(sysSave_.bins[10]);
                 len = StreamUtil.ReadInt(@is);
-                for (int i = 0; i < equipList_.Length; i++)
+                for (int i = 0; i < len && i < equipList_.Length; i++)
                 {
                     equipList_[i].strengthen_ = StreamUtil.ReadByte(@is);
                 }
