@@ -87,7 +87,7 @@ namespace form
 
 		/// <summary>
 		/// This form as a SubForm (null for other forms). Being named as its type, it lets
-		/// SubForm.18's "SubForm.apdat_" read this form's apdat_ while "SubForm.X" still names
+		/// SubForm.ChipInfoOpenRoad's "SubForm.apdat_" read this form's apdat_ while "SubForm.X" still names
 		/// the statics of SubForm.
 		/// </summary>
 		internal SubForm SubForm

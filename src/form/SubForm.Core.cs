@@ -245,7 +245,7 @@ namespace form
 		// Battle.
 		internal BattleCommand command_;
 
-		// Worker thread (Run in SubForm.23) and what it brings back.
+		// Worker thread (Run in SubForm.DrawHelpers) and what it brings back.
 		internal JThread th_;
 		internal bool downloadResult_;
 		internal byte[] receiveData_;

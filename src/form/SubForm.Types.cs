@@ -18,7 +18,7 @@ namespace form
 	public partial class SubForm : MyFormBase, JRunnable
 	{
 		/* ---------------------------------------------------------
-		 * NET RANKING (TYPE_TOTAL_RANK): Init and Pro are in SubForm.22
+		 * NET RANKING (TYPE_TOTAL_RANK): Init and Pro are in SubForm.NetForms
 		 * --------------------------------------------------------- */
 
 		// Rows of the ranking shown at once (ProTotalRank scrolls by 10).
@@ -238,7 +238,7 @@ namespace form
 		}
 
 		/* ---------------------------------------------------------
-		 * USER AGREEMENT (TYPE_USER_AGREEMENT): DrawUserAgreement is in SubForm.23
+		 * USER AGREEMENT (TYPE_USER_AGREEMENT): DrawUserAgreement is in SubForm.DrawHelpers
 		 * Entry 0 opens the terms in the browser, entry 1 agrees: result_ 1, and the form closes.
 		 * --------------------------------------------------------- */
 
@@ -281,13 +281,13 @@ namespace form
 		}
 	
 		/* ---------------------------------------------------------
-		 * HIGH SCORE (TYPE_HIGH_SCORE): Init and Pro are in SubForm.23
+		 * HIGH SCORE (TYPE_HIGH_SCORE): Init and Pro are in SubForm.DrawHelpers
 		 * The best clear point (sysSave_.lngs[0]) and its island (strs[0]), and the best money
 		 * (lngs[1], kept by Player.AddMoney) and its island (strs[1]); the ranking button
 		 * (touch 34, OnTouchEvent) sends the clear point and opens the net ranking.
 		 * --------------------------------------------------------- */
 
-		// Touch kind of the ranking button (SubForm.24's OnTouchEvent acts on it).
+		// Touch kind of the ranking button (SubForm.Touch's OnTouchEvent acts on it).
 		private const int TOUCH_RANKING = 34;
 
 		private void DrawHighScore(Graphics g)
