@@ -10,8 +10,8 @@ using Xunit;
 namespace tests
 {
 	/// <summary>
-	/// Exploring, areas, the world map, sailing, battles and capture, companions and masters
-	/// (issue 12), played on the game's forms with keys.
+	/// Exploring, areas, the world map, sailing, battles and capture, companions and masters,
+	/// played on the game's forms with keys.
 	/// </summary>
 	public class ExploreJobsTests
 	{
@@ -153,7 +153,7 @@ namespace tests
 		}
 
 		[Fact]
-		public void J22_ExploreACourseFromTheAreaChip()
+		public void ExploreACourseFromTheAreaChip()
 		{
 			AppData a = NewGame(40);
 			Area forest = a.areaList_[0];
@@ -212,7 +212,7 @@ namespace tests
 		}
 
 		[Fact]
-		public void J23_BreakAnAreaOfAnIslandNotLoadedLoadsItsMap()
+		public void BreakAnAreaOfAnIslandNotLoadedLoadsItsMap()
 		{
 			AppData a = GameFixture.NewGame();
 			FormManager.GetInstance().ChangeCurrentForm(a.frmGame_, false);
@@ -233,7 +233,7 @@ namespace tests
 		}
 
 		[Fact]
-		public void J24_InvestInAnIslandByHelicopter()
+		public void InvestInAnIslandByHelicopter()
 		{
 			AppData a = NewGame(1);
 			WorldMapAt(a, 1);
@@ -265,7 +265,7 @@ namespace tests
 		}
 
 		[Fact]
-		public void J24_ExploringTheMysteryIslandCostsTwoGold()
+		public void ExploringTheMysteryIslandCostsTwoGold()
 		{
 			AppData a = NewGame(1);
 			a.islandList_[2].hide_ = 1; // found
@@ -281,7 +281,7 @@ namespace tests
 		}
 
 		[Fact]
-		public void J25_SailToAnIslandMeetTheSeaAndArrive()
+		public void SailToAnIslandMeetTheSeaAndArrive()
 		{
 			AppData a = NewGame(40);
 			WorldMapAt(a, 1);
@@ -336,7 +336,7 @@ namespace tests
 		}
 
 		[Fact]
-		public void J26_WinningGivesExperienceAndLosingWipesOut()
+		public void WinningGivesExperienceAndLosingWipesOut()
 		{
 			AppData a = NewGame(5);
 			Enemy partner = (Enemy)a.player_.enemyBox_.ElementAt(0);
@@ -357,7 +357,7 @@ namespace tests
 		}
 
 		[Fact]
-		public void J27_CaptureIsForOrdinaryGroupsAndTheCaughtOneJoins()
+		public void CaptureIsForOrdinaryGroupsAndTheCaughtOneJoins()
 		{
 			AppData a = NewGame(1);
 			// The net in an event battle (the pirates) is refused; in an ordinary one it is thrown.
@@ -394,7 +394,7 @@ namespace tests
 		}
 
 		[Fact]
-		public void J28_SwappedBattleMembersHoldInTheNextBattle()
+		public void SwappedBattleMembersHoldInTheNextBattle()
 		{
 			AppData a = NewGame(1);
 			Enemy second = a.enemyList_[6].GetInitEnemy(1);
@@ -417,7 +417,7 @@ namespace tests
 		}
 
 		[Fact]
-		public void J29_CompanionStatusItemAndParting()
+		public void CompanionStatusItemAndParting()
 		{
 			AppData a = NewGame(1);
 			for (int i = 0; i < 3; i++)
@@ -475,7 +475,7 @@ namespace tests
 		}
 
 		[Fact]
-		public void J30_SecretSpellGoesOutByMailAndComesBack()
+		public void SecretSpellGoesOutByMailAndComesBack()
 		{
 			AppData a = NewGame(1);
 			SubForm masters = SubForm.CreateMasterList(0);

@@ -116,13 +116,13 @@ namespace tests
 		}
 
 		/// <summary>
-		/// J31: the info menu's five rows open island info (61), income and expense (60), the
+		/// The info menu's five rows open island info (61), income and expense (60), the
 		/// battle encyclopedia (41), the rebuild encyclopedia (62) and the trophies (59). An empty
 		/// trophy list closes at once; a won trophy is listed. A rebuild hint takes 5 medals and
 		/// shows the condition; with fewer medals the shortage dialog comes instead.
 		/// </summary>
 		[Fact]
-		public void J31_InfoScreensShowWhatIsReachedAndAHintCostsFiveMedals()
+		public void InfoScreensShowWhatIsReachedAndAHintCostsFiveMedals()
 		{
 			AppData a = Island();
 			int[] types = { TYPE_MY_ISLAND_INFO, TYPE_MONEY_TABLE, 41, TYPE_REBUILD_PICTURE_BOOK };
@@ -247,12 +247,12 @@ namespace tests
 		}
 
 		/// <summary>
-		/// J37: the title's high score (87) shows the best clear point and the best money
+		/// The title's high score (87) shows the best clear point and the best money
 		/// (Player.AddMoney keeps it); its ranking button sends the score and shows the server's
 		/// list, or "通信に失敗しました" while the server is down.
 		/// </summary>
 		[Fact]
-		public void J37_HighScoreShowsTheBestMoneyAndTheRankingOrItsFailure()
+		public void HighScoreShowsTheBestMoneyAndTheRankingOrItsFailure()
 		{
 			AppData a = GameFixture.NewGame();
 			FormManager fm = FormManager.GetInstance();
@@ -297,11 +297,11 @@ namespace tests
 		}
 
 		/// <summary>
-		/// J32: System → 購入履歴 opens the history (BillingForm 5): no paid medals, the medals spent
+		/// System → 購入履歴 opens the history (BillingForm 5): no paid medals, the medals spent
 		/// in the game listed; its 詳細 key hands the store's log to the device's dialog.
 		/// </summary>
 		[Fact]
-		public void J32_PurchaseHistoryListsTheMedalsSpentAndNothingBought()
+		public void PurchaseHistoryListsTheMedalsSpentAndNothingBought()
 		{
 			AppData a = Island();
 			int gold = Gold(a);
@@ -322,11 +322,11 @@ namespace tests
 		}
 
 		/// <summary>
-		/// J39: the title's 広告を消す button opens the ad-off purchase (BillingForm 4); the store
+		/// The title's 広告を消す button opens the ad-off purchase (BillingForm 4); the store
 		/// sells nothing, so the purchase ends unbought and the ads stay on.
 		/// </summary>
 		[Fact]
-		public void J39_TitleAdOffButtonEndsUnboughtAndTheAdsStay()
+		public void TitleAdOffButtonEndsUnboughtAndTheAdsStay()
 		{
 			AppData a = GameFixture.Boot();
 			FormManager fm = FormManager.GetInstance();
@@ -347,12 +347,12 @@ namespace tests
 		}
 
 		/// <summary>
-		/// J34: 行動 → ﾒﾝﾊﾞｰｽﾞ opens the members screen over a save; an app the device lacks opens
+		/// 行動 → ﾒﾝﾊﾞｰｽﾞ opens the members screen over a save; an app the device lacks opens
 		/// its store page and gives nothing. A bonus that arrives asks for the install-bonus
 		/// notice (sysSave_.ints[28]), which the save writes; the notice (84) clears it.
 		/// </summary>
 		[Fact]
-		public void J34_MembersOpenTheStoreAndABonusBringsTheNotice()
+		public void MembersOpenTheStoreAndABonusBringsTheNotice()
 		{
 			AppData a = Island();
 			Install ins = a.installList_[0];
@@ -397,11 +397,11 @@ namespace tests
 		}
 
 		/// <summary>
-		/// J35: the main menu's ボーナス shows the offer wall through the device; back on the island
+		/// The main menu's ボーナス shows the offer wall through the device; back on the island
 		/// its balance is asked for, and with none reported no medal is given.
 		/// </summary>
 		[Fact]
-		public void J35_BonusMenuShowsTheOfferWallAndGivesNothingWithoutABalance()
+		public void BonusMenuShowsTheOfferWallAndGivesNothingWithoutABalance()
 		{
 			AppData a = Island();
 			int gold = Gold(a);
@@ -418,11 +418,11 @@ namespace tests
 		}
 
 		/// <summary>
-		/// J40: the System menu's サイト key opens the site and How to play's 注意事項 key the notes,
+		/// The System menu's サイト key opens the site and How to play's 注意事項 key the notes,
 		/// at the addresses the code builds.
 		/// </summary>
 		[Fact]
-		public void J40_SiteAndNotesKeysOpenTheirAddresses()
+		public void SiteAndNotesKeysOpenTheirAddresses()
 		{
 			AppData a = Island();
 			FormManager.GetInstance().Push(new SubForm(3, 0, 0));

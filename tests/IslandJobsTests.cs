@@ -11,7 +11,7 @@ using Xunit;
 namespace tests
 {
 	/// <summary>
-	/// The home island's jobs (issue 10) played on GameForm with keys: build, road, demolish,
+	/// The home island's jobs played on GameForm with keys: build, road, demolish,
 	/// replace, chip info and rebuild, time and islanders, the play bonus and the ending.
 	/// </summary>
 	public class IslandJobsTests
@@ -111,12 +111,12 @@ namespace tests
 		}
 
 		/// <summary>
-		/// J9: a house on a free cell costs its WOOD and one from the limited stock; the same cell,
+		/// A house on a free cell costs its WOOD and one from the limited stock; the same cell,
 		/// now taken, is refused; with too little WOOD the popup shows and nothing is built; a
 		/// homeless companion moves into a new companion house.
 		/// </summary>
 		[Fact]
-		public void J9_BuildCostsWoodAndStockAndRefusesTakenCellsAndShortWood()
+		public void BuildCostsWoodAndStockAndRefusesTakenCellsAndShortWood()
 		{
 			AppData a = Island();
 			GameForm gf = a.frmGame_;
@@ -154,9 +154,9 @@ namespace tests
 			Assert.Equal(pet.id_, a.player_.GetHomeMap().mapchips_[pet.homeY_][pet.homeX_].building_.humanHouseID_);
 		}
 
-		/// <summary>J10: a road stroke from a start to an end cell costs GetBuildRoadPrice in WOOD and lays road.</summary>
+		/// <summary>A road stroke from a start to an end cell costs GetBuildRoadPrice in WOOD and lays road.</summary>
 		[Fact]
-		public void J10_RoadStrokeCostsItsPriceAndLaysRoadCells()
+		public void RoadStrokeCostsItsPriceAndLaysRoadCells()
 		{
 			AppData a = Island();
 			GameForm gf = a.frmGame_;
@@ -179,11 +179,11 @@ namespace tests
 		}
 
 		/// <summary>
-		/// J11: demolishing leaves a cleared lot and puts a limited building back in stock; WOOD
+		/// Demolishing leaves a cleared lot and puts a limited building back in stock; WOOD
 		/// comes back (half the cost) only with the recycling survival skill (place 11).
 		/// </summary>
 		[Fact]
-		public void J11_DemolishClearsTheCellAndRefundsHalfOnlyWithRecycling()
+		public void DemolishClearsTheCellAndRefundsHalfOnlyWithRecycling()
 		{
 			AppData a = Island();
 			GameForm gf = a.frmGame_;
@@ -207,11 +207,11 @@ namespace tests
 		}
 
 		/// <summary>
-		/// J12: with the crane (place 13) a building moves onto a cleared lot for 20 WOOD; the two
+		/// With the crane (place 13) a building moves onto a cleared lot for 20 WOOD; the two
 		/// cells swap models, build history and harvest. A building is no destination.
 		/// </summary>
 		[Fact]
-		public void J12_ReplaceSwapsABuildingWithALotForTwentyWood()
+		public void ReplaceSwapsABuildingWithALotForTwentyWood()
 		{
 			AppData a = Island();
 			GameForm gf = a.frmGame_;
@@ -245,12 +245,12 @@ namespace tests
 		}
 
 		/// <summary>
-		/// J13: after a demolition next to it the house by the flowers can be rebuilt: firing on it
+		/// After a demolition next to it the house by the flowers can be rebuilt: firing on it
 		/// opens the chip info (53), whose rebuild turns it into the big house; the master's house
 		/// opens its own form (65).
 		/// </summary>
 		[Fact]
-		public void J13_ChipInfoRebuildTurnsTheHouseIntoItsTarget()
+		public void ChipInfoRebuildTurnsTheHouseIntoItsTarget()
 		{
 			AppData a = Island();
 			GameForm gf = a.frmGame_;
@@ -326,9 +326,9 @@ namespace tests
 			Assert.True(x != islander.x_ || y != islander.y_);
 		}
 
-		/// <summary>J33: at GameForm's second frame with play bonus medals waiting, type 29 then 30 add them to GOLD and save.</summary>
+		/// <summary>At GameForm's second frame with play bonus medals waiting, type 29 then 30 add them to GOLD and save.</summary>
 		[Fact]
-		public void J33_PlayBonusAddsTheWaitingMedalsAndSaves()
+		public void PlayBonusAddsTheWaitingMedalsAndSaves()
 		{
 			AppData a = Island();
 			typeof(GameForm).GetField("playBonusCheck_", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
@@ -350,11 +350,11 @@ namespace tests
 		}
 
 		/// <summary>
-		/// J36: in year 6, month 4 from 7:00 the clear point form (10) comes; closing it keeps the
+		/// In year 6, month 4 from 7:00 the clear point form (10) comes; closing it keeps the
 		/// high score, sets the ending flag and writes the carry-over data.
 		/// </summary>
 		[Fact]
-		public void J36_TheEndingScoresAndWritesTheCarryOver()
+		public void TheEndingScoresAndWritesTheCarryOver()
 		{
 			AppData a = Island();
 			a.sysSave_.lngs[0] = 0;

@@ -93,7 +93,7 @@ namespace tests
 		/// 39) comes up and its find, the 旅行代理店 chip, is added.
 		/// </summary>
 		[Fact]
-		public void J14_ResearchTakesWoodAndFinishesWithItsFind()
+		public void ResearchTakesWoodAndFinishesWithItsFind()
 		{
 			AppData a = OpenMenu();
 			try
@@ -156,7 +156,7 @@ namespace tests
 		/// 木の棒 gives its sale price (50 / 20).
 		/// </summary>
 		[Fact]
-		public void J15_ItemShopBuysSellsAndExchangesMedalsOnAShortfall()
+		public void ItemShopBuysSellsAndExchangesMedalsOnAShortfall()
 		{
 			AppData a = OpenMenu();
 			try
@@ -203,7 +203,7 @@ namespace tests
 		/// level 0: 3) and raises its level, which frees a slot (2 to 1).
 		/// </summary>
 		[Fact]
-		public void J16_SmithTakesGoldAndRaisesTheLevel()
+		public void SmithTakesGoldAndRaisesTheLevel()
 		{
 			AppData a = OpenMenu();
 			try
@@ -233,7 +233,7 @@ namespace tests
 		/// (to the captured list), an equipment or a consumable, exactly one.
 		/// </summary>
 		[Fact]
-		public void J17_AgencyDrawTakesItsCostAndAddsOne()
+		public void AgencyDrawTakesItsCostAndAddsOne()
 		{
 			AppData a = OpenMenu();
 			try
@@ -278,7 +278,7 @@ namespace tests
 		/// into points at 3 each: 4 medals for 12.
 		/// </summary>
 		[Fact]
-		public void J18_ExchangeBuysNoMedalsUnpaidAndTurnsMedalsIntoPoints()
+		public void ExchangeBuysNoMedalsUnpaidAndTurnsMedalsIntoPoints()
 		{
 			AppData a = OpenMenu();
 			try
@@ -318,7 +318,7 @@ namespace tests
 		/// companion heals it and takes one.
 		/// </summary>
 		[Fact]
-		public void J19_ConsumableCreateTakesItsCostAndUseHeals()
+		public void ConsumableCreateTakesItsCostAndUseHeals()
 		{
 			AppData a = OpenMenu();
 			try
@@ -357,7 +357,7 @@ namespace tests
 		/// (HP+10); equipping it (strengthened to one slot) raises the companion's HP.
 		/// </summary>
 		[Fact]
-		public void J20_SynthesisMakesTheResultAndEquippingRaisesParameters()
+		public void SynthesisMakesTheResultAndEquippingRaisesParameters()
 		{
 			AppData a = OpenMenu();
 			try
@@ -399,7 +399,7 @@ namespace tests
 		/// the level by one.
 		/// </summary>
 		[Fact]
-		public void J21_SurvivalLevelUpTakesItsPointsAndRaisesTheLevel()
+		public void SurvivalLevelUpTakesItsPointsAndRaisesTheLevel()
 		{
 			AppData a = OpenMenu();
 			try

@@ -11,7 +11,7 @@ using Xunit;
 namespace tests
 {
 	/// <summary>
-	/// The title's jobs (issue 9) played through the forms with keys: a later boot, a new game,
+	/// The title's jobs played through the forms with keys: a later boot, a new game,
 	/// save, continue, delete, settings, how to play, quit, and the carry-over to the next game.
 	/// </summary>
 	public class TitleJobsTests
@@ -105,7 +105,7 @@ namespace tests
 
 		/// <summary>A later start runs the boot form again over the kept system save: it counts the start and keeps the slots.</summary>
 		[Fact]
-		public void J1_ALaterBootKeepsTheSystemSaveAndCountsTheStart()
+		public void ALaterBootKeepsTheSystemSaveAndCountsTheStart()
 		{
 			AppData a = FreshTitle();
 			a.sysSave_.ints[AppData.INT_SYS_SAVE + 1] = AppData.PackSaveTime(2, 5, 3600);
@@ -137,7 +137,7 @@ namespace tests
 		/// keeps the name, an empty one is taken as typed.
 		/// </summary>
 		[Fact]
-		public void J3_TheNewGameFormStartsTheIslandWithTheTypedNamesAndTheChosenCompanion()
+		public void TheNewGameFormStartsTheIslandWithTheTypedNamesAndTheChosenCompanion()
 		{
 			AppData a = FreshTitle();
 			a.equipList_[4].strengthen_ = 2; // strengthened in an earlier game of this run
@@ -189,7 +189,7 @@ namespace tests
 
 		/// <summary>Soft key 7 on the island saves the game; the title's slot then shows its island, money and time.</summary>
 		[Fact]
-		public void J5_SaveFromTheIslandWritesTheSlotAndTheTitleShowsIt()
+		public void SaveFromTheIslandWritesTheSlotAndTheTitleShowsIt()
 		{
 			AppData a = GameFixture.NewGame();
 			a.SaveSystem();
@@ -221,7 +221,7 @@ namespace tests
 		/// of the save; the suspend row brings back those of the auto save made at 8:00.
 		/// </summary>
 		[Fact]
-		public void J4_ContinueRestoresTheSavedGameAndTheSuspendRowTheAutoSave()
+		public void ContinueRestoresTheSavedGameAndTheSuspendRowTheAutoSave()
 		{
 			AppData a = GameFixture.NewGame();
 			a.SaveSystem();
@@ -278,7 +278,7 @@ namespace tests
 
 		/// <summary>削除する, confirmed, empties the slot, also in the system save read back after a restart.</summary>
 		[Fact]
-		public void J6_DeleteEmptiesTheSlotForGood()
+		public void DeleteEmptiesTheSlotForGood()
 		{
 			AppData a = GameFixture.NewGame();
 			a.SaveGame(false);
@@ -338,7 +338,7 @@ namespace tests
 		/// save; the speed stays locked until the unlock flag is on.
 		/// </summary>
 		[Fact]
-		public void J2_SettingsChangeAndAreKeptTheSpeedOnlyOnceUnlocked()
+		public void SettingsChangeAndAreKeptTheSpeedOnlyOnceUnlocked()
 		{
 			AppData a = GameFixture.NewGame();
 			SubForm config = OpenSystemEntry(a, 2); // 設定変更
@@ -380,7 +380,7 @@ namespace tests
 
 		/// <summary>How to play: RIGHT turns to the next page, LEFT from the first wraps to the last.</summary>
 		[Fact]
-		public void J8_HowToPlayPagesTurnAndWrap()
+		public void HowToPlayPagesTurnAndWrap()
 		{
 			AppData a = GameFixture.NewGame();
 			SubForm help = OpenSystemEntry(a, 3); // 遊び方
@@ -396,7 +396,7 @@ namespace tests
 
 		/// <summary>System, ｹﾞｰﾑ終了, はい ends the program: the form stack empties.</summary>
 		[Fact]
-		public void J7_QuitFromTheSystemMenuEndsTheProgram()
+		public void QuitFromTheSystemMenuEndsTheProgram()
 		{
 			AppData a = GameFixture.NewGame();
 			try
@@ -420,7 +420,7 @@ namespace tests
 		/// mode, its battles meet stronger enemies.
 		/// </summary>
 		[Fact]
-		public void J3_ANewGameWithTheCarryOverOfTheEndingTakesItsCompanionsAndHardMode()
+		public void ANewGameWithTheCarryOverOfTheEndingTakesItsCompanionsAndHardMode()
 		{
 			AppData a = GameFixture.NewGame();
 			a.SaveSystem();
