@@ -630,8 +630,8 @@ namespace data
 
 		public bool IsDead()
 		{
-			// Dead means HP at or below zero. PARAM_HP_MAX is used here as 0.
-			return battleHP_ <= PARAM_HP_MAX;
+			// Dead means HP at or below zero.
+			return battleHP_ <= 0;
 		}
 
 		public bool IsMainForce()
@@ -661,7 +661,7 @@ namespace data
 
 		public void SetFlash(bool flash)
 		{
-			if (flash && workFlash_ <= PARAM_HP_MAX)
+			if (flash && workFlash_ <= 0)
 			{
 				workFlash_ = 2;
 			}
@@ -702,9 +702,9 @@ namespace data
 			flash = flash || 0 < workFlash_;
 
 			workFlash_--;
-			if (workFlash_ < PARAM_HP_MAX)
+			if (workFlash_ < 0)
 			{
-				workFlash_ = PARAM_HP_MAX;
+				workFlash_ = 0;
 			}
 
 			// The shadow sprites are taken once from animation 0 and shared by all instances. They
@@ -712,13 +712,13 @@ namespace data
 			if (shadowSp_ == null)
 			{
 				// SEBの数だけ用意する
-				Seb seb_ = apdat_.resEnemy_.seb[PARAM_HP_MAX];
+				Seb seb_ = apdat_.resEnemy_.seb[0];
 				shadowSp_ = new int[seb_.GetMaxFrame()][];
-				for (int i = PARAM_HP_MAX; i < shadowSp_.Length; i++)
+				for (int i = 0; i < shadowSp_.Length; i++)
 				{
-					int[] newSp = seb_.GetSprite(i, PARAM_HP_MAX);
+					int[] newSp = seb_.GetSprite(i, 0);
 					shadowSp_[i] = new int[newSp.Length];
-					JSystem.Arraycopy(newSp, PARAM_HP_MAX, shadowSp_[i], PARAM_HP_MAX, newSp.Length);
+					JSystem.Arraycopy(newSp, 0, shadowSp_[i], 0, newSp.Length);
 				}
 			}
 
@@ -747,7 +747,7 @@ namespace data
 							// 投網
 							if (parts[1] == -99)
 							{
-								int ox = PARAM_HP_MAX, oy = PARAM_HP_MAX;
+								int ox = 0, oy = 0;
 								if (size_ == 1)
 								{
 									ox = -4;
@@ -759,7 +759,7 @@ namespace data
 									oy = -16;
 								}
 
-								Image img = apdat_.resCom_.img[apdat_.resCom_.seb[44].GetSprite(PARAM_HP_MAX, PARAM_HP_MAX)[1]];
+								Image img = apdat_.resCom_.img[apdat_.resCom_.seb[44].GetSprite(0, 0)[1]];
 								int py = parts[3];
 								// A source y of 120 or more marks a mirrored part. Exactly 120
 								// reads from y 60 (DRAW_H), and anything higher reads from y 0. A
@@ -773,10 +773,10 @@ namespace data
 									}
 									else
 									{
-										py = PARAM_HP_MAX;
+										py = 0;
 									}
 								}
-								else if (parts[8] != PARAM_HP_MAX)
+								else if (parts[8] != 0)
 								{
 									reverse = true;
 								}
@@ -787,7 +787,7 @@ namespace data
 								g.DrawImage(img, (x + parts[6] + ox), (y + parts[7] + oy), parts[2], py, parts[4], parts[5]);
 								if (reverse)
 								{
-									g.SetFlipMode(PARAM_HP_MAX);
+									g.SetFlipMode(0);
 								}
 							}
 						}
@@ -798,7 +798,7 @@ namespace data
 					// 横長フレーム
 					if (300 <= parts[1])
 					{
-						int ox = PARAM_HP_MAX, oy = PARAM_HP_MAX;
+						int ox = 0, oy = 0;
 						if (size_ == 1)
 						{
 							ox = -4;
@@ -828,7 +828,7 @@ namespace data
 								int[] shadowParts = shadowSp_[size_ + 1];
 
 								int xx = (parts[6] + 40)*2;
-								int add = PARAM_HP_MAX;
+								int add = 0;
 
 								g.DrawScaledImage(apdat_.resEnemy_.img[shadowParts[1]], (x + xx - shadowParts[4]), (y + add),
 								                  shadowParts[4]*2, shadowParts[5]*2, shadowParts[2], shadowParts[3], shadowParts[4], shadowParts[5]);
@@ -850,10 +850,10 @@ namespace data
 								}
 								else
 								{
-									py = PARAM_HP_MAX;
+									py = 0;
 								}
 							}
-							else if (parts[8] != PARAM_HP_MAX)
+							else if (parts[8] != 0)
 							{
 								reverse = true;
 							}
@@ -868,7 +868,7 @@ namespace data
 							                  (parts[5]*2), parts[2], py, parts[4], parts[5]);
 							if (reverse)
 							{
-								g.SetFlipMode(PARAM_HP_MAX);
+								g.SetFlipMode(0);
 								x -= parts[4];
 							}
 
@@ -886,7 +886,7 @@ namespace data
 								int[] shadowParts = shadowSp_[size_ + 1];
 
 								int xx = parts[6] + 40;
-								int yy = battle ? parts[7] + DRAW_H : PARAM_HP_MAX;
+								int yy = battle ? parts[7] + DRAW_H : 0;
 
 								g.DrawImage(apdat_.resEnemy_.img[shadowParts[1]], (x + xx - shadowParts[4]/2), (y + yy), shadowParts[2],
 								            shadowParts[3], shadowParts[4], shadowParts[5]);
@@ -908,10 +908,10 @@ namespace data
 								}
 								else
 								{
-									py = PARAM_HP_MAX;
+									py = 0;
 								}
 							}
-							else if (parts[8] != PARAM_HP_MAX)
+							else if (parts[8] != 0)
 							{
 								reverse = true;
 							}
@@ -922,7 +922,7 @@ namespace data
 							g.DrawImage(argb[imgID_], (x + parts[6]), (y + parts[7] + height + 1), parts[2], py, parts[4], parts[5]);
 							if (reverse)
 							{
-								g.SetFlipMode(PARAM_HP_MAX);
+								g.SetFlipMode(0);
 							}
 
 							if (flash)
@@ -941,7 +941,7 @@ namespace data
 			{
 				if (reverse)
 				{
-					g.SetFlipMode(PARAM_HP_MAX);
+					g.SetFlipMode(0);
 				}
 			}
 		}
@@ -1071,7 +1071,7 @@ namespace data
 
 		public void Reset()
 		{
-			workFrame_ = PARAM_HP_MAX;
+			workFrame_ = 0;
 		}
 
 		public bool IsLifeMax()
@@ -1094,7 +1094,7 @@ namespace data
 
 		public int GetParam(int type, bool equip)
 		{
-			int param = PARAM_HP_MAX;
+			int param = 0;
 
 			// 賢さ
 			if (type != PARAM_WISE)
@@ -1112,7 +1112,7 @@ namespace data
 				// The personality adds a flat amount to wisdom rather than a percent, and the
 				// total is capped at 99. Equipment is added after the cap, so the equipped value
 				// can exceed 99.
-				if (PARAM_HP_MAX < r)
+				if (0 < r)
 				{
 					param += r;
 				}
@@ -1177,19 +1177,18 @@ namespace data
 			if (type == PARAM_WISE)
 			{
 				addWise_ = val;
-				// Added values never go below 0. PARAM_HP_MAX is 0 and is used throughout this
-				// class as a zero constant.
-				if (addWise_ < PARAM_HP_MAX)
+				// Added values never go below 0.
+				if (addWise_ < 0)
 				{
-					addWise_ = PARAM_HP_MAX;
+					addWise_ = 0;
 				}
 				return;
 			}
 
 			addParam_[type] = val;
-			if (addParam_[type] < PARAM_HP_MAX)
+			if (addParam_[type] < 0)
 			{
-				addParam_[type] = PARAM_HP_MAX;
+				addParam_[type] = 0;
 			}
 		}
 
@@ -1207,17 +1206,17 @@ namespace data
 			if (type == PARAM_WISE)
 			{
 				addWise_ += val;
-				if (addWise_ < PARAM_HP_MAX)
+				if (addWise_ < 0)
 				{
-					addWise_ = PARAM_HP_MAX;
+					addWise_ = 0;
 				}
 				return;
 			}
 
 			addParam_[type] += val;
-			if (addParam_[type] < PARAM_HP_MAX)
+			if (addParam_[type] < 0)
 			{
-				addParam_[type] = PARAM_HP_MAX;
+				addParam_[type] = 0;
 			}
 		}
 
@@ -1248,7 +1247,7 @@ namespace data
 				// A random column is drawn, zero-weight columns are redrawn, and the column is
 				// kept with a chance set by its weight. The result is the racial level.
 				int line = AppData.GetRandInt(backBone[no].Length);
-				if (backBone[no][line] <= PARAM_HP_MAX)
+				if (backBone[no][line] <= 0)
 				{
 					continue;
 				}
@@ -1277,7 +1276,7 @@ namespace data
 				// At the limit, experience is pinned to the current level's threshold and no gain
 				// is reported.
 				exp_ = GetLvExp(Lv_);
-				return PARAM_HP_MAX;
+				return 0;
 
 				// Lv99
 			}
@@ -1285,7 +1284,7 @@ namespace data
 			{
 				exp_ = GetLvExp(LV_MAX);
 				Lv_ = LV_MAX;
-				return PARAM_HP_MAX;
+				return 0;
 			}
 
 			// The add is applied, but the next check replaces exp_ with workExp_/100. Callers
@@ -1306,7 +1305,7 @@ namespace data
 			// recomputed for the new level, and the number of levels gained is returned.
 			int toLv = GetExpLv();
 			int gapLv = toLv - Lv_;
-			if (PARAM_HP_MAX < gapLv)
+			if (0 < gapLv)
 			{
 				Lv_ = toLv;
 				AdjustParam(Lv_);
@@ -1314,7 +1313,7 @@ namespace data
 				return gapLv;
 			}
 
-			return PARAM_HP_MAX;
+			return 0;
 		}
 
 		private int GetExpLv()
@@ -1355,7 +1354,7 @@ namespace data
 				// This loop only ends through a level change. A level limit makes AddExp return 0
 				// every time.
 				workExp_ += 500;
-				if (AddExp(1) != PARAM_HP_MAX)
+				if (AddExp(1) != 0)
 				{
 					break;
 				}
@@ -1377,7 +1376,7 @@ namespace data
 			workExp_ = exp_*100;
 			workExp_ += exp*100;
 
-			return AddExp(1) != PARAM_HP_MAX;
+			return AddExp(1) != 0;
 		}
 
 		public void AdjustParam(int lv)
@@ -1396,7 +1395,7 @@ namespace data
 					int minVal = originParam[minI];
 					int maxVal = defParam_[maxI];
 
-					int personalityType = PARAM_WISE;
+					int personalityType = -1;
 					if (i == PARAM_HP_LIMIT)
 					{
 						personalityType = PERSONALITY_TYPE_NONE;
@@ -1425,7 +1424,7 @@ namespace data
 					// A positive ratio scales the Lv99 value as a percent. For example, 110 turns
 					// 200 into 220.
 					int personalityRatio = GetPersonalityRatio(personalityType);
-					if (personalityType != PARAM_WISE && PARAM_HP_MAX < personalityRatio)
+					if (personalityType != -1 && 0 < personalityRatio)
 					{
 						maxVal = (maxVal*personalityRatio)/100;
 					}
@@ -1441,12 +1440,12 @@ namespace data
 							// full window's worth.
 							int lvParam = (racialLv_ + 1)*3;
 							int lvUpVal = (maxVal*lvParam)/100;
-							if (lvUpVal <= PARAM_HP_MAX)
+							if (lvUpVal <= 0)
 							{
 								lvUpVal = 1;
 							}
 
-							int sub = PARAM_HP_MAX;
+							int sub = 0;
 							for (int j = a.growStart_; j < a.growEnd_ && j <= lv; j++)
 							{
 								sub += lvUpVal;
@@ -1525,7 +1524,7 @@ namespace data
 
 		public int GetEquipSlot(int changeIndex)
 		{
-			int slotNum = PARAM_HP_MAX;
+			int slotNum = 0;
 
 			for (int i = 0; i < equip_.Size(); i++)
 			{
@@ -1574,7 +1573,7 @@ namespace data
 
 			// Equipping needs at least one owned copy and consumes one. RemoveEquip and Goodbay
 			// return it.
-			if (equip.GetNum() <= PARAM_HP_MAX)
+			if (equip.GetNum() <= 0)
 			{
 				return false;
 			}
@@ -1588,12 +1587,12 @@ namespace data
 
 		public void RemoveEquip(int removeIndex)
 		{
-			if (PARAM_HP_MAX <= removeIndex && removeIndex < equip_.Size())
+			if (0 <= removeIndex && removeIndex < equip_.Size())
 			{
 				int id = ((JInteger) equip_.ElementAt(removeIndex)).IntValue();
 
 				// スキルを削除
-				for (int i = skill_.Size() - 1; PARAM_HP_MAX <= i; i--)
+				for (int i = skill_.Size() - 1; 0 <= i; i--)
 				{
 					int[] al = (int[]) skill_.ElementAt(i);
 					if (id == al[SKILL_EQUIP])
@@ -1734,13 +1733,13 @@ namespace data
 
 		public int SubAttackAttribute(int giveAtt)
 		{
-			int sub = PARAM_HP_MAX;
+			int sub = 0;
 			for (int i = 0; i < equip_.Size(); i++)
 			{
 				int id = ((JInteger) equip_.ElementAt(i)).IntValue();
 				Equip e = apdat_.equipList_[id];
 				// attSub_ is {attribute, amount}. The amounts from all matching items are summed.
-				if (PARAM_HP_MAX < e.attSub_.Length && e.attSub_[PARAM_HP_MAX] == giveAtt)
+				if (0 < e.attSub_.Length && e.attSub_[0] == giveAtt)
 				{
 					sub += e.attSub_[1];
 				}
@@ -1752,7 +1751,7 @@ namespace data
 		{
 			apdat_.resCom_.DrawSeb(g, x, y, 78, attribute_); // 属性アイコン
 			g.SetColor(colorTable_[attribute_]);
-			g.DrawText(attributeStrList_[attribute_], (x + PARAM_WORK_LIMIT), y, limitWidth, 0);
+			g.DrawText(attributeStrList_[attribute_], (x + 11), y, limitWidth, 0);
 		}
 
 		public void DrawAttribute(Graphics g, int x, int y)
@@ -1762,7 +1761,7 @@ namespace data
 
 		public void Goodbay()
 		{
-			for (int i = equip_.Size() - 1; PARAM_HP_MAX <= i; i--)
+			for (int i = equip_.Size() - 1; 0 <= i; i--)
 			{
 				int id = ((JInteger) equip_.ElementAt(i)).IntValue();
 				apdat_.equipList_[id].Add(1);
@@ -1798,7 +1797,7 @@ namespace data
 			}
 
 			// 確認
-			for (int i = PARAM_HP_MAX; i < skill_.Size(); i++)
+			for (int i = 0; i < skill_.Size(); i++)
 			{
 				int[] al = (int[]) skill_.ElementAt(i);
 				// Duplicate skill ids are rejected, so an equipment skill already learned is not
@@ -1812,7 +1811,7 @@ namespace data
 			// 一見レベルの時に初めて習得したスキルの初期化
 			if (find)
 			{
-				skill.find_ = PARAM_HP_MAX;
+				skill.find_ = 0;
 			}
 
 			skill_.AddElement(new int[] {skill.id_, itemIndex});
@@ -1837,7 +1836,7 @@ namespace data
 				return false;
 			}
 
-			for (int i = PARAM_HP_MAX; i < skill_.Size(); i++)
+			for (int i = 0; i < skill_.Size(); i++)
 			{
 				int[] sk = (int[]) skill_.ElementAt(i);
 				if (sk[SKILL_ID] == targetSkill.id_)
@@ -1851,12 +1850,12 @@ namespace data
 
 		public bool IsFind()
 		{
-			return lastFindIsland_ != -1 || lastFindArea_ != -1 || isCapture_ == PARAM_HP_MAX || otherFind_ == PARAM_HP_MAX;
+			return lastFindIsland_ != -1 || lastFindArea_ != -1 || isCapture_ == 0 || otherFind_ == 0;
 		}
 
 		public int GetParamRank(int type)
 		{
-			int param = PARAM_HP_MAX;
+			int param = 0;
 			if (type == PARAM_RANK_EXP)
 			{
 				param = exp_;
@@ -1887,7 +1886,7 @@ namespace data
 			}
 
 			// そもそもパラメータが0だった場合は無視する
-			if (param == PARAM_HP_MAX)
+			if (param == 0)
 			{
 				return 0;
 			}
@@ -1896,7 +1895,7 @@ namespace data
 			// The rank is the first threshold the value falls below, plus 1, so it runs from 1 to
 			// 5. For example, an HP limit of 700 is below 820 but not 620, which gives rank 3. A
 			// zero value gives 0.
-			for (int i = PARAM_HP_MAX; i < paramRankList_[type].Length; i++)
+			for (int i = 0; i < paramRankList_[type].Length; i++)
 			{
 				if (param < paramRankList_[type][i])
 				{
@@ -1940,7 +1939,7 @@ namespace data
 
 			// 全補正値
 			int percent = 100;
-			int i2 = PARAM_HP_MAX;
+			int i2 = 0;
 
 			// 種族補正をかける
 			i2 = e.racialLv_*AppData.GetRand(10, 15);
@@ -1987,7 +1986,7 @@ namespace data
 			}
 
 			// Discovery records are updated on this template entry, not on the new instance e.
-			otherFind_ = PARAM_HP_MAX;
+			otherFind_ = 0;
 
 			// とりあえず、
 			if (lastFindLv_ < e.Lv_)
@@ -2013,10 +2012,10 @@ namespace data
 				// The skill list depends on the species' skill type and this racial level. Entries
 				// are {minLv, skillId}. Lookup errors are logged and skipped.
 				int[][] list = apdat_.skillGroup_[apdat_.enemyList_[id_].skillType_].list_[racialLv_];
-				int minLv_ = PARAM_HP_MAX;
+				int minLv_ = 0;
 				int skl_ = 1;
 
-				for (int i = PARAM_HP_MAX; i < list.Length; i++)
+				for (int i = 0; i < list.Length; i++)
 				{
 					int[] findList = list[i];
 					if (findList[minLv_] <= Lv_)
@@ -2034,10 +2033,10 @@ namespace data
 
 		public void FindSkill()
 		{
-			for (int i = PARAM_HP_MAX; i < skill_.Size(); i++)
+			for (int i = 0; i < skill_.Size(); i++)
 			{
 				int[] al = (int[]) skill_.ElementAt(i);
-				apdat_.skillList_[al[SKILL_ID]].find_ = PARAM_HP_MAX;
+				apdat_.skillList_[al[SKILL_ID]].find_ = 0;
 			}
 		}
 

@@ -76,24 +76,24 @@
 						{
 							if ( e.friend_ == 0 )
 							{
-								// The marker blinks, showing on even periods of MENU_EQUIP_SHOP
+								// The marker blinks, showing on even periods of 20
 								// frames.
-								if ( ( frame_ / MENU_EQUIP_SHOP )%2 == 0 )
+								if ( ( frame_ / 20 )%2 == 0 )
 								{
-									apdat_.resCom_.DrawSeb( g, dx+2, dy+3-2, TYPE_MASTER_MENU, 1 );
+									apdat_.resCom_.DrawSeb( g, dx+2, dy+3-2, 64, 1 );
 								}
 							}
 						}
 					}
-					apdat_.resCom_.DrawSeb( g, dx+2+vxLv, dy+3-2+1, TYPE_FIND_ISLAND, 12 );
+					apdat_.resCom_.DrawSeb( g, dx+2+vxLv, dy+3-2+1, 57, 12 );
 					if ( e != null )
 					{
-						apdat_.DrawNumImage(g, TYPE_FIND_ISLAND, e.Lv_, dx+21+vxLv, dy+2, 0, 4 );
+						apdat_.DrawNumImage(g, 57, e.Lv_, dx+21+vxLv, dy+2, 0, 4 );
 					}
 					else
 					{
-						apdat_.resCom_.DrawSeb(g,dx+12,dy+2,TYPE_FIND_ISLAND,10);
-						apdat_.resCom_.DrawSeb(g,dx+12+5,dy+2,TYPE_FIND_ISLAND,10);
+						apdat_.resCom_.DrawSeb(g,dx+12,dy+2,57,10);
+						apdat_.resCom_.DrawSeb(g,dx+12+5,dy+2,57,10);
 					}
 
 					// 死亡しているときガラス効果
@@ -247,7 +247,7 @@
 								// (value3_/4)%2 moves the balloon up and down by one pixel every 4
 								// ticks.
 								apdat_.DrawBalloon( g, 14, dx+29, dy+14-((value3_/4)%2)+3 , 10, 0 );
-								apdat_.resCom_.DrawSeb( g, dx+9, dy-3-((value3_/4)%2)+3, TYPE_MASTER_MENU, 0 );
+								apdat_.resCom_.DrawSeb( g, dx+9, dy-3-((value3_/4)%2)+3, 64, 0 );
 							}
 						}
 					}
@@ -282,7 +282,7 @@
 						int sh = 40;
 
 						// 選択
-						GameView.AddTouch(g, 3, dx, dy, sw - 1, sh - 1, 1245184 | k * SubForm.MONEY_BY_ONE_COIN + i);
+						GameView.AddTouch(g, 3, dx, dy, sw - 1, sh - 1, 1245184 | k * 100 + i);
 
 						g.SetColor(222, 222, 222);
 						g.DrawRect(dx,dy,sw-1,sh-1);
@@ -313,22 +313,22 @@
 							{
 								if ( e.friend_ == 0 )
 								{
-									if ( ( frame_ / MENU_EQUIP_SHOP )%2 == 0 )
+									if ( ( frame_ / 20 )%2 == 0 )
 									{
-										apdat_.resCom_.DrawSeb( g, dx+2, dy+3-2, TYPE_MASTER_MENU, 1 );
+										apdat_.resCom_.DrawSeb( g, dx+2, dy+3-2, 64, 1 );
 									}
 								}
 							}
 						}
-						apdat_.resCom_.DrawSeb( g, dx+2+vxLv, dy+3-2+1, TYPE_FIND_ISLAND, 12 );
+						apdat_.resCom_.DrawSeb( g, dx+2+vxLv, dy+3-2+1, 57, 12 );
 						if ( e != null )
 						{
-							apdat_.DrawNumImage( g, TYPE_FIND_ISLAND, e.Lv_, dx+21+vxLv, dy+2, 0, 4 );
+							apdat_.DrawNumImage( g, 57, e.Lv_, dx+21+vxLv, dy+2, 0, 4 );
 						}
 						else
 						{
-							apdat_.resCom_.DrawSeb(g,dx+12,dy+2,TYPE_FIND_ISLAND,10);
-							apdat_.resCom_.DrawSeb(g,dx+12+5,dy+2,TYPE_FIND_ISLAND,10);
+							apdat_.resCom_.DrawSeb(g,dx+12,dy+2,57,10);
+							apdat_.resCom_.DrawSeb(g,dx+12+5,dy+2,57,10);
 						}
 
 
@@ -495,7 +495,7 @@
 								if ( 0 < value3_ )
 								{
 									apdat_.DrawBalloon( g, 14, dx+29, dy+14-((value3_/4)%2)+3 , 10, 0 );
-									apdat_.resCom_.DrawSeb( g, dx+9, dy-3-((value3_/4)%2)+3, TYPE_MASTER_MENU, 0 );
+									apdat_.resCom_.DrawSeb( g, dx+9, dy-3-((value3_/4)%2)+3, 64, 0 );
 								}
 							}
 						}

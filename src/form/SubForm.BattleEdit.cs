@@ -122,7 +122,7 @@ namespace form
                     {
                         bool limit = e.ChekcLimit();
                         apdat_.DrawNumImage(g, 48, e.Lv_, 120 + (limit ? -7 : 0), 49 + y_, 0, 2);
-                        if(limit) apdat_.resCom_.DrawSeb(g, 125, 47 + y_, TYPE_USER_AGREEMENT);
+                        if(limit) apdat_.resCom_.DrawSeb(g, 125, 47 + y_, 85);
                         
                         int w = 28;
                         int per = 0;
@@ -431,7 +431,7 @@ namespace form
             if(processStep_ == 0)
             {
                 if(mode_ == 0 || mode_ == 2)
-                    SetSoftLabel(apdat.softLabels_[MENU_BATTLE_EDIT], apdat.softLabels_[3]);
+                    SetSoftLabel(apdat.softLabels_[15], apdat.softLabels_[3]);
                 else
                     SetSoftLabel(apdat.softLabels_[0], apdat.softLabels_[3]);
                 
@@ -526,7 +526,7 @@ namespace form
                     //パーティ編成を辞める
                     bool flag = false;
                     // The screen only closes if someone in row 0 has battleHP_ above zero;
-                    // otherwise event MENU_EQUIP_SHOP runs and the screen stays open.
+                    // otherwise event 20 runs and the screen stays open.
                     for(int i=0;i<qlist1_[0].Length;i++)
                     {
                         if(qlist1_[0][i] == -1) continue;
@@ -536,13 +536,13 @@ namespace form
                     }
                     if(!flag)
                     {
-                        apdat_.eventList_[MENU_EQUIP_SHOP].ExeEvent();
+                        apdat_.eventList_[20].ExeEvent();
                         return true;
                     }
                     
                     return Pop();
                 }
-                else if(apdat_.IsPushSoftLabel(MENU_BATTLE_EDIT))
+                else if(apdat_.IsPushSoftLabel(15))
                 {
                     if(qlist1_[value1_][value2_] == -1) return true;
                     
@@ -583,7 +583,7 @@ namespace form
                     // The menu dialog is placed next to the selected cell, with value2_ as the
                     // column and value1_ as the row. Its mode is 1 for an empty cell, 2 when
                     // opened from mode 1, and 0 otherwise.
-                    dialog_ = new SubForm(27, 6 + value2_*TYPE_CHECK_MARKET_LIST + 4, 92 + value1_*42 + WINDOW_OFFSET_Y);
+                    dialog_ = new SubForm(27, 6 + value2_*67 + 4, 92 + value1_*42 + WINDOW_OFFSET_Y);
                     dialog_.mode_ = mode_ == 1 ? 2 : 0;
                     if(qlist1_[value1_][value2_] == -1) dialog_.mode_ = 1;
                     return Push(dialog_);

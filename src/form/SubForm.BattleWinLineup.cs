@@ -412,7 +412,7 @@ namespace form
 				g.SetOrigin(0, 0);
 				apdat_.DrawWindow(g, w, h, WINDOW_OFFSET_Y / 2, "購入情報 ", true);
 				apdat_.resGame_.DrawSeb(g, 26, 40, 44);
-				apdat_.resCom_.DrawSeb(g, 36, 21, TYPE_OPERATIONS);
+				apdat_.resCom_.DrawSeb(g, 36, 21, 70);
 				g.SetColor(main.AppData.COLOR_FONT_BLACK);
 				g.DrawString2("タッチでゲームに反映します", w / 2 + 2 + 6
 				,24, 2);

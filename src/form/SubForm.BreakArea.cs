@@ -70,7 +70,7 @@ namespace form
 													int randomIndex = AppData.GetRandInt(maxIndex);
 
 													Enemy enemy = apdat_.enemyList_[randomIndex];
-													int nCaptureRatio = MONEY_BY_ONE_COIN - enemy.captureRatio_;
+													int nCaptureRatio = 100 - enemy.captureRatio_;
 													if (AppData.GetRandInt(101) <= (nCaptureRatio + loopCounter / 10))
 													{
 															retIndex = randomIndex;
@@ -110,8 +110,8 @@ namespace form
 												int randomIndex = ((int[])maxIndexVector.ElementAt(AppData.GetRandInt(maxIndexVector.Size())))[0];
 
 													Enemy enemy = apdat_.enemyList_[randomIndex];
-													int nCaptureRatio = MONEY_BY_ONE_COIN - enemy.captureRatio_;
-													if (AppData.GetRandInt(101) <= (nCaptureRatio + loopCounter / MONEY_BY_ONE_COIN))
+													int nCaptureRatio = 100 - enemy.captureRatio_;
+													if (AppData.GetRandInt(101) <= (nCaptureRatio + loopCounter / 100))
 													{
 															retIndex = randomIndex;
 															break;
@@ -192,7 +192,7 @@ namespace form
 			apdat_.resGame_.DrawSeb(g ,182, 38, 26, 0);
 
 			apdat_.DrawBox(g, 9, 41, 204, 109);
-			g.SetColor(166, 137, TYPE_ARRIVE_ISLAND);
+			g.SetColor(166, 137, 50);
 			g.DrawRect(22, 46, 179, 79);
 
 			g.SetClip(23, 47, 178, 78);
@@ -225,7 +225,7 @@ namespace form
 					if (item1[TYPE] == TYPE_ENEMY)
 					{
 						apdat_.enemyList_[item1[VALUE]].Draw(g, item1[PX], item1[PY], 0, 2, item1[WIDTH]);
-						apdat_.resCom_.DrawSeb(g, item1[PX] - 14 + 2, item1[PY] - 1, MENU_BATTLE_EDIT);
+						apdat_.resCom_.DrawSeb(g, item1[PX] - 14 + 2, item1[PY] - 1, 15);
 
 						apdat_.DrawNumImage(g, 41, item1[MONEY], item1[PX] + 1 + 2, item1[PY] - 2);
 
@@ -242,7 +242,7 @@ namespace form
 
 				if (item1[ALPHA] == 0)
 				{
-					apdat_.resWindowItem_.DrawSeb(g, item1[ALPHA2], item1[EASING_FRAME], MENU_BATTLE_EDIT);
+					apdat_.resWindowItem_.DrawSeb(g, item1[ALPHA2], item1[EASING_FRAME], 15);
 
 					if (processStep_ == 3 && value2_ == i)
 					{
@@ -301,11 +301,11 @@ namespace form
 
 				apdat_.resCom_.DrawSeb(g, 17, 154, 44, 2);
 				TextLayout.Draw(g, "格安コース", 33, 154, 64, 15, main.AppData.COLOR_FONT_BLACK, 6, 33);
-				AddTouch(g, 15, 154, TYPE_USER_AGREEMENT, MENU_BATTLE_EDIT, Drug(131072));
+				AddTouch(g, 15, 154, 85, 15, Drug(131072));
 
 				apdat_.resCom_.DrawSeb(g, 123, 154, 44, 2);
 				TextLayout.Draw(g, "高級コース", 139, 154, 64, 15, main.AppData.COLOR_FONT_BLACK, 6, 33);
-				AddTouch(g, 121, 154, TYPE_USER_AGREEMENT, MENU_BATTLE_EDIT, Drug(131073));
+				AddTouch(g, 121, 154, 85, 15, Drug(131073));
 
 				apdat_.resCom_.DrawSeb(g, 106 + select_ * 106, 161, 5);
 			}
@@ -437,10 +437,10 @@ namespace form
 
 				scaleFrame_ ++;
 
-				if (scaleFrame_ <= MENU_EQUIP_SHOP)
+				if (scaleFrame_ <= 20)
 				{
 					int a = apdat_.frmGame_.scale_;
-					apdat_.frmGame_.SetScale(Graph.Easing(a, MONEY_BY_ONE_COIN, MENU_EQUIP_SHOP, scaleFrame_, MONEY_BY_ONE_COIN));
+					apdat_.frmGame_.SetScale(Graph.Easing(a, 100, 20, scaleFrame_, 100));
 
 					int[] tmp = apdat_.player_.GetCursor();
 					selectX_ = tmp[0];
@@ -451,7 +451,7 @@ namespace form
 
 				MapChip mc =  apdat_.player_.GetCurrentMap().GetAreaParent(breakArea_, true);
 				frame_++;
-				if (frame_ < TYPE_MONEY_TABLE)
+				if (frame_ < 60)
 				{
 					if (mc == null)
 					{
@@ -461,8 +461,8 @@ namespace form
 						}
 						return Pop();
 					}
-					int cx = Graph.Easing(selectX_, mc.GetDrawX() + 30, 40, frame_, TYPE_TOTAL_RANK);
-					int cy = Graph.Easing(selectY_, mc.GetDrawY() + MENU_BATTLE_EDIT, 40, frame_, TYPE_TOTAL_RANK);
+					int cx = Graph.Easing(selectX_, mc.GetDrawX() + 30, 40, frame_, 80);
+					int cy = Graph.Easing(selectY_, mc.GetDrawY() + 15, 40, frame_, 80);
 					apdat_.player_.SetCursor(cx, cy);
 					apdat_.frmGame_.SetCursor(cx, cy, false);
 				}
@@ -542,8 +542,8 @@ namespace form
 						int max_frame = 12;
 						item1[EASING_FRAME] ++;
 
-						item1[ALPHA] = Graph.Easing(0, 255, max_frame, item1[EASING_FRAME], TYPE_TOTAL_RANK);
-						item1[ALPHA2] = Graph.Easing(200, 0, max_frame, item1[EASING_FRAME], TYPE_TOTAL_RANK);
+						item1[ALPHA] = Graph.Easing(0, 255, max_frame, item1[EASING_FRAME], 80);
+						item1[ALPHA2] = Graph.Easing(200, 0, max_frame, item1[EASING_FRAME], 80);
 
 						if (max_frame / 4 < item1[EASING_FRAME])
 						{
@@ -617,9 +617,9 @@ namespace form
 
 				scaleFrame_++;
 
-				if (scaleFrame_ <= MENU_EQUIP_SHOP)
+				if (scaleFrame_ <= 20)
 				{
-					apdat_.frmGame_.SetScale(Graph.Easing(apdat_.frmGame_.scale_, orgScale_, MENU_EQUIP_SHOP, scaleFrame_, MONEY_BY_ONE_COIN));
+					apdat_.frmGame_.SetScale(Graph.Easing(apdat_.frmGame_.scale_, orgScale_, 20, scaleFrame_, 100));
 					return true;
 				}
 
@@ -739,7 +739,7 @@ namespace form
 				{
 					MapChip area_origin = apdat_.player_.GetCurrentMap().GetAreaParent(breakArea_, true);
 
-					apdat_.charList_[breakArea_.clearFindChar_].Draw(g, area_origin.GetDrawX() + 30 + px, area_origin.GetDrawHeightY() + MENU_BATTLE_EDIT + py, TYPE_ACTION_MENU, 3);
+					apdat_.charList_[breakArea_.clearFindChar_].Draw(g, area_origin.GetDrawX() + 30 + px, area_origin.GetDrawHeightY() + 15 + py, 48, 3);
 				}
 
 				for (int i = 0; i < ary1_.Size(); i++)
@@ -788,7 +788,7 @@ namespace form
 
 						if (item1[RANK] == 0 && breakArea_.clearFindChar_ != -1)
 						{
-							apdat_.charList_[breakArea_.clearFindChar_].Draw(g, px2 + 30, py2 + MENU_BATTLE_EDIT, TYPE_ACTION_MENU, 2);
+							apdat_.charList_[breakArea_.clearFindChar_].Draw(g, px2 + 30, py2 + 15, 48, 2);
 						}
 					}
 					if (item1[ALPHA2] != 0)
@@ -800,7 +800,7 @@ namespace form
 
 						if (item1[HEIGHT] != 0)
 						{
-							apdat_.resGame_.DrawSeb(g, px2, py2 , MENU_BATTLE_EDIT, item1[HEIGHT]);
+							apdat_.resGame_.DrawSeb(g, px2, py2 , 15, item1[HEIGHT]);
 						}
 						apdat_.resGame_.DrawSeb(g ,px2, py2 , 14, 0);
 						g.SetRenderMode();
@@ -875,7 +875,7 @@ namespace form
 				}
 				if (item1[HEIGHT] != 0)
 				{
-					apdat_.resGame_.DrawSeb(g, px2, py2, MENU_BATTLE_EDIT, item1[HEIGHT]);
+					apdat_.resGame_.DrawSeb(g, px2, py2, 15, item1[HEIGHT]);
 				}
 				apdat_.resGame_.DrawSeb(g ,px2, py2 , 14, 0);
 				g.SetRenderMode();

@@ -18,16 +18,12 @@ namespace form
 	{
 		/* ---------------------------------------------------------
 		 * TYPES
-		 * The values follow the uses: the Init/Update/Draw dispatch runs in type order, and
-		 * several names also stand in the code where their plain number was meant (see
-		 * the notes).
+		 * The Init/Update/Draw dispatch runs in type order.
 		 * --------------------------------------------------------- */
 
 		internal const int TYPE_INVEST_ISLAND = 47;
-		// 48, 49, 64: rows 48, 49 and 64 of configData_ are the menu rows.
 		internal const int TYPE_ACTION_MENU = 48;
 		internal const int TYPE_ITEM_MENU = 49;
-		// 50, 51: the helicopter spin-up stops after value3_ passes 50, and a key jumps it to 51.
 		internal const int TYPE_ARRIVE_ISLAND = 50;
 		internal const int TYPE_ITEM_SHOP = 51;
 		internal const int TYPE_GOLD_SHOP = 52;
@@ -45,13 +41,11 @@ namespace form
 		internal const int TYPE_MASTER_MENU = 64;
 		internal const int TYPE_MASTER_HOUSE = 65;
 		internal const int TYPE_SHOW_RESERVE_CASKET = 66;
-		// 67: "6 + value2_ * TYPE_CHECK_MARKET_LIST + 4" is the same step as "6 + selectX_ * 67 + 4".
 		internal const int TYPE_CHECK_MARKET_LIST = 67;
 		internal const int TYPE_SMITH_EQUIP = 68;
 		internal const int TYPE_BATTLE_WIN = 69;
 		internal const int TYPE_OPERATIONS = 70;
 		internal const int TYPE_LINEUP = 71;
-		// 72: the colour (134, 92, TYPE_MARKET_NOTES) is written (134, 92, 72) elsewhere.
 		internal const int TYPE_MARKET_NOTES = 72;
 		internal const int TYPE_USER_SEND = 73;
 		internal const int TYPE_PASS_DECODE = 74;
@@ -61,7 +55,6 @@ namespace form
 		internal const int TYPE_REVIEW = 77;
 		internal const int TYPE_POINT_CHECK_DIALOG = 78;
 		internal const int TYPE_RECEIVED_MARKET = 79;
-		// 80: Graph.Easing(TYPE_TOTAL_RANK, 0, 10, frame_, 80) is written with both forms.
 		internal const int TYPE_TOTAL_RANK = 80;
 		internal const int TYPE_AD_OFF_SHOP = 81;
 		internal const int TYPE_VEHICLE_SELECT = 82;
@@ -71,19 +64,8 @@ namespace form
 		internal const int TYPE_BONUS_OLDPURCHASE = 86;
 		// 87: TitleForm's high-score entry and OnTouchEvent's type_ == 87.
 		internal const int TYPE_HIGH_SCORE = 87;
-		// Never pushed: only read after an exchange dialog. Its one other use, the two
-		// progress marks at TYPE_GOTO_EXCHANGE_MONEY + i * 112 around the bar from x 92 to 197
-		// (SubForm.8), sits symmetric only at 86.
+		// Never pushed: only read after an exchange dialog.
 		internal const int TYPE_GOTO_EXCHANGE_MONEY = 86;
-
-		/* ---------------------------------------------------------
-		 * MENU ENTRIES (indexes into MENU_STR)
-		 * --------------------------------------------------------- */
-
-		// MENU_STR[15] is "戦闘ﾒﾝﾊﾞｰ"; as a number it is a 15 px row height.
-		internal const int MENU_BATTLE_EDIT = 15;
-		// MENU_STR[20] is "道具屋"; as a number it reads record 1/20 (event art).
-		internal const int MENU_EQUIP_SHOP = 20;
 
 		/* ---------------------------------------------------------
 		 * OTHER CONSTANTS
@@ -116,7 +98,7 @@ namespace form
 		 * FIELDS
 		 * --------------------------------------------------------- */
 
-		// The kind of screen (TYPE_*, or the plain numbers of §types 0..46).
+		// The kind of screen (TYPE_*, or the plain numbers 0..46).
 		public int type_;
 		// Top-left of a menu window; a centred window adds the centring offset in Draw.
 		internal int x_;
@@ -559,7 +541,7 @@ namespace form
 			}
 			int image = (0 <= eventImage_) ? eventImage_ : 12;
 			resEvent_ = new ResourceManager("img" + StringUtil.FormatString(JString.ValueOf(image), 2, '0') + ".inf", "seb" + StringUtil.FormatString(JString.ValueOf(seb), 2, '0') + ".inf", null, null, null, null, null);
-			resEvent_.Load(RecordStore.ReadRecord(1, MENU_EQUIP_SHOP), 3);
+			resEvent_.Load(RecordStore.ReadRecord(1, 20), 3);
 			if (type_ == 4)
 			{
 				eventType_ = seb;

@@ -42,10 +42,10 @@ namespace form
 			int num3 = 0;
 			while (0 < clearAreaRatio)
 			{
-				if (0 <= clearAreaRatio - MENU_EQUIP_SHOP)
+				if (0 <= clearAreaRatio - 20)
 				{
 					apdat_.DrawEffect(graphics, 166 + num3, 28, 18, 0);
-					clearAreaRatio -= MENU_EQUIP_SHOP;
+					clearAreaRatio -= 20;
 					num3 += 10;
 				}
 				else
@@ -66,24 +66,24 @@ namespace form
 				graphics.SetColor(232, 232, 232);
 				graphics.FillRect(15f, 44f, 60f, 60f);
 				graphics.SetClip(15f, 44f, 60f, 60f);
-				chip_.Draw(graphics, MENU_BATTLE_EDIT, TYPE_MASTER_HOUSE, area.searchEnd_);
+				chip_.Draw(graphics, 15, 65, area.searchEnd_);
 				graphics.ClearClip();
 				graphics.SetColor(AppData.COLOR_FONT_BLACK);
 				graphics.DrawString("費用", 12f, 92f);
 				apdat_.resCom_.DrawSeb(graphics, 37f, 92f, 44, 0);
-				apdat_.DrawNumImage(graphics, TYPE_ACTION_MENU, area.GetDepartureCost(), TYPE_CHECK_MARKET_LIST, 93, 0, 2);
+				apdat_.DrawNumImage(graphics, 48, area.GetDepartureCost(), 67, 93, 0, 2);
 				if (1 == area.searchEnd_)
 				{
-					apdat_.resCom_.DrawSeb(graphics, 44f, TYPE_MASTER_HOUSE - frame_ / 4 % 2, TYPE_CHIP_INFO, 2);
+					apdat_.resCom_.DrawSeb(graphics, 44f, 65 - frame_ / 4 % 2, 53, 2);
 				}
 				apdat_.resGame_.DrawSeb(graphics, 85f, 46f, 17, 0, 0);
 				string str = area.name_ + " Lv" + area.lv_;
-				int num4 = (graphics.GetFont(null).StringWidth(str) + ((0 != area.new_) ? 0 : MENU_BATTLE_EDIT)) / 2;
+				int num4 = (graphics.GetFont(null).StringWidth(str) + ((0 != area.new_) ? 0 : 15)) / 2;
 				int num5 = 146 - num4;
 				if (0 == area.new_)
 				{
-					apdat_.resCom_.DrawSeb(graphics, num5, 51f, TYPE_TROPHY);
-					num5 += MENU_BATTLE_EDIT;
+					apdat_.resCom_.DrawSeb(graphics, num5, 51f, 59);
+					num5 += 15;
 				}
 				graphics.SetColor(AppData.COLOR_FONT_BLACK);
 				graphics.DrawString(str, num5, 51f);
@@ -97,12 +97,12 @@ namespace form
 					{
 						int num6 = kairo.unity.graph.Graph.Easing(139, 195, 31, i, 80);
 						graphics.SetColor(num6, num6, num6);
-						graphics.FillRect(85f, TYPE_MARKET_NOTES + i, 120f, 1f);
+						graphics.FillRect(85f, 72 + i, 120f, 1f);
 					}
 				}
 				else
 				{
-					apdat_.DrawLong(graphics, resEvent_, 0, 0, -1, TYPE_BONUS_OLDPURCHASE, TYPE_MARKET_NOTES, 120);
+					apdat_.DrawLong(graphics, resEvent_, 0, 0, -1, 86, 72, 120);
 				}
 				int num7 = 0;
 				if (area.CheckSearchCourse(apdat_.player_.searchCourse_))
@@ -115,9 +115,9 @@ namespace form
 				{
 					int num9 = 112;
 					graphics.SetColor(255, 138, 0);
-					graphics.DrawRect(TYPE_GOTO_EXCHANGE_MONEY + i * num9, 95f, 5f, 4f);
+					graphics.DrawRect(86 + i * num9, 95f, 5f, 4f);
 					graphics.SetColor(255, 217, 0);
-					graphics.FillRect(TYPE_GOTO_EXCHANGE_MONEY + i * num9 + 1, 96f, 4f, 3f);
+					graphics.FillRect(86 + i * num9 + 1, 96f, 4f, 3f);
 				}
 				graphics.SetColor(255, 138, 0);
 				graphics.FillRect(92f, 97f, 106f, 1f);
@@ -196,7 +196,7 @@ namespace form
 			if (flag)
 			{
 				graphics.SetColor(AppData.COLOR_FONT_GRAY);
-				graphics.DrawString((!apdat_.player_.IsCharSearchMap()) ? "ﾒﾝﾊﾞｰ変更" : "家に帰る", (float)(Language.English() ? MENU_BATTLE_EDIT : 38), 155f);
+				graphics.DrawString((!apdat_.player_.IsCharSearchMap()) ? "ﾒﾝﾊﾞｰ変更" : "家に帰る", (float)(Language.English() ? 15 : 38), 155f);
 				if (1 == apdat_.player_.state_)
 				{
 					graphics.SetColor(AppData.COLOR_FONT_BLACK);
@@ -211,13 +211,13 @@ namespace form
 					graphics.DrawString("中断する", 145f, 155f);
 					apdat_.resCom_.DrawSeb(graphics, 137f, 168f, 31);
 					apdat_.resCom_.DrawSeb(graphics, 203f, 161f, 5);
-					GameView.AddTouch(graphics, 4, 131, 154, TYPE_MASTER_HOUSE, MENU_BATTLE_EDIT);
+					GameView.AddTouch(graphics, 4, 131, 154, 65, 15);
 				}
 			}
 			else
 			{
 				graphics.SetColor(AppData.COLOR_FONT_BLACK);
-				DrawCommand(graphics, (!apdat_.player_.IsCharSearchMap()) ? "ﾒﾝﾊﾞｰ変更" : "家に帰る", (Language.English() ? MENU_BATTLE_EDIT : 38), 155, value2_ == 0, 0 == value2_ && 0 == processStep_, (0 != processStep_) ? null : Drug(851968));
+				DrawCommand(graphics, (!apdat_.player_.IsCharSearchMap()) ? "ﾒﾝﾊﾞｰ変更" : "家に帰る", (Language.English() ? 15 : 38), 155, value2_ == 0, 0 == value2_ && 0 == processStep_, (0 != processStep_) ? null : Drug(851968));
 				DrawCommand(graphics, flag2 ? "続きから再開" : "探検に出発", 131, 155, 1 == value2_, 1 == value2_ && 0 == processStep_, (0 != processStep_) ? null : Drug(851969));
 			}
 
@@ -235,7 +235,7 @@ namespace form
 				int num16 = 96 + num14;
 				graphics.SetOrigin((SCREEN_WIDTH - num15) / 2, (SCREEN_HEIGHT - num16) / 2 + WINDOW_OFFSET_Y);
 				apdat_.DrawMiniWindow(graphics, 0, 0, num15, num16);
-				apdat_.DrawBox(graphics, 11, 23, 127, TYPE_ARRIVE_ISLAND + num14);
+				apdat_.DrawBox(graphics, 11, 23, 127, 50 + num14);
 				graphics.SetColor(AppData.COLOR_FONT_BLACK);
 				graphics.DrawString("コースの選択", (float)(num15 / 2), 9f, 2);
 				for (int i = 0; i < openCourse.Size(); i++)
@@ -245,9 +245,9 @@ namespace form
 					{
 						graphics.SetColor(AppData.COLOR_SELECT_BG);
 						graphics.FillRect(18f, 40 + i * num13, 111f, 15f);
-						apdat_.resCom_.DrawSeb(graphics, 137f, TYPE_INVEST_ISLAND + i * num13, 5);
+						apdat_.resCom_.DrawSeb(graphics, 137f, 47 + i * num13, 5);
 					}
-					GameView.AddTouch(graphics, 3, 18, 40 + i * num13, 111, MENU_BATTLE_EDIT, 0xC0000 | i);
+					GameView.AddTouch(graphics, 3, 18, 40 + i * num13, 111, 15, 0xC0000 | i);
 					graphics.SetColor(AppData.COLOR_FONT_BLACK);
 					graphics.DrawString(course.name_, 44f, 42 + i * num13);
 				}
@@ -351,7 +351,7 @@ namespace form
 					int[] array = (int[])ary1_.ElementAt(i);
 					if (flag)
 					{
-						apdat_.resGame_.DrawSeb(g, array[num3] / 10 - MENU_EQUIP_SHOP, 101f, 33, array[num4] % apdat_.resGame_.seb[33].GetMaxFrame());
+						apdat_.resGame_.DrawSeb(g, array[num3] / 10 - 20, 101f, 33, array[num4] % apdat_.resGame_.seb[33].GetMaxFrame());
 					}
 					apdat_.player_.Draw(g, array[num3] / 10, 101, 1, array[num4]);
 				}
@@ -381,11 +381,11 @@ namespace form
 			int num7 = 0;
 			if (40 >= frame_)
 			{
-				num7 = kairo.unity.graph.Graph.Easing(0, TYPE_OPEN_ROAD, 40, frame_, TYPE_TOTAL_RANK);
+				num7 = kairo.unity.graph.Graph.Easing(0, 54, 40, frame_, 80);
 			}
 			else
 			{
-				num7 = TYPE_OPEN_ROAD;
+				num7 = 54;
 			}
 			g.SetClip(0f, 114f, num, num7);
 			string str = Language.LT("", text_);
@@ -528,7 +528,7 @@ namespace form
 				bool flag = 3 == processStep_;
 				DrawCommand(graphics, "受け取る", 43, 37, 0 == select_ && flag, 0 == select_ && flag, Drug(131072));
 				DrawCommand(graphics, "また次回", 116, 37, 1 == select_ && flag, 1 == select_ && flag, Drug(131073));
-				apdat_.player_.Draw(graphics, 13, TYPE_ARRIVE_ISLAND, 42, (3 != processStep_) ? 0 : frame_);
+				apdat_.player_.Draw(graphics, 13, 50, 42, (3 != processStep_) ? 0 : frame_);
 				graphics.SetClip(0f, 0f, num8, 54f);
 				apdat_.resGame_.DrawSeb(graphics, 188f, 60f, 27);
 				graphics.ClearClip();
@@ -604,27 +604,27 @@ namespace form
 			int num = 214;
 			int num2 = 117;
 			apdat_.DrawWindow(g, num, num2, WINDOW_OFFSET_Y, "報告", true);
-			apdat_.DrawBox(g, 6, 24, 202, TYPE_USER_AGREEMENT);
+			apdat_.DrawBox(g, 6, 24, 202, 85);
 			apdat_.resWindowItem_.DrawSeb(g, 11f, 28f, 0);
 			int num3 = 0;
 			apdat_.resCom_.DrawSeb(g, 18f, 46 + num3 - 3, 44, 2);
 			apdat_.DrawNumImage(g, 42, value1_, 45, 45 + num3, 0, 2);
-			apdat_.resCom_.DrawSeb(g, 56f, TYPE_INVEST_ISLAND + num3, 12);
+			apdat_.resCom_.DrawSeb(g, 56f, 47 + num3, 12);
 			if (0 == processStep_)
 			{
-				apdat_.DrawEffect(g, 27, TYPE_GOLD_SHOP, 19, frame_);
+				apdat_.DrawEffect(g, 27, 52, 19, frame_);
 			}
 			int num4 = 0;
 			if (3 == processStep_)
 			{
 				num4 = frame_ % apdat_.resBody_.seb[42].GetMaxFrame();
 			}
-			apdat_.player_.Draw(g, TYPE_ITEM_MENU, 89, 42, num4);
+			apdat_.player_.Draw(g, 49, 89, 42, num4);
 			g.SetClip(123f, 41f, 88f, 16f);
 			int num5 = 0;
 			if (1 == processStep_)
 			{
-				num5 = kairo.unity.graph.Graph.Easing(TYPE_TOTAL_RANK, 0, 10, frame_, 80);
+				num5 = kairo.unity.graph.Graph.Easing(80, 0, 10, frame_, 80);
 			}
 			g.SetColor(AppData.COLOR_FONT_BLUE);
 			if (1 <= processStep_)
@@ -641,7 +641,7 @@ namespace form
 					Graph.Bezier(0, 0, 0, -5, 0, 0, frame_, array);
 					num3 = array[1];
 				}
-				apdat_.resCom_.DrawSeb(g, 111f, TYPE_ITEM_SHOP + num3 - 4, TYPE_CHIP_INFO, 7);
+				apdat_.resCom_.DrawSeb(g, 111f, 51 + num3 - 4, 53, 7);
 			}
 			if (3 == processStep_)
 			{

@@ -24,12 +24,12 @@ namespace form
                 1, 125, 255, 107, 220, 255);
 
             g.SetColor(Graphics.GetColorOfRGB(207, 245, 255));
-            DrawCommand(g, "利用規約を読む(必読)", 120, y + TYPE_REVIEW + 8 - TYPE_MARKET_NOTES + 4, 2,
-                select_ == 0, MENU_EQUIP_SHOP, select_ == 0, Drug(131072, 1), 5);
+            DrawCommand(g, "利用規約を読む(必読)", 120, y + 77 + 8 - 72 + 4, 2,
+                select_ == 0, 20, select_ == 0, Drug(131072, 1), 5);
             g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
             DrawCommand(g, "規約に同意して進む", 120, y + height - 25 - 8 - 4, 2,
-                select_ == 1, MENU_EQUIP_SHOP, select_ == 1, Drug(131073, 1), 5);
-            resFriend_.seb[RESFRIEND_SEB_OBJ01].DrawFrame(g, x + 142, y + 109 + 16 - TYPE_MARKET_NOTES + 16, resFriend_.img, 0, -1);
+                select_ == 1, 20, select_ == 1, Drug(131073, 1), 5);
+            resFriend_.seb[RESFRIEND_SEB_OBJ01].DrawFrame(g, x + 142, y + 109 + 16 - 72 + 16, resFriend_.img, 0, -1);
         }
         /// <summary>謝礼を表示する画面を作成します。</summary>
         public static SubForm CreateBonusOldPurchase(int value)
@@ -53,14 +53,14 @@ namespace form
             // again by the effect length. As a result, step 0 moves two frames per update.
             frame_ = (frame_+1)%int.MaxValue;
             // From step 1 onward, frame2_ grows once per update and is capped at
-            // TYPE_RECOVERY_RECEIVE. It acts as the reveal height for the text, and it also tells
+            // 75. It acts as the reveal height for the text, and it also tells
             // the code whether the first tap should finish the reveal or close the screen.
             if (1 <= processStep_)
             {
                 frame2_ += 1;
-                if (frame2_ > TYPE_RECOVERY_RECEIVE)
+                if (frame2_ > 75)
                 {
-                    frame2_ = (int)TYPE_RECOVERY_RECEIVE;
+                    frame2_ = 75;
                 }
             }
             if (processStep_ == 0)
@@ -104,10 +104,10 @@ namespace form
                 // that pops the screen. This stops one tap from skipping the text unseen.
                 if (canvas_.CheckKeyPulse(1048576))
                 {
-                    if (frame2_ < TYPE_RECOVERY_RECEIVE)
+                    if (frame2_ < 75)
                     {
                         // 高速化
-                        frame2_ = (int)TYPE_RECOVERY_RECEIVE;
+                        frame2_ = 75;
                     }
                     else
                     {
@@ -131,12 +131,12 @@ namespace form
 
             // コイン
             int oy = 0;
-            apdat_.resCom_.DrawSeb(g, TYPE_OPEN_ROAD + ox + 2 - MENU_EQUIP_SHOP, TYPE_INVEST_ISLAND + oy, 12);
+            apdat_.resCom_.DrawSeb(g, 54 + ox + 2 - 20, 47 + oy, 12);
 
             // エフェクト
             if (processStep_ == 0)
             {
-                apdat_.DrawEffect(g, 27 + ox + MENU_EQUIP_SHOP, TYPE_GOLD_SHOP, (int)AppData.Effect.EFA_REWARD, frame_);
+                apdat_.DrawEffect(g, 27 + ox + 20, 52, (int)AppData.Effect.EFA_REWARD, frame_);
             }
 
             int pose = 0;
@@ -146,14 +146,14 @@ namespace form
                 // in step 3.
                 pose = frame_%apdat_.resBody_.seb[42].GetMaxFrame();
             }
-            apdat_.player_.Draw(g, TYPE_ITEM_MENU + ox, 89, 42, pose);
+            apdat_.player_.Draw(g, 49 + ox, 89, 42, pose);
             g.SetColor(main.AppData.COLOR_FONT_BLUE);
             if (1 <= processStep_)
             {
                 int val = frame2_;
-                if (val > TYPE_ARRIVE_ISLAND)
-                    val = TYPE_ARRIVE_ISLAND;
-                // The clip height grows with frame2_, up to TYPE_ARRIVE_ISLAND, so the message
+                if (val > 50)
+                    val = 50;
+                // The clip height grows with frame2_, up to 50, so the message
                 // rolls open from the top.
                 g.SetClip(10, 110, 194, val);
                 string str = kairo.unity.util.StringUtil.Replace(SubForm.MarketText.GetText(2), string.Empty + value1_);
@@ -174,7 +174,7 @@ namespace form
             {
                 // The prompt icon blinks with a period of 16 frames and shows only once the text
                 // reveal is complete.
-                if (frame2_ >= TYPE_RECOVERY_RECEIVE && (frame_/8)%2 == 0)
+                if (frame2_ >= 75 && (frame_/8)%2 == 0)
                 {
                     apdat_.resCom_.DrawSeb(g, 195f, 154f, 19, 3);
                 }
@@ -729,13 +729,13 @@ namespace form
                 for (int j = 0; j < equip.GetSlotNum(); ++j)
                 {
                     appData.resWindowItem_.DrawSeb(g, x + sx, y, 1, equip.type_ == 0 ? 2 : 1);
-                    sx += MENU_EQUIP_SHOP;
+                    sx += 20;
                 }
             }
             for (int j = 0; j < e.GetEquipEmptySlot(changeIndex); ++j)
             {
                 appData.resWindowItem_.DrawSeb(g, x + sx, y, 1, 0);
-                sx += MENU_EQUIP_SHOP;
+                sx += 20;
             }
         }
 

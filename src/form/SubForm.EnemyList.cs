@@ -32,13 +32,13 @@ namespace form{
 					apdat_.charList_[32].Draw(g, 100+WEA_Y, 95, 34, frame_);
 				}
 				if(type_ == 24){
-					lvupSurvival_.DrawIcon(g, 102, TYPE_TOTAL_RANK);
+					lvupSurvival_.DrawIcon(g, 102, 80);
 				}
 				if(type_ == 26){
-					createCons_.DrawIcon(g, 102, TYPE_TOTAL_RANK);
+					createCons_.DrawIcon(g, 102, 80);
 				}
 				if(type_ == 32 || type_ == TYPE_SMITH_EQUIP){
-					compEquip_.DrawIcon(g, 102, TYPE_TOTAL_RANK);
+					compEquip_.DrawIcon(g, 102, 80);
 				}
 				for(int i = 0; i < ary1_.Size(); i++){
 					int[] n = (int[])ary1_.ElementAt(i);
@@ -58,25 +58,25 @@ namespace form{
 					apdat_.charList_[32].Draw(g, 100+WEA_Y, 95, 34, frame_);
 				}
 				if(type_ == 24){
-					lvupSurvival_.DrawIcon(g, 102, TYPE_TOTAL_RANK + Graph.Easing(0, -TYPE_TOTAL_RANK, 30, value3_, 0));
+					lvupSurvival_.DrawIcon(g, 102, 80 + Graph.Easing(0, -80, 30, value3_, 0));
 				}
 				if(type_ == 26){
-					createCons_.DrawIcon(g, 102, TYPE_TOTAL_RANK + Graph.Easing(0, -TYPE_TOTAL_RANK, 30, value3_, 0));
+					createCons_.DrawIcon(g, 102, 80 + Graph.Easing(0, -80, 30, value3_, 0));
 				}
 				if(type_ == 32 || type_ == TYPE_SMITH_EQUIP){
-					compEquip_.DrawIcon(g, 102, TYPE_TOTAL_RANK + Graph.Easing(0, -TYPE_TOTAL_RANK, 30, value3_, 0));
+					compEquip_.DrawIcon(g, 102, 80 + Graph.Easing(0, -80, 30, value3_, 0));
 				}
 				if(0 <= value2_ && value2_ < AFTERIMAGE_MAX){
 					apdat_.DrawEffect(g, 110, 96, 17, value2_);
 				}
 			}
 			if(processStep_ == 0 || processStep_ == 1){
-				apdat_.DrawMater(g, apdat_.resCom_, TYPE_ISLAND_ALL_CLEAR, TYPE_HIGH_SCORE, 101,
-					processStep_ == 0 ? MONEY_BY_ONE_COIN -  ary1_.Size() * MONEY_BY_ONE_COIN / value2_ :
-							MONEY_BY_ONE_COIN
+				apdat_.DrawMater(g, apdat_.resCom_, 58, 87, 101,
+					processStep_ == 0 ? 100 -  ary1_.Size() * 100 / value2_ :
+							100
 					);
 			}else if(processStep_ == 2){
-				DrawNamebox(g, type_, w/2, 46 + Graph.Easing(-46, 0, MENU_EQUIP_SHOP, value2_, 0));
+				DrawNamebox(g, type_, w/2, 46 + Graph.Easing(-46, 0, 20, value2_, 0));
 				if(type_ != TYPE_SMITH_EQUIP){
 					apdat_.player_.Draw(g, 100, 95, 33, frame_);
 				}else{
@@ -87,7 +87,7 @@ namespace form{
 				if(type_ != TYPE_SMITH_EQUIP){
 					apdat_.player_.Draw(g, 100, 95, 42, frame_);
 				}else{
-					apdat_.charList_[32].Draw(g, 100+WEA_Y, 95, TYPE_ARRIVE_ISLAND, 0);
+					apdat_.charList_[32].Draw(g, 100+WEA_Y, 95, 50, 0);
 				}
 			}
 			g.ClearClip();
@@ -114,7 +114,7 @@ namespace form{
 				}
 				g.DrawString(ts, w/2 - ww/2, 136);
 			}else if(processStep_ == 2 || processStep_ == 3){
-				g.SetClip(19, 114, 181, TYPE_OPEN_ROAD - Graph.Easing(TYPE_OPEN_ROAD, 0, MENU_EQUIP_SHOP, value2_, 0));
+				g.SetClip(19, 114, 181, 54 - Graph.Easing(54, 0, 20, value2_, 0));
 				if(type_ == 24){
 					g.DrawString(kairo.unity.util.Language.LT("<0>のﾚﾍﾞﾙｱｯﾌﾟ", lvupSurvival_.name_), w/2, 120, 2);
 					string[] ss = lvupSurvival_.AddLvText();
@@ -293,7 +293,7 @@ namespace form{
 							eb = true;//回復済み
 						}else if(consItem_.type_ == 2){
 							eb = true;//生存している人には復活の薬は無効
-						}else if(consItem_.type_ == MENU_BATTLE_EDIT){
+						}else if(consItem_.type_ == 15){
 							if(99 <= enemy.Lv_ || enemy.IsLvLimit()){
 								eb = true;
 							}
@@ -308,7 +308,7 @@ namespace form{
 					
 						if(consItem_.type_ == 2 || consItem_.type_ == 0 || consItem_.type_ == 1){
 							value2_ = 0;
-						}else if(consItem_.type_ == 9 || consItem_.type_ == 10 || consItem_.type_ == MENU_BATTLE_EDIT){
+						}else if(consItem_.type_ == 9 || consItem_.type_ == 10 || consItem_.type_ == 15){
 							value2_ = 0;
 						}else if(consItem_.type_ == 16){
 							value2_ = 2;
@@ -391,7 +391,7 @@ namespace form{
 							value4_ = enemy.GetAddParam(-1) + num;
 							text_ = kairo.unity.util.Language.LT("<0>が<1>上昇した", data.Enemy.GetParamName(5, false) + "\t" + num);
 						}
-						if(type == MENU_BATTLE_EDIT){
+						if(type == 15){
 							text_ = kairo.unity.util.Language.LT("<0>のレベルが上がった", enemy.name_);
 							return true;
 						}
@@ -407,16 +407,16 @@ namespace form{
 				}else if(tmpStep_ == 1){
 					frame_++;
 					int type = consItem_.type_;
-					int max = MENU_EQUIP_SHOP;
+					int max = 20;
 					if(frame_ <= max){
 						int index = -1;
 						int index2 = -1;
 						if(type == 2){
-							enemy.battleHP_ = Graph.Easing(enemy.battleHP_, value3_, max, frame_, TYPE_TOTAL_RANK);
+							enemy.battleHP_ = Graph.Easing(enemy.battleHP_, value3_, max, frame_, 80);
 						}if(type == 0){
-							enemy.battleHP_ = Graph.Easing(enemy.battleHP_, value3_, max, frame_, TYPE_TOTAL_RANK);
+							enemy.battleHP_ = Graph.Easing(enemy.battleHP_, value3_, max, frame_, 80);
 						}else if(type == 1){
-							enemy.battleMP_ = Graph.Easing(enemy.battleMP_, value3_, max, frame_, TYPE_TOTAL_RANK);
+							enemy.battleMP_ = Graph.Easing(enemy.battleMP_, value3_, max, frame_, 80);
 						}else if(type == 9){
 							index = 0;
 							index2 = 1;
@@ -436,12 +436,12 @@ namespace form{
 							enemy.SetAddParam(-1, value3_);
 						}
 						if(index != -1 && index2 != -1){
-							enemy.SetAddParam(index, Graph.Easing(enemy.GetAddParam(index), value3_, max, frame_, MONEY_BY_ONE_COIN));
-							enemy.SetAddParam(index2, Graph.Easing(enemy.GetAddParam(index2), value4_, max, frame_, MONEY_BY_ONE_COIN));
+							enemy.SetAddParam(index, Graph.Easing(enemy.GetAddParam(index), value3_, max, frame_, 100));
+							enemy.SetAddParam(index2, Graph.Easing(enemy.GetAddParam(index2), value4_, max, frame_, 100));
 						}
 						
 					}else if(max < frame_){
-						if(type == MENU_BATTLE_EDIT){
+						if(type == 15){
 							enemy.ItemLvUp();
 						}
 						if(type == 16){
@@ -472,7 +472,7 @@ namespace form{
 					enemy.Equip(equipItem_);
 					return Pop();
 				}else if(select){
-					frame_ = MENU_EQUIP_SHOP;
+					frame_ = 20;
 				}
 			}
 			return true;

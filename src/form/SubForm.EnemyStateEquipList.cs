@@ -378,7 +378,7 @@ namespace form
             {
                 apdat_.resWindowItem_.DrawSeb(g, 11, 30, 3, e.GetForceID() < 3 ? 0 : 1);
             }
-            g.SetColor(Graphics.GetColorOfRGB(134, 92, TYPE_MARKET_NOTES));
+            g.SetColor(Graphics.GetColorOfRGB(134, 92, 72));
             g.DrawString(e.name_, Language.English() ? 38 : 33, 26);
             if (scrollValue_ != 1)
             {
@@ -431,12 +431,12 @@ namespace form
                 e.SetSeb(2);
                 // The sprite animation advances once each time it is drawn.
                 e.Frame();
-                e.Draw(g, TYPE_CHIP_INFO, 93, 0);
+                e.Draw(g, 53, 93, 0);
                 resEvent_.DrawSeb(g, 14f, 22f, 0, 0, 1);
                 g.ClearClip();
-                apdat_.DrawBalloon(g, 13, TYPE_GOLD_SHOP, TYPE_MONEY_TABLE, 0, 27);
-                apdat_.DrawNumImage(g, TYPE_ITEM_MENU, (long) e.GetParam(-1), TYPE_OPERATIONS, 44, 0, 4);
-                DrawExBox(g, 95, 44, 114, TYPE_VIEW_CHANGE);
+                apdat_.DrawBalloon(g, 13, 52, 60, 0, 27);
+                apdat_.DrawNumImage(g, 49, (long) e.GetParam(-1), 70, 44, 0, 4);
+                DrawExBox(g, 95, 44, 114, 56);
                 string[] labels =
                 {
                     Enemy.GetParamName(7),
@@ -446,16 +446,16 @@ namespace form
                 for (int row = 0; row < labels.Length; row++)
                 {
                     g.SetColor(Graphics.GetColorOfRGB(209, 209, 209));
-                    g.DrawString(labels[row], 108, TYPE_ITEM_MENU + row*19);
+                    g.DrawString(labels[row], 108, 49 + row*19);
                     g.SetColor(AppData.COLOR_FONT_BLUE);
-                    g.DrawString(labels[row], 108, TYPE_ACTION_MENU + row*19);
+                    g.DrawString(labels[row], 108, 48 + row*19);
                 }
-                int gaugeWidth = TYPE_VIEW_CHANGE;
+                int gaugeWidth = 56;
                 bool limited = e.ChekcLimit();
-                apdat_.DrawNumImage(g, TYPE_ACTION_MENU, e.Lv_, 158 + (limited ? -7 : 0), TYPE_ACTION_MENU, 0, 2);
+                apdat_.DrawNumImage(g, 48, e.Lv_, 158 + (limited ? -7 : 0), 48, 0, 2);
                 if (limited)
                 {
-                    apdat_.resCom_.DrawSeb(g, 161, 45, TYPE_USER_AGREEMENT);
+                    apdat_.resCom_.DrawSeb(g, 161, 45, 85);
                 }
                 // The bar shows experience gained within the current level against the amount
                 // needed for the next. For example, thresholds of 100 and 160 with exp 130 give 30
@@ -463,7 +463,7 @@ namespace form
                 int nextExp = Enemy.GetLvExp(e.Lv_ + 1) - Enemy.GetLvExp(e.Lv_);
                 int gainedExp = e.exp_ - Enemy.GetLvExp(e.Lv_);
                 int ratio = AppData.GetRatio(gainedExp, nextExp);
-                g.SetColor(Graphics.GetColorOfRGB(11, 108, TYPE_PASS_DECODE));
+                g.SetColor(Graphics.GetColorOfRGB(11, 108, 74));
                 g.FillRect(131f, 58f, (float)gaugeWidth, 2f);
                 g.SetColor(Graphics.GetColorOfRGB(26, 255, 174));
                 g.FillRect(131f, 58f, (float)((ratio*gaugeWidth)/100), 2f);
@@ -481,26 +481,26 @@ namespace form
                     // the low colour; for example 45 / 150 gives 30, which counts as low.
                     int percent = (gauge[current] * 100) / gauge[max];
                     bool low = percent <= 30;
-                    apdat_.DrawNumImage(g, low ? TYPE_OPEN_ROAD : TYPE_ITEM_MENU, gauge[current], 152,
-                        TYPE_SHOW_RESERVE_CASKET + (row*18), 0, 4);
-                    apdat_.resCom_.DrawSeb(g, 156, TYPE_SHOW_RESERVE_CASKET + (row*18), TYPE_ITEM_MENU, 0x10);
-                    apdat_.DrawNumImage(g, TYPE_ITEM_MENU, gauge[max], 166,
-                        TYPE_SHOW_RESERVE_CASKET + (row*18));
-                    g.SetColor(Graphics.GetColorOfRGB(11, 108, TYPE_PASS_DECODE));
-                    g.FillRect(131f, TYPE_REVIEW + (row*18), (float)gaugeWidth, 2f);
+                    apdat_.DrawNumImage(g, low ? 54 : 49, gauge[current], 152,
+                        66 + (row*18), 0, 4);
+                    apdat_.resCom_.DrawSeb(g, 156, 66 + (row*18), 49, 0x10);
+                    apdat_.DrawNumImage(g, 49, gauge[max], 166,
+                        66 + (row*18));
+                    g.SetColor(Graphics.GetColorOfRGB(11, 108, 74));
+                    g.FillRect(131f, 77 + (row*18), (float)gaugeWidth, 2f);
                     g.SetColor(low
-                        ? Graphics.GetColorOfRGB(251, TYPE_POINT_CHECK_DIALOG, 0x16)
+                        ? Graphics.GetColorOfRGB(251, 78, 0x16)
                         : Graphics.GetColorOfRGB(26, 255, 174));
-                    g.FillRect(131f, TYPE_REVIEW + (row*18), (float)((gaugeWidth*percent)/100), 2f);
+                    g.FillRect(131f, 77 + (row*18), (float)((gaugeWidth*percent)/100), 2f);
                 }
                 DrawExBox(g, 12, 102, 197, 44);
                 g.SetColor(AppData.COLOR_FONT_BLUE);
                 g.DrawString("性格", 17, 110);
                 g.DrawString("特徴", 17, 129);
-                g.SetColor(Graphics.GetColorOfRGB(134, 92, TYPE_MARKET_NOTES));
-                g.DrawString(e.GetPersonalityStr(), Language.English() ? TYPE_FIND_ISLAND : TYPE_INVEST_ISLAND, 110);
-                e.DrawFeature(g, Language.English() ? 45 : TYPE_MONEY_TABLE, 129,
-                    Graphics.GetColorOfRGB(134, 92, TYPE_MARKET_NOTES), 24);
+                g.SetColor(Graphics.GetColorOfRGB(134, 92, 72));
+                g.DrawString(e.GetPersonalityStr(), Language.English() ? 57 : 47, 110);
+                e.DrawFeature(g, Language.English() ? 45 : 60, 129,
+                    Graphics.GetColorOfRGB(134, 92, 72), 24);
                 int[][] stats =
                 {
                     new int[] {2, e.GetParam(4)},
@@ -512,7 +512,7 @@ namespace form
                 {
                     int[] stat = stats[row];
                     // The four stats are laid out in two columns and two rows, 19 pixels apart.
-                    int x = (row%2)*TYPE_CHIP_INFO + 105;
+                    int x = (row%2)*53 + 105;
                     int y = ((row/2)*19) + 111;
                     int nameIndex = 0;
                     int valueIndex = 1;
@@ -520,7 +520,7 @@ namespace form
                     g.DrawString(Enemy.GetParamVeryShortName(stat[nameIndex]), x, y + 1);
                     g.SetColor(AppData.COLOR_FONT_BLUE);
                     g.DrawString(Enemy.GetParamVeryShortName(stat[nameIndex]), x, y);
-                    apdat_.DrawNumImage(g, TYPE_ITEM_MENU, stat[valueIndex], x + 30, y, 0, 2);
+                    apdat_.DrawNumImage(g, 49, stat[valueIndex], x + 30, y, 0, 2);
                 }
                 if (Language.English())
                 {
@@ -533,7 +533,7 @@ namespace form
                     || type_ == 37)
                 {
                     Vector equips = e.GetEquip();
-                    int rowY = TYPE_ITEM_SHOP;
+                    int rowY = 51;
                     string text = string.Empty;
                     for (int slot = 0; slot < (equips).Size(); slot++)
                     {
@@ -557,11 +557,11 @@ namespace form
                         }
                         g.SetColor(AppData.COLOR_FONT_BLUE);
                         g.DrawString(Language.LT("ｽﾛｯﾄ<0>", slot + 1), 20f, rowY - 2);
-                        equip.DrawIcon(g, TYPE_SMITH_EQUIP, rowY - 4);
+                        equip.DrawIcon(g, 68, rowY - 4);
                         g.SetColor(AppData.COLOR_FONT_BLACK);
                         g.DrawString(equip.name_, 89f, rowY - 2);
                         apdat_.DrawNumStar(g, equip.GetSlotNum(), 184, rowY + 3);
-                        rowY += MENU_BATTLE_EDIT;
+                        rowY += 15;
                     }
                     if (type_ == 33
                         && mode_ == 0 &&
@@ -620,12 +620,12 @@ namespace form
                             }
                             else
                             {
-                                int textX = AppData.IsJapaneseStyle() ? TYPE_OPERATIONS : 145;
+                                int textX = AppData.IsJapaneseStyle() ? 70 : 145;
                                 int textY = Language.English() ? 135 : 133;
                                 g.SetColor(AppData.COLOR_FONT_GRAY);
                                 g.DrawString("あと", textX, textY, 4);
                                 apdat_.DrawNumStar(g, e.GetEquipEmptySlot(), textX + 5, textY + 5);
-                                g.DrawString("まで装備できます", textX + MENU_BATTLE_EDIT, textY);
+                                g.DrawString("まで装備できます", textX + 15, textY);
                                 if (Language.English())
                                 {
                                     g.PopFont();
@@ -652,8 +652,8 @@ namespace form
                     {
                         int index = ((int[]) (e.GetSkillIndex()).ElementAt(i))[0];
                         Skill skill = apdat_.skillList_[index];
-                        int x = MENU_BATTLE_EDIT + ((i%2)*103);
-                        int y = TYPE_SMITH_EQUIP + ((i/2)*16) - 18;
+                        int x = 15 + ((i%2)*103);
+                        int y = 68 + ((i/2)*16) - 18;
                         g.SetColor(AppData.COLOR_FONT_BLACK);
                         g.DrawString(skill.name_, x, y);
                         g.SetColor(AppData.COLOR_FONT_GRAY);
@@ -670,7 +670,7 @@ namespace form
                     for (int col = 0; col < 2; col++)
                     {
                         g.DrawString("名称", 26 + (col*104), 48);
-                        g.DrawString("消費MP", TYPE_BATTLE_WIN + (col*104), 48);
+                        g.DrawString("消費MP", 69 + (col*104), 48);
                     }
                     if (Language.English())
                     {
@@ -688,8 +688,8 @@ namespace form
                         {
                             int index = ((int[]) (e.GetSkillIndex()).ElementAt(i))[0];
                             Skill skill = apdat_.skillList_[index];
-                            int x = MENU_BATTLE_EDIT + ((i%2)*103);
-                            int y = TYPE_SMITH_EQUIP + ((i/2)*16);
+                            int x = 15 + ((i%2)*103);
+                            int y = 68 + ((i/2)*16);
                             g.SetColor(AppData.COLOR_FONT_BLACK);
                             g.DrawString(skill.name_, x, y);
                             g.SetColor(AppData.COLOR_FONT_GRAY);
@@ -758,7 +758,7 @@ namespace form
             else if (type_ == 36)
             {
                 g.SetColor(AppData.COLOR_FONT_BLACK);
-                DrawCommand(g, "仲間にする", TYPE_GAME_EVENT, 155, result_ == 0, result_ == 0, Drug(0x100000));
+                DrawCommand(g, "仲間にする", 55, 155, result_ == 0, result_ == 0, Drug(0x100000));
                 DrawCommand(g, "逃がす", 139, 155, result_ == 1, result_ == 1, Drug(0x100001));
             }
             else if (type_ == 37)
@@ -769,7 +769,7 @@ namespace form
                 apdat_.resCom_.DrawSeb(g, 141, 161, 5);
                 g.SetColor(Graphics.GetColorOfRGB(255, 0, 0));
                 g.DrawString("別れる", 110, 155, 2);
-                GameView.AddTouch(g, 4, TYPE_REVIEW, 153, TYPE_FIND_ISLAND, MENU_BATTLE_EDIT);
+                GameView.AddTouch(g, 4, 77, 153, 57, 15);
             }
         }
 
@@ -857,7 +857,7 @@ namespace form
                 bool pushed = canvas_.CheckKeyPulse(1048576);
                 frame_++;
                 // The equipment only changes after more than 10 frames of the confirmation step
-                // and another press. An earlier press sets frame_ to MENU_EQUIP_SHOP instead.
+                // and another press. An earlier press sets frame_ to 20 instead.
                 if (10 < frame_
                     && pushed)
                 {
@@ -874,7 +874,7 @@ namespace form
                 }
                 if (pushed)
                 {
-                    frame_ = MENU_EQUIP_SHOP;
+                    frame_ = 20;
                 }
             }
             return true;

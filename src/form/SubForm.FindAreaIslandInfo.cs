@@ -80,12 +80,12 @@ namespace form
 			else if (processStep_ == 0)
 			{
 				scaleFrame_ ++;
-				// Zooms toward MONEY_BY_ONE_COIN over MENU_EQUIP_SHOP frames before anything else,
+				// Zooms toward scale 100 over 20 frames before anything else,
 				// and the cursor is only re-read during this time.
-				if (scaleFrame_ <= MENU_EQUIP_SHOP)
+				if (scaleFrame_ <= 20)
 				{
 					int s0 = apdat_.frmGame_.scale_;
-					apdat_.frmGame_.SetScale(Graph.Easing(s0, MONEY_BY_ONE_COIN, MENU_EQUIP_SHOP, scaleFrame_, MONEY_BY_ONE_COIN));
+					apdat_.frmGame_.SetScale(Graph.Easing(s0, 100, 20, scaleFrame_, 100));
 					int[] pos = apdat_.player_.GetCursor();
 					selectX_ = pos[0];
 					selectY_ = pos[1];
@@ -97,8 +97,8 @@ namespace form
 				game.MapChip parent = apdat_.player_.GetCurrentMap().GetAreaParent(breakArea_, true);
 				frame_ ++;
 				// Pans the cursor from the saved select position to the parent chip for
-				// TYPE_MONEY_TABLE frames, then builds the chip list on the next frame.
-				if (frame_ < TYPE_MONEY_TABLE)
+				// 60 frames, then builds the chip list on the next frame.
+				if (frame_ < 60)
 				{
 					// Setting hide_ = 1 on a missing parent stops this area from starting the
 					// sequence again.
@@ -113,8 +113,8 @@ namespace form
 						Pop();
 						return false;
 					}
-					int x = Graph.Easing(selectX_, parent.GetDrawX() + 30, 40, frame_, TYPE_TOTAL_RANK);
-					int y = Graph.Easing(selectY_, parent.GetDrawY() + MENU_BATTLE_EDIT, 40, frame_, TYPE_TOTAL_RANK);
+					int x = Graph.Easing(selectX_, parent.GetDrawX() + 30, 40, frame_, 80);
+					int y = Graph.Easing(selectY_, parent.GetDrawY() + 15, 40, frame_, 80);
 					apdat_.player_.SetCursor(x, y);
 					apdat_.frmGame_.SetCursor(x, y);
 				}
@@ -154,7 +154,7 @@ namespace form
 						int height = mapObj.GetHeight();
 						int ax = mapObj.GetAX();
 						int ay = mapObj.GetAY();
-						int alpha = TYPE_GAME_EVENT;
+						int alpha = 55;
                         ary1_.AddElement(new int[]{
                                 x, y, initt, s, count, x2, y2, x3, y3, height, ax, ay, alpha
                             }
@@ -180,9 +180,9 @@ namespace form
 
 					if (cAry[AA_STATE] == 0)
 					{
-						// The wait in slot 2 drops by MENU_EQUIP_SHOP each frame. The chip starts
+						// The wait in slot 2 drops by 20 each frame. The chip starts
 						// moving once the wait reaches 0 or below.
-						cAry[AA_VX] -= MENU_EQUIP_SHOP;
+						cAry[AA_VX] -= 20;
 						if (cAry[AA_VX] <= 0)
 						{
 							cAry[AA_COUNT] = 0;
@@ -196,7 +196,7 @@ namespace form
 						{
 							// Eases to 5 past the resting value, then state 2 eases back, which
 							// gives a small bounce.
-							cAry[AA_X] = Graph.Easing(cAry[AA_INITX], cAry[A_X] + 5, moveFrame, cAry[AA_COUNT], TYPE_TOTAL_RANK);
+							cAry[AA_X] = Graph.Easing(cAry[AA_INITX], cAry[A_X] + 5, moveFrame, cAry[AA_COUNT], 80);
 						}
 						else
 						{
@@ -210,7 +210,7 @@ namespace form
 						cAry[AA_COUNT] ++;
 						if (cAry[AA_COUNT] <= moveFrame / 2)
 						{
-							cAry[AA_X] = Graph.Easing(cAry[A_X] + 5, cAry[A_X], moveFrame / 2, cAry[AA_COUNT], TYPE_TOTAL_RANK);
+							cAry[AA_X] = Graph.Easing(cAry[A_X] + 5, cAry[A_X], moveFrame / 2, cAry[AA_COUNT], 80);
 						}
 						else
 						{
@@ -265,7 +265,7 @@ namespace form
 					if (cAry[A_AX] <= currentAx)
 					{
 						cAry[AA_COUNT] ++;
-						cAry[A_ALPHA] = main.AppData.Easing2(TYPE_GAME_EVENT, 255, 2, cAry[AA_COUNT], TYPE_TOTAL_RANK);
+						cAry[A_ALPHA] = main.AppData.Easing2(55, 255, 2, cAry[AA_COUNT], 80);
 						if (1 < cAry[AA_COUNT])
 						{
 							currentAx = cAry[A_AX] + 1;
@@ -291,7 +291,7 @@ namespace form
 						for (int i = 0; i < breakArea_.eventObj_.Length; i++)
 						{
 							int x = parent.GetDrawX() + 30;
-							int y = parent.GetDrawHeightY() + MENU_BATTLE_EDIT;
+							int y = parent.GetDrawHeightY() + 15;
 							int initWait = i * 10;
 							int state = - 1;
 							int count = 0;
@@ -489,9 +489,9 @@ namespace form
 			else if (processStep_ == 7)
 			{
 				scaleFrame_ ++;
-				if (scaleFrame_ <= MENU_EQUIP_SHOP)
+				if (scaleFrame_ <= 20)
 				{
-					apdat_.frmGame_.SetScale(Graph.Easing(apdat_.frmGame_.scale_, orgScale_, MENU_EQUIP_SHOP, scaleFrame_, MONEY_BY_ONE_COIN));
+					apdat_.frmGame_.SetScale(Graph.Easing(apdat_.frmGame_.scale_, orgScale_, 20, scaleFrame_, 100));
 					return true;
 				}
 				else
@@ -564,7 +564,7 @@ namespace form
 				{
 					game.MapChip m = apdat_.player_.GetCurrentMap().GetAreaParent(breakArea_, true);
 					int x = m.GetDrawX() + 30 + ox;
-					int y = m.GetDrawY() + MENU_BATTLE_EDIT + oy;
+					int y = m.GetDrawY() + 15 + oy;
 					
 					if (value4_ == 0)
 					{
@@ -577,13 +577,13 @@ namespace form
 						}
 						
 						int hy = Graph.Bezier(0, 0, 0, - 80, 0, - 42, count)[1];
-						int x2 = m.GetDrawX() - TYPE_MY_ISLAND_INFO + 30 + ox;
+						int x2 = m.GetDrawX() - 61 + 30 + ox;
                         int y2 = m.GetDrawHeightY() + hy + oy;
 						apdat_.resGame_.DrawSeb(g, x2, y2, 17);
-						apdat_.DrawNumImage(g, TYPE_ACTION_MENU, breakArea_.lv_, x2 + TYPE_MASTER_LIST + 6, y2 + MENU_EQUIP_SHOP + 1, 0, 2);
+						apdat_.DrawNumImage(g, 48, breakArea_.lv_, x2 + 63 + 6, y2 + 20 + 1, 0, 2);
 						g.SetColor(30, 30, 30);
 						string str = breakArea_.name_;
-						g.DrawString(str, x2 + TYPE_MY_ISLAND_INFO, y2 + 4, 2);
+						g.DrawString(str, x2 + 61, y2 + 4, 2);
 					}
 					
 					if (value3_ == 0)
@@ -907,7 +907,7 @@ namespace form
 				if (tmpStep_ == 0)
 				{
 					value3_ ++;
-					if (MENU_EQUIP_SHOP <= value3_ || pushKey)
+					if (20 <= value3_ || pushKey)
 					{
 						value3_ = 0;
 						tmpStep_ = 1;
@@ -918,11 +918,11 @@ namespace form
 					value3_ ++;
 					if (pushKey)
 					{
-						// Pressing the key jumps the counter ahead to TYPE_ITEM_SHOP to shorten
+						// Pressing the key jumps the counter ahead to 51 to shorten
 						// the spin-up.
-						value3_ = TYPE_ITEM_SHOP;
+						value3_ = 51;
 					}
-					if (value3_ <= TYPE_ARRIVE_ISLAND)
+					if (value3_ <= 50)
 					{
 						// The frame interval shrinks as value3_ rises, so the rotor speeds up.
 						// Example: value3_ 0 gives 6, value3_ 10 gives 5, and value3_ 50 gives 1.
@@ -944,15 +944,15 @@ namespace form
 					value3_ ++;
 					if (pushKey)
 					{
-						value3_ = TYPE_AD_OFF_SHOP;
+						value3_ = 81;
 					}
 					if (value3_ <= 30)
 					{
-						value4_ = Graph.Easing(0, TYPE_TOTAL_RANK, 30, value3_, TYPE_TOTAL_RANK);
+						value4_ = Graph.Easing(0, 80, 30, value3_, 80);
 					}
 					else
 					{
-						value4_ = TYPE_TOTAL_RANK;
+						value4_ = 80;
 						tmpStep_ = 3;
 					}
 				}

@@ -139,7 +139,7 @@ void DrawTrophyBox( kairo.unity.ui.Graphics g , Trophy tr , int x , int y , bool
 	{
 		if( tr.new_ == 0 )
 		{
-			apdat_.resCom_.DrawSeb( g, x + (8) - 2  ,y + (8) - 1 - 5  , MENU_EQUIP_SHOP );
+			apdat_.resCom_.DrawSeb( g, x + (8) - 2  ,y + (8) - 1 - 5  , 20 );
 		}
 
 		g.SetColor( kairo.unity.ui.Graphics.GetColorOfRGB(247,247,247) );
@@ -174,13 +174,13 @@ void DrawTrophyBox( kairo.unity.ui.Graphics g , Trophy tr , int x , int y , bool
 	}
 	else
 	{
-		apdat_.resCom_.DrawSeb( g, x + (137) - 1,y+(2+17) , 49 , MENU_BATTLE_EDIT );
-		apdat_.resCom_.DrawSeb( g, x + (146) - 1,y+(2+17) , 49 , MENU_BATTLE_EDIT );
+		apdat_.resCom_.DrawSeb( g, x + (137) - 1,y+(2+17) , 49 , 15 );
+		apdat_.resCom_.DrawSeb( g, x + (146) - 1,y+(2+17) , 49 , 15 );
 		
 		apdat_.resGame_.DrawSeb( g, x + (144+8+2) + 0,y+(2+16) , 2  , 0 );
 		
-		apdat_.resCom_.DrawSeb( g, x + (165) - 1,y+(2+17) , 49 , MENU_BATTLE_EDIT );
-		apdat_.resCom_.DrawSeb( g, x + (174) - 1,y+(2+17) , 49 , MENU_BATTLE_EDIT );
+		apdat_.resCom_.DrawSeb( g, x + (165) - 1,y+(2+17) , 49 , 15 );
+		apdat_.resCom_.DrawSeb( g, x + (174) - 1,y+(2+17) , 49 , 15 );
 		
 		apdat_.resGame_.DrawSeb( g, x + 182,y+(2+16) , 2  , 1 );
 	}
@@ -238,7 +238,7 @@ void DrawMoneyTable( kairo.unity.ui.Graphics g )
 		
 		g.DrawString( "支出" , 161-2 , 25 );
 	
-	DrawScroll(g,215 , 42 , MONEY_BY_ONE_COIN , 2 , 1 );
+	DrawScroll(g,215 , 42 , 100 , 2 , 1 );
 		
 	apdat_.DrawBox( g , 9 , 41 , 204 , 109 );
 

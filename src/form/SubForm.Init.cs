@@ -83,9 +83,9 @@ namespace form
                 // Both numbers are left-padded to two digits with '0'. With 12 and 1 this gives
                 // "img12.inf" and "seb01.inf".
                 resEvent_ = new ResourceManager("img" + kairo.unity.util.StringUtil.FormatString(number + string.Empty, 2, '0') + ".inf", "seb" + kairo.unity.util.StringUtil.FormatString(number2 + string.Empty, 2, '0') + ".inf", null, null, null, null, null);
-                // Must follow the constructor above. It reads record 1 of MENU_EQUIP_SHOP and
+                // Must follow the constructor above. It reads record 1/20 and
                 // passes 3 to Load.
-                resEvent_.Load(RecordStore.ReadRecord(1, MENU_EQUIP_SHOP), 3);
+                resEvent_.Load(RecordStore.ReadRecord(1, 20), 3);
             }
             else if (type_ == 5)
             {

@@ -16,9 +16,9 @@ namespace form {
 			
 			Island island = wChip_.GetIsland();
 			if (island.pirateShipFlag_ == 0) {
-				apdat_.resGame_.DrawSeb(g, 19, 39, TYPE_CHIP_INFO);
+				apdat_.resGame_.DrawSeb(g, 19, 39, 53);
 			} else if (island.colosseumFlag_ == 0) {
-				apdat_.resGame_.DrawSeb(g, 19, 39, TYPE_GOLD_SHOP);
+				apdat_.resGame_.DrawSeb(g, 19, 39, 52);
 			} else if (island.homeIsland_ == 0) {
 				apdat_.resGame_.DrawSeb(g, 8, 23, 21, 0);
 			} else if (island.noHuman_ == 0) {
@@ -46,12 +46,12 @@ namespace form {
 				g.DrawRect(15, 45, 74, 51);
 				g.SetClip(16, 46, 73, 50);
 				
-				FillRect(g, 16, 46, TYPE_USER_SEND, TYPE_ARRIVE_ISLAND, new int[]{172, 207, 207}, new int[]{132, 161, 177}, 4);
+				FillRect(g, 16, 46, 73, 50, new int[]{172, 207, 207}, new int[]{132, 161, 177}, 4);
 				
 				if (island.pirateShipFlag_ != 0) {
-					apdat_.worldMap_.DrawIslandGroup(g, wChip_, TYPE_INVEST_ISLAND, TYPE_SHOW_RESERVE_CASKET);
+					apdat_.worldMap_.DrawIslandGroup(g, wChip_, 47, 66);
 				} else {
-					apdat_.worldMap_.DrawIslandGroup(g, wChip_, 43, TYPE_OPERATIONS);
+					apdat_.worldMap_.DrawIslandGroup(g, wChip_, 43, 70);
 				}
 				
 				if (island.homeIsland_ == 0) {
@@ -61,11 +61,11 @@ namespace form {
 						// 住んでいる
 						java.util.Vector ary = island.GetGuest();
 						for (int i = 0; i < ary.Size(); i++) {
-							// Guests are laid out centred on TYPE_GOLD_SHOP, spaced
-							// MENU_BATTLE_EDIT apart, with a 7 pixel nudge when half the guest
+							// Guests are laid out centred on 52, spaced
+							// 15 apart, with a 7 pixel nudge when half the guest
 							// count is even.
-							int x = (TYPE_GOLD_SHOP - ary.Size() / 2 * MENU_BATTLE_EDIT
-								+ i * MENU_BATTLE_EDIT + (ary.Size() / 2 % 2 == 0 ? 7 : 0));
+							int x = (52 - ary.Size() / 2 * 15
+								+ i * 15 + (ary.Size() / 2 % 2 == 0 ? 7 : 0));
 							int y = 95;
 							Character ch = (Character)ary.ElementAt(i);
 							// A guest with find_ of zero is drawn as its character; any other
@@ -84,10 +84,10 @@ namespace form {
 				
 				
 				// 小窓
-				DrawExBox(g, 92, 44, 115, TYPE_OPEN_ROAD);
-				// Achievement shown as a percentage of achieveMax_, scaled by MONEY_BY_ONE_COIN;
+				DrawExBox(g, 92, 44, 115, 54);
+				// Achievement shown as a percentage of achieveMax_, scaled by 100;
 				// integer division truncates, and achieveMax_ of zero would throw.
-				int rate = island.achieveNow_ * MONEY_BY_ONE_COIN / island.achieveMax_;
+				int rate = island.achieveNow_ * 100 / island.achieveMax_;
 				int pos = 0;
 				bool flag = false;
 				// Only an inhabited island that is not the player's home shows the investment
@@ -98,27 +98,27 @@ namespace form {
 					pos = -16;
 				}
 				
-				g.SetColor(134, 92, TYPE_MARKET_NOTES);
-				TextLayout.Draw(g, "達成", 95, TYPE_SHOW_RESERVE_CASKET + pos, 32, 12,
-					Graphics.GetColorOfRGB(134, 92, TYPE_MARKET_NOTES), 6, 34);
+				g.SetColor(134, 92, 72);
+				TextLayout.Draw(g, "達成", 95, 66 + pos, 32, 12,
+					Graphics.GetColorOfRGB(134, 92, 72), 6, 34);
 				
 				// 達成数
-				apdat_.DrawMater(g, TYPE_ISLAND_ALL_CLEAR, 130, TYPE_CHECK_MARKET_LIST + pos, rate);
-				apdat_.DrawNumImage(g, 41, rate, 195, TYPE_CHECK_MARKET_LIST + pos, 0, 4);
-				apdat_.resCom_.DrawSeb(g, 196, TYPE_CHECK_MARKET_LIST + pos, 41, 11); // %
+				apdat_.DrawMater(g, 58, 130, 67 + pos, rate);
+				apdat_.DrawNumImage(g, 41, rate, 195, 67 + pos, 0, 4);
+				apdat_.resCom_.DrawSeb(g, 196, 67 + pos, 41, 11); // %
 				
 				// 投資金の合計
 				if (flag) {
-					g.SetColor(134, 92, TYPE_MARKET_NOTES);
+					g.SetColor(134, 92, 72);
 					TextLayout.Draw(g, "投資", 95, 67, 32, 12,
-						Graphics.GetColorOfRGB(134, 92, TYPE_MARKET_NOTES), 6, 34);
+						Graphics.GetColorOfRGB(134, 92, 72), 6, 34);
 					
-					apdat_.DrawCommaNum(g, TYPE_ITEM_MENU, island.GetTotalInvestMoney(), 182, TYPE_INSTALL_BONUS);
-					apdat_.resCom_.DrawSeb(g, 184, 83, TYPE_ITEM_MENU, 12);
+					apdat_.DrawCommaNum(g, 49, island.GetTotalInvestMoney(), 182, 84);
+					apdat_.resCom_.DrawSeb(g, 184, 83, 49, 12);
 				}
 				
-				DrawExBox(g, 14, MONEY_BY_ONE_COIN, 193, 46);
-				g.SetColor(134, 92, TYPE_MARKET_NOTES);
+				DrawExBox(g, 14, 100, 193, 46);
+				g.SetColor(134, 92, 72);
 				if (island.pirateShipFlag_ == 0) {
 					g.DrawString("謎の帆船が出没しています", w / 2, 117, 2);
 				} else if (island.colosseumFlag_ == 0) {
@@ -132,13 +132,13 @@ namespace form {
 					java.util.Vector ary = island.GetOpenInvest();
 					if (0 < ary.Size()) {
 						// 投資が開いている
-						g.SetColor(134, 92, TYPE_MARKET_NOTES);
+						g.SetColor(134, 92, 72);
 						for (int i = 0; i < ary.Size(); i++) {
 							int id = ((int[])ary.ElementAt(i))[0];
 							// Open investments sit in a two-column grid keyed by investment id:
 							// even ids in the left column, odd ids 95 pixels right, one row per
 							// pair 19 pixels apart.
-							int x = MENU_EQUIP_SHOP + id % 2 * 95;
+							int x = 20 + id % 2 * 95;
 							int y = 108 + id / 2 * 19;
 							// Pips up to the current step are drawn filled and the rest empty, one
 							// per entry of investEnvent_[id].
@@ -202,7 +202,7 @@ namespace form {
 						
 						// The cost number uses the warning style when the player has fewer than 2
 						// gold research points.
-						int type = (apdat_.player_.GetResearchPoint(Player.POINT.GOLD) >= 2) ? TYPE_ITEM_MENU : 45;
+						int type = (apdat_.player_.GetResearchPoint(Player.POINT.GOLD) >= 2) ? 49 : 45;
 						apdat_.DrawNumImage(g, type, 2, offset_x, 156);
 						offset_x += 12;
 						
@@ -251,7 +251,7 @@ namespace form {
 					}
 					
 					int mw = 146;
-					int mh = TYPE_CHIP_INFO + ary.Size() * MENU_BATTLE_EDIT;
+					int mh = 53 + ary.Size() * 15;
 					// The origin moves so the menu is centred on screen, and its height grows with
 					// the number of open investments.
 					g.SetOrigin((SCREEN_WIDTH - mw) / 2, (SCREEN_HEIGHT - mh) / 2 + WINDOW_OFFSET_Y);
@@ -264,7 +264,7 @@ namespace form {
 					g.DrawString("現在", 31, 7);
 					
 					// 現在値
-					int mx = TYPE_MY_ISLAND_INFO;
+					int mx = 61;
 					int my = 7;
 					
 					// value2_ is the cursor index into the open-investment list and must stay
@@ -276,9 +276,9 @@ namespace form {
 							i < step ? 1 : 0);
 					}
 					
-					apdat_.DrawBox(g, 11, 23, mw - 19, 7 + ary.Size() * MENU_BATTLE_EDIT);
+					apdat_.DrawBox(g, 11, 23, mw - 19, 7 + ary.Size() * 15);
 					for (int i = 0; i < ary.Size(); i++) {
-						int ry = i * MENU_BATTLE_EDIT + 1;
+						int ry = i * 15 + 1;
 						if (i == value2_) {
 							// 選択カーソル
 							g.SetColor(AppData.COLOR_COMMAND_BG);
@@ -287,7 +287,7 @@ namespace form {
 						}
 						
 						// Each row registers a touch with its row index in the low bits of 851968.
-						GameView.AddTouch(g, 3, 16, 25 + ry, mw - 29, MENU_BATTLE_EDIT, 851968 | i);
+						GameView.AddTouch(g, 3, 16, 25 + ry, mw - 29, 15, 851968 | i);
 						
 						bool lack = false;
 						bool flag2 = false;
@@ -312,14 +312,14 @@ namespace form {
 						if (flag2) {
 							apdat_.resCom_.DrawSeb(g, 104, 28 + ry, 17);
 						} else {
-							int type = lack ? 45 : TYPE_ITEM_MENU;
+							int type = lack ? 45 : 49;
 							apdat_.DrawCommaNum(g, type, island.investEnvent_[id][island.investEnventStep_[id]][0], 120, 28 + ry, 4);
 							apdat_.resCom_.DrawSeb(g, 122, 28 + ry, type, 17);
 						}
 						
 						if (i == value2_) {
 							g.SetColor(AppData.COLOR_FONT_BLUE);
-							g.DrawString(Island.investExplain_[id], mw / 2, 35 + ary.Size() * MENU_BATTLE_EDIT, 2);
+							g.DrawString(Island.investExplain_[id], mw / 2, 35 + ary.Size() * 15, 2);
 						}
 					}
 				}
@@ -390,16 +390,16 @@ namespace form {
 						}
 					} else {
 						// Three money bags are queued with start delays of 0, 1 and 2 times
-						// MENU_EQUIP_SHOP frames, each 5 pixels higher than the last.
+						// 20 frames, each 5 pixels higher than the last.
 						ary1_ = new java.util.Vector();
 						for (int i = 0; i < 3; i++) {
 							int x = 105;
 							int y = 96 - i * 5;
 							int state = 0;
-							int time = MENU_EQUIP_SHOP * i;
+							int time = 20 * i;
 							ary1_.AddElement(new int[]{x, y, state, time});
 						}
-						value1_ = MENU_EQUIP_SHOP;
+						value1_ = 20;
 						frame_ = 0;
 						value2_ = 0;
 						tmpStep_ = 0;
@@ -469,7 +469,7 @@ namespace form {
 					}
 				} else if (tmpStep_ == 2) {
 					frame_ ++;
-					if (MENU_EQUIP_SHOP < frame_ || cancel) {
+					if (20 < frame_ || cancel) {
 						frame_ = 0;
 						tmpStep_ = 3;
 					}
@@ -512,12 +512,12 @@ namespace form {
 			
 			if (processStep_ == 0) {
 				if (tmpStep_ == 0) {
-					DrawHeli(g, TYPE_USER_AGREEMENT, 102, value1_, frame_);
+					DrawHeli(g, 85, 102, value1_, frame_);
 				} else {
-					DrawHeli(g, TYPE_USER_AGREEMENT, 102, 0, frame_);
+					DrawHeli(g, 85, 102, 0, frame_);
 				}
 			} else if (processStep_ == 1) {
-				DrawHeli(g, TYPE_USER_AGREEMENT, 102, 0, 0);
+				DrawHeli(g, 85, 102, 0, 0);
 				apdat_.resGame_.DrawSeb(g, 96, 105, 41);
 				
 				bool env = false;
@@ -654,7 +654,7 @@ namespace form {
 			if (processStep_ == 0) {
 				value1_ ++;
 				// Step 0 fades in over 10 frames, step 1 opens the band over 40 frames and sets
-				// the jingle, step 2 waits MENU_EQUIP_SHOP frames, and step 3 waits for
+				// the jingle, step 2 waits 20 frames, and step 3 waits for
 				// confirmation.
 				if (10 <= value1_) {
 					value1_ = 10;
@@ -669,7 +669,7 @@ namespace form {
 				}
 			} else if (processStep_ == 2) {
 				value3_ ++;
-				if (MENU_EQUIP_SHOP < value3_) {
+				if (20 < value3_) {
 					processStep_ = 3;
 				}
 			} else if (processStep_ == 3) {
@@ -753,28 +753,28 @@ namespace form {
 				// the colosseum check wins when both are 0.
 				if (island_ != null) {
 					if (island_.pirateShipFlag_ == 0) {
-						id = TYPE_CHIP_INFO;
+						id = 53;
 					}
 					if (island_.colosseumFlag_ == 0) {
-						id = TYPE_GOLD_SHOP;
+						id = 52;
 					}
 				}
-				// Only sprite TYPE_CHIP_INFO bobs up and down.
-				int bob = (frame_ / 12 % 2 == 0 && id == TYPE_CHIP_INFO) ? 1 : 0;
-				apdat_.resGame_.DrawSeb(g, w - width / 2, cy + TYPE_MONEY_TABLE + bob, id);
+				// Only sprite 53 bobs up and down.
+				int bob = (frame_ / 12 % 2 == 0 && id == 53) ? 1 : 0;
+				apdat_.resGame_.DrawSeb(g, w - width / 2, cy + 60 + bob, id);
 				
 				if (value4_ == 0) {
-					apdat_.resBody_.DrawSeb(g, w - width / 2 - 30, cy + TYPE_MONEY_TABLE + frame_ / 12 % 2, 51); // 人
+					apdat_.resBody_.DrawSeb(g, w - width / 2 - 30, cy + 60 + frame_ / 12 % 2, 51); // 人
 				}
 				
-				if (id == TYPE_CHIP_INFO) {
+				if (id == 53) {
 					if (value4_ == 0) {
 						apdat_.player_.Draw(g, w - width / 2 - 30,
-							cy + TYPE_MONEY_TABLE + frame_ / 12 % 2 - 2, 50, frame_ % apdat_.resBody_.seb[50].GetMaxFrame());
+							cy + 60 + frame_ / 12 % 2 - 2, 50, frame_ % apdat_.resBody_.seb[50].GetMaxFrame());
 					} else {
 						// ヘリ
 						int hx = w - width / 2 - 30 - 40;
-						int hy = cy + TYPE_MONEY_TABLE - 2 + frame_ / 12 % 2;
+						int hy = cy + 60 - 2 + frame_ / 12 % 2;
 						// Vehicle type 3 draws the custom vehicle; other types draw vehicle 5 with
 						// the player clipped inside it.
 						if (apdat_.player_.human_.vehicleType_ == 3) {
@@ -794,7 +794,7 @@ namespace form {
 				}
 				
 				if (processStep_ == 3) {
-					if (id == TYPE_CHIP_INFO) {
+					if (id == 53) {
 						apdat_.DrawBalloon(g, 23, w - width / 2 - 30 + (value4_ == 0 ? 0 : -40), cy + 33 + frame_ / 8 % 2 + 4 + 3);
 					} else {
 						apdat_.DrawBalloon(g, 23, w - width / 2, cy + 33 + frame_ / 8 % 2);

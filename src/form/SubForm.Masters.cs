@@ -597,12 +597,12 @@ namespace form {
 						exp = apdat_.chipModel_[itemIndex[1]].explain_;
 				}
 				if(itemIndex[0] == 4){
-					apdat_.resCom_.DrawSeb(g, 16, 48 + y, TYPE_BATTLE_WIN);
+					apdat_.resCom_.DrawSeb(g, 16, 48 + y, 69);
 					apdat_.DrawCommaNum(g, 48, itemIndex[1], 40, 48 + y + 3, 1);
 					apdat_.resCom_.DrawSeb(g, 40 + AppData.GetNumWidth(itemIndex[1]) * 8, 48 + y + 3, 48, 12);//[ｺｲﾝ]
 				}
 				if(itemIndex[0] == 6){
-					apdat_.resCom_.DrawSeb(g, 23, 48 + y + MENU_EQUIP_SHOP - 4, 0x35, 2);
+					apdat_.resCom_.DrawSeb(g, 23, 48 + y + 20 - 4, 0x35, 2);
 					g.DrawString(apdat_.researchList_[itemIndex[1]].name_ , 34 , 48 + y + 3);
 		            if (i == select_)
 		            {
@@ -718,7 +718,7 @@ namespace form {
 			{
 				apdat_.PlayBgm(- 1);
 	            value1_++;
-	            if(MENU_BATTLE_EDIT < value1_)
+	            if(15 < value1_)
 				{
 					value1_ = 0;
 					value2_ = 1;
@@ -758,7 +758,7 @@ namespace form {
 			else if(processStep_ == 3)
 			{
 				value1_++;
-				if(MENU_EQUIP_SHOP < value1_)
+				if(20 < value1_)
 				{
 					apdat_.PlayBgm(5);
 					for(int i = 0;i < ary1_.Size();i++)
@@ -800,7 +800,7 @@ namespace form {
 				value1_++;
 				if(30 < value1_)
 				{
-					apdat_.PlaySe(MENU_BATTLE_EDIT);
+					apdat_.PlaySe(15);
 					value1_ = 0;
 					processStep_ = 6;
 				}

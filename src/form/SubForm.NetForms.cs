@@ -168,7 +168,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 			g.SetColor(AppData.COLOR_FONT_BLACK);
 			g.DrawString("お問合せ内容", 9, 25 +  40);
 			
-			apdat_.DrawBox(g, 9, TYPE_TOTAL_RANK, 204, TYPE_RECOVERY_RECEIVE);
+			apdat_.DrawBox(g, 9, 80, 204, 75);
 			if (value1_ == ASK_INPUT) {
 				g.SetColor(AppData.COLOR_COMMAND_BG);
 				g.FillRect(12, 17+66, 198, 69);
@@ -292,7 +292,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 			g.ClearClip();
 		}
 		
-		apdat_.DrawBox(g, 9, TYPE_TOTAL_RANK, 204, TYPE_RECOVERY_RECEIVE);
+		apdat_.DrawBox(g, 9, 80, 204, 75);
 		if (value1_ == PASS_COPY) {
 			g.SetColor(AppData.COLOR_COMMAND_BG);
 			g.FillRect(12, 17+66, 198, 69);
@@ -502,7 +502,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 	}
 
 	private bool ProConfig() {
-		frame_ = (frame_ + 1) % MENU_EQUIP_SHOP;
+		frame_ = (frame_ + 1) % 20;
 		if (canvas_.CheckKeyRepeat(131072)) {
 			select_ = (select_ - 1 + CONFIG_NAMES.Length) % CONFIG_NAMES.Length;
 		}
@@ -566,19 +566,19 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 	}
 
 	private void DrawConfig(Graphics g) {
-		var rect = DrawWindow(g, 210, 186, "設定", 4, 4, 39, TYPE_TOTAL_RANK, WNDFLAG_BOX);
+		var rect = DrawWindow(g, 210, 186, "設定", 4, 4, 39, 80, WNDFLAG_BOX);
 		var x = rect[WNDRET_BOX_LEFT] + 10;
 		var y = rect[WNDRET_BOX_TOP] + 10;
 		var h = 24;
-		var valx = x + TYPE_MASTER_HOUSE;
-		var valw = rect[WNDRET_BOX_RIGHT] - MENU_BATTLE_EDIT;
+		var valx = x + 65;
+		var valw = rect[WNDRET_BOX_RIGHT] - 15;
 		var btnyoff = 6;
 		for (var i = 0; i < CONFIG_NAMES.Length; i++) {
 			var w = 36;
 			if (i == CONFIG_BGM || i == CONFIG_SE) {
-				w = TYPE_OPEN_ROAD;
+				w = 54;
 			} else if (i == CONFIG_ORIENTATION) {
-				w = TYPE_ACTION_MENU;
+				w = 48;
 			}
 			if (select_ == i) {
 				g.SetColor(159, 189, 255);
@@ -601,9 +601,9 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 				// The volume rows draw the number plus three touch regions: step down, step up,
 				// and a drag slider that writes CONFIG_VALUES[i] directly.
 				g.DrawString(val, valx - 12, y, 4);
-				surface.GameView.AddTouch(g, 21, itemw, y - btnyoff, valx + MENU_EQUIP_SHOP - itemw, h, 131072 | i, TouchOption.Create().ExtendValues(65552));
-				surface.GameView.AddTouch(g, MENU_EQUIP_SHOP, valw - MENU_EQUIP_SHOP, y - btnyoff, 240, h, 131072 | i, TouchOption.Create().ExtendValues(65554));
-				surface.GameView.AddTouch(g, 19, valx + 25, y - btnyoff, valw - valx - TYPE_ARRIVE_ISLAND, h, CONFIG_VALUES[i], TouchOption.Drag(g.GetOriginX() + valx + 25, g.GetOriginY(), valw - valx - TYPE_ARRIVE_ISLAND, 0, 6, 0).Flag(4).ExtendValues(131072 | i));
+				surface.GameView.AddTouch(g, 21, itemw, y - btnyoff, valx + 20 - itemw, h, 131072 | i, TouchOption.Create().ExtendValues(65552));
+				surface.GameView.AddTouch(g, 20, valw - 20, y - btnyoff, 240, h, 131072 | i, TouchOption.Create().ExtendValues(65554));
+				surface.GameView.AddTouch(g, 19, valx + 25, y - btnyoff, valw - valx - 50, h, CONFIG_VALUES[i], TouchOption.Drag(g.GetOriginX() + valx + 25, g.GetOriginY(), valw - valx - 50, 0, 6, 0).Flag(4).ExtendValues(131072 | i));
 			} else {
 				for (var j = 0; j < CONFIG_VALUE_NAMES[i].Length; j++) {
 					var rc = apdat_.GetEvenlyDivisionArea(valx, valw, 2, j, 2);
@@ -659,33 +659,33 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 						surface.GameView.AddTouch(g, 6, rc[0] - 2, y - btnyoff, 240, h, Tv(CONFIG_VALUES[i], ival), TouchOption.Create().ExtendValues(131072 | i));
 					}
 				}
-				apdat_.resCom_.DrawSeb(g, valx - 7 - (int) (loopCounter_ % MENU_EQUIP_SHOP / 5), y + 6, 27, 0);
-				apdat_.resCom_.DrawSeb(g, valw + (int) (loopCounter_ % MENU_EQUIP_SHOP / 5), y + 6, 27, 1);
+				apdat_.resCom_.DrawSeb(g, valx - 7 - (int) (loopCounter_ % 20 / 5), y + 6, 27, 0);
+				apdat_.resCom_.DrawSeb(g, valw + (int) (loopCounter_ % 20 / 5), y + 6, 27, 1);
 			}
 			y += h;
 		}
 		y = GetBoxFooterY(rect[WNDRET_BOX_BOTTOM]);
 		if (select_ == CONFIG_QUALITY) {
 			g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-			g.DrawString("速度優先にすると一部の演出や", rect[WNDRET_BOX_LEFT] + MENU_BATTLE_EDIT, y, 17);
-			g.DrawString("表示が削除されます", rect[WNDRET_BOX_LEFT] + MENU_BATTLE_EDIT, y + 18, 17);
+			g.DrawString("速度優先にすると一部の演出や", rect[WNDRET_BOX_LEFT] + 15, y, 17);
+			g.DrawString("表示が削除されます", rect[WNDRET_BOX_LEFT] + 15, y + 18, 17);
 		} else if (select_ == CONFIG_SPEED) {
 			g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-			g.DrawString("ゲームの動作速度を変更します", rect[WNDRET_BOX_LEFT] + MENU_BATTLE_EDIT, y, 17);
+			g.DrawString("ゲームの動作速度を変更します", rect[WNDRET_BOX_LEFT] + 15, y, 17);
 			g.SetColor(Graphics.GetColorOfRGB(200, 0, 0));
-			g.DrawString("ｹﾞｰﾑ中盤に販売されます", rect[WNDRET_BOX_LEFT] + MENU_BATTLE_EDIT, y + 18);
+			g.DrawString("ｹﾞｰﾑ中盤に販売されます", rect[WNDRET_BOX_LEFT] + 15, y + 18);
 		} else if (select_ == CONFIG_BGM || select_ == CONFIG_SE) {
 			g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-			g.DrawString("ゲーム中のボリュームを", rect[WNDRET_BOX_LEFT] + MENU_BATTLE_EDIT, y, 17);
-			g.DrawString("設定します", rect[WNDRET_BOX_LEFT] + MENU_BATTLE_EDIT, y + 18, 17);
+			g.DrawString("ゲーム中のボリュームを", rect[WNDRET_BOX_LEFT] + 15, y, 17);
+			g.DrawString("設定します", rect[WNDRET_BOX_LEFT] + 15, y + 18, 17);
 		} else if (select_ == CONFIG_ORIENTATION) {
 			if (Config.ADMOB_ENABLE) {
 				g.SetColor(Graphics.GetColorOfRGB(200, 0, 0));
-				g.DrawString("ｹﾞｰﾑ中盤に販売されます", rect[WNDRET_BOX_LEFT] + MENU_BATTLE_EDIT, y);
+				g.DrawString("ｹﾞｰﾑ中盤に販売されます", rect[WNDRET_BOX_LEFT] + 15, y);
 			} else {
 				g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-				g.DrawString("本体の向きに合わせて", rect[WNDRET_BOX_LEFT] + MENU_BATTLE_EDIT, y, 17);
-				g.DrawString("画面を回転するか設定します", rect[WNDRET_BOX_LEFT] + MENU_BATTLE_EDIT, y + 18, 17);
+				g.DrawString("本体の向きに合わせて", rect[WNDRET_BOX_LEFT] + 15, y, 17);
+				g.DrawString("画面を回転するか設定します", rect[WNDRET_BOX_LEFT] + 15, y + 18, 17);
 			}
 		}
 	}
@@ -749,7 +749,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 					apdat_.SaveSystem();
 					return true;
 				}
-				apdat_.player_.EventFlagOn(MENU_BATTLE_EDIT);
+				apdat_.player_.EventFlagOn(15);
 				return Push(new SubForm(TYPE_CHECK_MARKET_LIST));
 			}
 		}
@@ -760,24 +760,24 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		var w = 214;
 		var h = 117;
 		apdat_.DrawWindow(g, w, h, WINDOW_OFFSET_Y, "報告", true);
-		apdat_.DrawBox(g, 6, 24, 202, TYPE_USER_AGREEMENT);
+		apdat_.DrawBox(g, 6, 24, 202, 85);
 		apdat_.resWindowItem_.DrawSeb(g, 11, 28, 0);
 		var yoff = 0;
-		apdat_.resCom_.DrawSeb(g, 36, TYPE_INVEST_ISLAND + yoff, 12);
+		apdat_.resCom_.DrawSeb(g, 36, 47 + yoff, 12);
 		
 		if (processStep_ == 0) {
-			apdat_.DrawEffect(g, TYPE_INVEST_ISLAND, TYPE_GOLD_SHOP, 19, frame_);
+			apdat_.DrawEffect(g, 47, 52, 19, frame_);
 		}
 		var playerFrame = 0;
 		if (processStep_ == 3) {
 			playerFrame = frame_ % apdat_.resBody_.seb[42].GetMaxFrame();
 		}
-		apdat_.player_.Draw(g, TYPE_ITEM_MENU, 89, 42, playerFrame);
+		apdat_.player_.Draw(g, 49, 89, 42, playerFrame);
 		var scroll_left = 4;
 		g.SetClip(107 + scroll_left, 41, 86, 16);
 		var xoff = 0;
 		if (processStep_ == 1) {
-			xoff = Graph.Easing(TYPE_TOTAL_RANK, 0, 10, frame_, TYPE_TOTAL_RANK);
+			xoff = Graph.Easing(80, 0, 10, frame_, 80);
 		}
 		g.SetColor(AppData.COLOR_FONT_BLUE);
 		if (1 <= processStep_) {
@@ -791,7 +791,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 				Graph.Bezier(0, 0, 0, -5, 0, 0, frame_, buf_);
 				yoff = buf_[1];
 			}
-			apdat_.resCom_.DrawSeb(g, 103 + scroll_left, TYPE_ITEM_SHOP + yoff - 4, TYPE_CHIP_INFO, 7);
+			apdat_.resCom_.DrawSeb(g, 103 + scroll_left, 51 + yoff - 4, 53, 7);
 		}
 		if (processStep_ == 3) {
 			g.SetColor(AppData.COLOR_FONT_BLACK);

@@ -154,7 +154,7 @@ namespace form
 		g.SetColor(main.AppData.COLOR_FONT_BLUE);
 		g.DrawString("島の名前",33,49);
 		g.SetColor(main.AppData.COLOR_FONT_BLACK);
-		DrawCommand(g, textAry_[0],105,TYPE_ITEM_MENU,value1_ == COMMAND_ISLAND,value1_ == COMMAND_ISLAND,Drug(786432 |COMMAND_ISLAND));
+		DrawCommand(g, textAry_[0],105,49,value1_ == COMMAND_ISLAND,value1_ == COMMAND_ISLAND,Drug(786432 |COMMAND_ISLAND));
 		
 		resEvent_.DrawSeb(g, 22,66,0);
 		
@@ -168,8 +168,8 @@ namespace form
 			{
 				g.SetRenderMode(1,128,127);
 			}
-			DrawExBox(g,27+boxNum*TYPE_FIND_ISLAND,TYPE_OPERATIONS,TYPE_GAME_EVENT,TYPE_OPEN_ROAD);
-			surface.GameView.AddTouch(g,3,27+boxNum*TYPE_FIND_ISLAND,TYPE_OPERATIONS,TYPE_GAME_EVENT,TYPE_OPEN_ROAD,
+			DrawExBox(g,27+boxNum*57,70,55,54);
+			surface.GameView.AddTouch(g,3,27+boxNum*57,70,55,54,
 				131072 |i, TouchOption.Create().ExtendValues(786432 |COMMAND_NICKNAEM));
 			g.SetRenderMode();
 			boxNum++;
@@ -178,7 +178,7 @@ namespace form
 		//フォーカスを合わせてる時は矢印キーシグナル
 		if(takeData_ && value1_ == COMMAND_NICKNAEM)
 		{
-			AddTouchLR(g,14,TYPE_INSTALL_BONUS,193);
+			AddTouchLR(g,14,84,193);
 		}
 		else
 		{
@@ -188,10 +188,10 @@ namespace form
 				&& select_ == i)
 				{
 					g.SetColor(main.AppData.COLOR_COMMAND_BG);
-					g.FillRect(27+boxNum*TYPE_FIND_ISLAND+2,72,51,50);
-					apdat_.resCom_.DrawSeb(g, 27+boxNum*TYPE_FIND_ISLAND + TYPE_ISLAND_ALL_CLEAR, 98,5);
-					apdat_.resCom_.DrawSeb(g, TYPE_POINT_CHECK_DIALOG + boxNum*TYPE_FIND_ISLAND-57, 109,27,0);
-					apdat_.resCom_.DrawSeb(g, 144 + boxNum*TYPE_FIND_ISLAND-57, 109,27,1);
+					g.FillRect(27+boxNum*57+2,72,51,50);
+					apdat_.resCom_.DrawSeb(g, 27+boxNum*57 + 58, 98,5);
+					apdat_.resCom_.DrawSeb(g, 78 + boxNum*57-57, 109,27,0);
+					apdat_.resCom_.DrawSeb(g, 144 + boxNum*57-57, 109,27,1);
 				}
 				boxNum++;
 			}
@@ -211,11 +211,11 @@ namespace form
 			{
 				enemy_.Reset();
 			}
-			enemy_.Draw(g,TYPE_CHIP_INFO+boxNum*TYPE_FIND_ISLAND,115,0);
+			enemy_.Draw(g,53+boxNum*57,115,0);
 			if(value1_ == COMMAND_NICKNAEM
 			&& i == select_)
 			{
-				apdat_.DrawBalloon(g,19,TYPE_CHIP_INFO+boxNum*TYPE_FIND_ISLAND,95);
+				apdat_.DrawBalloon(g,19,53+boxNum*57,95);
 			}
 			boxNum++;
 		}
@@ -284,10 +284,10 @@ namespace form
 		// itself.
 		for(int i=0;i<=achievePoint_;i++)
 		{
-			// Maps each progress step onto a 0..MONEY_BY_ONE_COIN scale; every multiple of 20 on
+			// Maps each progress step onto a 0..100 scale; every multiple of 20 on
 			// that scale is one coin slot. For example, with a scale of 100, slot p/20-1 covers
 			// p=20 as slot 0 and p=100 as slot 4.
-			int p = (island.achieveNow_+i)*MONEY_BY_ONE_COIN/island.achieveMax_;
+			int p = (island.achieveNow_+i)*100/island.achieveMax_;
 			// p must be positive and land exactly on a multiple of 20, the slot index must be in
 			// range, and the slot must still be unclaimed (1); claiming sets it to 0 so the same
 			// coin is never counted twice.
@@ -322,7 +322,7 @@ namespace form
 if(processStep_ == 0)
 {
 	value1_++;
-	if(MENU_BATTLE_EDIT <value1_ || skipFlag)
+	if(15 <value1_ || skipFlag)
 	{
 		value1_ = 0;
 		processStep_ = 1;
@@ -331,7 +331,7 @@ if(processStep_ == 0)
 else if(processStep_ == 1)
 {
 	value1_++;
-	if(MENU_BATTLE_EDIT <value1_ || skipFlag)
+	if(15 <value1_ || skipFlag)
 	{
 		value1_ = 0;
 		value2_ = 1;
@@ -503,20 +503,20 @@ else if(processStep_ == 5)
 			value1_++;
 			if(skipFlag)
 			{
-				// Going past MENU_EQUIP_SHOP/4 ends the slide at once, and the else branch snaps
+				// Going past 20/4 ends the slide at once, and the else branch snaps
 				// charPos_ to its target.
-				value1_ = MENU_EQUIP_SHOP/4+1;
+				value1_ = 20/4+1;
 			}
-			if(value1_ <= MENU_EQUIP_SHOP/4)
+			if(value1_ <= 20/4)
 			{
 				frame_ = (frame_+1)%int.MaxValue;
-				charPos_=Graph.Easing(value3_, value3_-MENU_EQUIP_SHOP, MENU_EQUIP_SHOP/4, value1_, 0);
+				charPos_=Graph.Easing(value3_, value3_-20, 20/4, value1_, 0);
 			}
 			else
 			{
 				value1_ = 0;
 				frame_ = 0;
-				charPos_ = value3_-MENU_EQUIP_SHOP;
+				charPos_ = value3_-20;
 				value2_++;
 				tmpStep_ = 0;
 			}

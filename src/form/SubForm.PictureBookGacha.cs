@@ -56,13 +56,13 @@ namespace form
                 int[] categoryType = new int[] { 0, 1, 2 };
                 for (int i = 0; i < buildCategory.Length; i++)
                 {
-                    int size = EXCHANGE_COIN_UPPER_LIMIT * this.frame_ / compCount;
+                    int size = 100 * this.frame_ / compCount;
                     int x = originX + 66 + width * i;
-                    surface.GameView.AddTouch(g, 0x00000003, x, originY + MENU_EQUIP_SHOP + 6, 54, 20, (0x00050000) | i, TouchOption.Create().Margin(0, 0, 30, 0));
+                    surface.GameView.AddTouch(g, 0x00000003, x, originY + 20 + 6, 54, 20, (0x00050000) | i, TouchOption.Create().Margin(0, 0, 30, 0));
                     // First call passes a null Graphics so only the tab's bounds come back; the
                     // padded backing rectangle is filled from those bounds before the tab is drawn
                     // over it on the second call.
-                    int[] result = apdat_.DrawSeb(null, x, originY + MENU_EQUIP_SHOP + 6, apdat_.resCom_.seb[2], apdat_.resCom_.img, i == this.buildCategory_ ? 1 : 0, size, size);
+                    int[] result = apdat_.DrawSeb(null, x, originY + 20 + 6, apdat_.resCom_.seb[2], apdat_.resCom_.img, i == this.buildCategory_ ? 1 : 0, size, size);
 						
 					if (i == 2) {
 						// The third tab's backing rectangle is widened by 5 pixels; only index 2
@@ -73,7 +73,7 @@ namespace form
 					g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(222, 167, 75));
 					g.FillRect(result[0] - 1, result[1] - 1, result[2] + 2, result[3] + 2);
 						
-					apdat_.DrawSeb(g, x, originY + MENU_EQUIP_SHOP + 6, apdat_.resCom_.seb[2], apdat_.resCom_.img, i == this.buildCategory_ ? 1 : 0, size, size);
+					apdat_.DrawSeb(g, x, originY + 20 + 6, apdat_.resCom_.seb[2], apdat_.resCom_.img, i == this.buildCategory_ ? 1 : 0, size, size);
 
                     if (i == this.buildCategory_)
                     {
@@ -118,7 +118,7 @@ namespace form
                 int width = (j % 2);
                 int height = (j / 2);
                 
-                int size = EXCHANGE_COIN_UPPER_LIMIT * this.frame_ / compCount;
+                int size = 100 * this.frame_ / compCount;
                	int type = height == 2 ? 4 : 2;
 		                        
                 // Structure slots sit in a 2-column, 3-row grid: j%2 is the column and j/2 the
@@ -210,12 +210,12 @@ namespace form
 					0x00020000}));
 
             // The left and right arrows move back and forth with loopCounter_ modulo
-            // MENU_EQUIP_SHOP, divided by 5 for a slow bob.
-            surface.GameView.AddTouch(g, 0x00000012, originX + 64 + 10 - (loopCounter_ % (MENU_EQUIP_SHOP)) / 5 - 5, originY + 31 + 4, apdat_.resCom_.seb[27], 0, 0x00000010, 
+            // 20, divided by 5 for a slow bob.
+            surface.GameView.AddTouch(g, 0x00000012, originX + 64 + 10 - (loopCounter_ % 20) / 5 - 5, originY + 31 + 4, apdat_.resCom_.seb[27], 0, 0x00000010, 
 				TouchOption.Create().
 				Margin(20, 5, 20, 5));
 
-            surface.GameView.AddTouch(g, 0x00000012, originX + 64 + windowWidth - 10 + (loopCounter_ % (MENU_EQUIP_SHOP)) / 5, originY + 31 + 4, apdat_.resCom_.seb[27], 1, 0x00000012, 
+            surface.GameView.AddTouch(g, 0x00000012, originX + 64 + windowWidth - 10 + (loopCounter_ % 20) / 5, originY + 31 + 4, apdat_.resCom_.seb[27], 1, 0x00000012, 
 				TouchOption.Create().
 				Margin(5, 20, 20, 5));
 
@@ -251,7 +251,7 @@ namespace form
                     else if (selectData[0] == -2)
                     {
                         resultStr = "配置交換";
-                        cost = MENU_EQUIP_SHOP;
+                        cost = 20;
                     }
                     else
                     {
@@ -443,7 +443,7 @@ namespace form
                     {
                         int height = j * 17;
                         g.SetColor(243, 236, 225);
-                        g.FillRect(MENU_EQUIP_SHOP + width, 43 + height, 88, 1);
+                        g.FillRect(20 + width, 43 + height, 88, 1);
                         g.FillRect(20 + width, 45 + height, 88, 1);
                         g.SetColor(243, 231, 204);
                         g.FillRect(20 + width, 44 + height, 88, 1);
@@ -464,11 +464,11 @@ namespace form
                         {
                             //群れ選択背景
                             g.SetColor(main.AppData.COLOR_COMMAND_BG);
-                            g.FillRect(MENU_EQUIP_SHOP + i * 95, 29 + j * 17, 88, 14);
+                            g.FillRect(20 + i * 95, 29 + j * 17, 88, 14);
 
 
                             //選択マーク
-                            apdat_.resCom_.DrawSeb(g, MENU_EQUIP_SHOP + i * 95 - 8 - 2, 29 + j * 17 + 9, 6);
+                            apdat_.resCom_.DrawSeb(g, 20 + i * 95 - 8 - 2, 29 + j * 17 + 9, 6);
                         }
 
                         int index = page_ * 12 + i * 6 + j;
@@ -477,14 +477,14 @@ namespace form
                         bool isFind = main.AppData.CheckLength(apdat_.enemyList_, index) ? apdat_.enemyList_[index].IsFind() : false;
 
                         //描画エリアをタッチ追加
-                        surface.GameView.AddTouch(g, 0x00000019, MENU_EQUIP_SHOP + i * 95, 29 + j * 17, 88, 14, (0x00180000) | (j * 100 + i), isFind ? TouchOption.Create(16) : null);
+                        surface.GameView.AddTouch(g, 0x00000019, 20 + i * 95, 29 + j * 17, 88, 14, (0x00180000) | (j * 100 + i), isFind ? TouchOption.Create(16) : null);
 
                         //リストの表示
                         if (index < apdat_.enemyList_.Length)
                         {
                             data.Enemy enemy = apdat_.enemyList_[index];
 
-						int width = MENU_EQUIP_SHOP + i * 95;
+						int width = 20 + i * 95;
 						int height = 29 + j * 17;
 
                         if (enemy.IsFind())

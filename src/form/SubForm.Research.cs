@@ -190,9 +190,9 @@ namespace form
 						maxGold = 99999;
 					}
 
-					apdat_.DrawNumImage(g, TYPE_MONEY_TABLE, apdat_.player_.GetResearchPointMax(game.Player.POINT.FOOD), 149, 43, 0, 4);
-					apdat_.DrawNumImage(g, TYPE_MONEY_TABLE, apdat_.player_.GetResearchPointMax(game.Player.POINT.WOOD), 193, 43, 0, 4);
-					apdat_.DrawNumImage(g, TYPE_MONEY_TABLE, maxGold, 238, 43, 0, 4);
+					apdat_.DrawNumImage(g, 60, apdat_.player_.GetResearchPointMax(game.Player.POINT.FOOD), 149, 43, 0, 4);
+					apdat_.DrawNumImage(g, 60, apdat_.player_.GetResearchPointMax(game.Player.POINT.WOOD), 193, 43, 0, 4);
+					apdat_.DrawNumImage(g, 60, maxGold, 238, 43, 0, 4);
 
 					//	下メニュー
 					g.SetOrigin(0, 0);

@@ -35,7 +35,7 @@ public partial class SubForm: MyFormBase, JRunnable {
                 g.PushFont(10);
             }
             for ( int i = 0; i < types.Length; ++i ) {
-                int width_each = TYPE_CHIP_INFO;
+                int width_each = 53;
                 apdat_.resCom_.DrawSeb(g, 6 + i * width_each, 22, 2, value1_ == i ? 1 : 0);
                 g.SetColor(value1_ == i ? Graphics.GetColorOfRGB(97, 92, 55) : Graphics.GetColorOfRGB(221, 198, 33));
                 g.DrawString(types[i], 6 + i * width_each + width_each / 2, 26, 2);
@@ -51,7 +51,7 @@ public partial class SubForm: MyFormBase, JRunnable {
             if (Language.English()) {
                 g.PopFont();
             }
-            int width = TYPE_CHIP_INFO;
+            int width = 53;
             // frame_ / 12 % 3 bobs the two arrows by 0 to 2 px every 12 frames, moving them
             // outward on both sides.
             apdat_.resCom_.DrawSeb(g, 6 + value1_ * width - 1 - frame_ / 12 % 3, 31, 27, 0);
@@ -106,11 +106,11 @@ public partial class SubForm: MyFormBase, JRunnable {
                     e.DrawIcon(g, 20, 48 + cy);
                     g.SetColor( e.GetNum() != 0 ? AppData.COLOR_FONT_BLACK : AppData.COLOR_FONT_GRAY );
                     g.DrawString(e.name_, 41, 50 + cy);
-                    apdat_.resCom_.DrawSeb(g, 134, TYPE_VIEW_CHANGE + cy, 30, 1);
+                    apdat_.resCom_.DrawSeb(g, 134, 56 + cy, 30, 1);
                     if (1 < e.GetSlotNum()) {
-                        apdat_.DrawNumImage(g, 57, (long)e.GetSlotNum(), 137, TYPE_GAME_EVENT + cy);
+                        apdat_.DrawNumImage(g, 57, (long)e.GetSlotNum(), 137, 55 + cy);
                     }
-                    apdat_.DrawNumImage(g, 49, (long)e.GetNum(), 183, TYPE_ITEM_SHOP + cy, 0, 2);
+                    apdat_.DrawNumImage(g, 49, (long)e.GetNum(), 183, 51 + cy, 0, 2);
                 } else if (classType == 1) {//消耗品
                     Consumables e = (Consumables)obj[1];
                     is_new = e.new_ == 0;
@@ -121,7 +121,7 @@ public partial class SubForm: MyFormBase, JRunnable {
                     e.DrawIcon(g, 20, 48 + cy);
                     g.SetColor(e.GetNum() != 0 ? AppData.COLOR_FONT_BLACK : AppData.COLOR_FONT_GRAY);
                     g.DrawString(e.name_, 41, 50 + cy);
-                    apdat_.DrawNumImage(g, 49, (long)e.GetNum(), 183, TYPE_ITEM_SHOP + cy, 0, 2);
+                    apdat_.DrawNumImage(g, 49, (long)e.GetNum(), 183, 51 + cy, 0, 2);
                 } else if (classType == 2) {//サバイバル
                     Survival e = (Survival)obj[1];
                     is_new = e.new_ == 0;
@@ -139,7 +139,7 @@ public partial class SubForm: MyFormBase, JRunnable {
                     }
                     if (!e.IsNotLife()) {
                         if (e.break_ == 1) {
-                            apdat_.DrawMater(g, apdat_.resCom_, 47, 170, TYPE_GOLD_SHOP + cy, e.GetLifeRatio());
+                            apdat_.DrawMater(g, apdat_.resCom_, 47, 170, 52 + cy, e.GetLifeRatio());
                         }else {
                             g.DrawString("修理中",164, 50 + cy );
                         }
@@ -198,7 +198,7 @@ public partial class SubForm: MyFormBase, JRunnable {
                     g.DrawString("耐久度", 60, 22, 4);
                     g.SetColor( AppData.COLOR_FONT_BLACK );
                     g.DrawString("" + s.life_, 85, 23, 4);
-                    apdat_.DrawMater(g, apdat_.resCom_, TYPE_INVEST_ISLAND, 88, 26, s.GetLifeRatio());
+                    apdat_.DrawMater(g, apdat_.resCom_, 47, 88, 26, s.GetLifeRatio());
                 }
                 apdat_.DrawBox(g, 9, 37 + ys, 127, 16 + pointH);
                 if (ary != null) {
@@ -414,14 +414,14 @@ public partial class SubForm: MyFormBase, JRunnable {
                 int total = 0;
                 int value = data[1] * num;
                 // Costs below 5 show one token per point. Larger costs show 5 tokens plus one per
-                // MONEY_BY_ONE_COIN and one per remaining 10. For example, if MONEY_BY_ONE_COIN
-                // were 100, a value of 250 would give 5 + 2 + 5 = 12 tokens.
+                // 100 and one per remaining 10. For example, a value of 250 would give
+                // 5 + 2 + 5 = 12 tokens.
                 if (data[1] < 5) {
                     total = value;
                 }else {
                     total = 5;
-                    total += value / MONEY_BY_ONE_COIN;
-                    total += value % MONEY_BY_ONE_COIN / 10;
+                    total += value / 100;
+                    total += value % 100 / 10;
                 }
                 for (int j = 0; j < total; ++j) {
                     ary1_.AddElement(new int[] { data[0], y });
@@ -495,9 +495,9 @@ public partial class SubForm: MyFormBase, JRunnable {
             for (int i = ary1_.Size() - 1; 0 <= i; --i) {
                 int[] pos = (int[])ary1_.ElementAt(i);
                 // value1_ is the fall speed set in InitSurvivalLvUp (3 to 12). Tokens start at
-                // negative y and are removed once they pass TYPE_REBUILD_PICTURE_BOOK.
+                // negative y and are removed once they pass 62.
                 pos[1] += value1_;
-                if (TYPE_REBUILD_PICTURE_BOOK < pos[1]) {
+                if (62 < pos[1]) {
                     ary1_.RemoveElementAt(i);
                 }
             }
