@@ -191,7 +191,7 @@ namespace form
                 if (dialog_ != null) {
                     // Type 76 is the dialog pushed for httpErr_. Once it exists, boot falls
                     // through to the title screen instead of quitting.
-                    if (dialog_.type_ == 76) {
+                    if (dialog_.type_ == SubForm.TYPE_HTTP_CONNECT_ERR) {
                         return formMan_.ChangeCurrentForm((FormBase)apdat_.frmTitle_, false);
                     }
                     // With keypad bit 0x800 held, the error and save data are sent before exiting.
@@ -201,7 +201,7 @@ namespace form
                     return formMan_.RemoveAllForms();
                 }
                 if (httpErr_) {
-                    dialog_ = new SubForm(76);
+                    dialog_ = new SubForm(SubForm.TYPE_HTTP_CONNECT_ERR);
                     return formMan_.Push(dialog_);
                 }
                 // Once common resources are loaded, the error uses the game's own SubForm dialogs.

@@ -1894,7 +1894,7 @@ namespace form
 						{
 							if (mapChip.GetModel().CheckType(22))
 							{
-							    SubForm subForm = new SubForm(65);
+							    SubForm subForm = new SubForm(SubForm.TYPE_MASTER_HOUSE);
 							    subForm.chip_ = mapChip;
 							    Push(subForm);
 

@@ -79,11 +79,11 @@ namespace form
 						}
 						if (model.CheckType(31))
 						{
-							return this.Push(new form.SubForm(51));
+							return this.Push(new form.SubForm(TYPE_ITEM_SHOP));
 						}
 						if (model.CheckType(30))
 						{
-							return this.Push(new form.SubForm(52));
+							return this.Push(new form.SubForm(TYPE_GOLD_SHOP));
 						}
 						if (model.CheckType(29))
 						{
@@ -612,7 +612,7 @@ namespace form
 
 		public static SubForm CreateOpenRoad(int openType, int clientIndex, int islandID)
 		{
-			return new form.SubForm(54)
+			return new form.SubForm(TYPE_OPEN_ROAD)
 			{
 				mode_ = openType,
 				value1_ = clientIndex,

@@ -50,7 +50,6 @@ namespace form
 		internal const int TYPE_USER_SEND = 73;
 		internal const int TYPE_PASS_DECODE = 74;
 		internal const int TYPE_RECOVERY_RECEIVE = 75;
-		// 76: BootForm pushes new SubForm(76) for an HTTP error.
 		internal const int TYPE_HTTP_CONNECT_ERR = 76;
 		internal const int TYPE_REVIEW = 77;
 		internal const int TYPE_POINT_CHECK_DIALOG = 78;
@@ -58,11 +57,9 @@ namespace form
 		internal const int TYPE_TOTAL_RANK = 80;
 		internal const int TYPE_AD_OFF_SHOP = 81;
 		internal const int TYPE_VEHICLE_SELECT = 82;
-		// 84: KairoService pushes new SubForm(84) for the install bonus.
 		internal const int TYPE_INSTALL_BONUS = 84;
 		internal const int TYPE_USER_AGREEMENT = 85;
 		internal const int TYPE_BONUS_OLDPURCHASE = 86;
-		// 87: TitleForm's high-score entry and OnTouchEvent's type_ == 87.
 		internal const int TYPE_HIGH_SCORE = 87;
 		// Never pushed: only read after an exchange dialog.
 		internal const int TYPE_GOTO_EXCHANGE_MONEY = 86;

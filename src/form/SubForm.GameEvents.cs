@@ -65,7 +65,7 @@ namespace form
 
 		public static SubForm CreateVehicleLvup(int eventID, int modelID, string rep)
 		{
-			SubForm subForm = new SubForm(55);
+			SubForm subForm = new SubForm(TYPE_GAME_EVENT);
 			subForm.mode_ = 8;
 			subForm.eventID_ = eventID;
 			subForm.value1_ = modelID;
@@ -75,7 +75,7 @@ namespace form
 
 		public static SubForm CreateRescueEvent(int eventID, int charIndex)
 		{
-			SubForm subForm = new SubForm(55);
+			SubForm subForm = new SubForm(TYPE_GAME_EVENT);
 			subForm.mode_ = 0;
 			subForm.eventID_ = eventID;
 			subForm.value1_ = charIndex;
@@ -84,7 +84,7 @@ namespace form
 
 		public static SubForm CreateOpenRoadEvent(int eventID, int mode, string rep)
 		{
-			SubForm subForm = new SubForm(55);
+			SubForm subForm = new SubForm(TYPE_GAME_EVENT);
 			subForm.eventID_ = eventID;
 			subForm.mode_ = mode;
 			subForm.text_ = rep;
@@ -93,7 +93,7 @@ namespace form
 
 		public static SubForm CreateFindGuest(int eventID, int charID)
 		{
-			SubForm subForm = new SubForm(55);
+			SubForm subForm = new SubForm(TYPE_GAME_EVENT);
 			subForm.mode_ = 4;
 			subForm.eventID_ = eventID;
 			subForm.value1_ = charID;
@@ -102,7 +102,7 @@ namespace form
 
 		public static SubForm CreateFindChip(int eventID, int modelID)
 		{
-			SubForm subForm = new SubForm(55);
+			SubForm subForm = new SubForm(TYPE_GAME_EVENT);
 			subForm.mode_ = 5;
 			subForm.eventID_ = eventID;
 			subForm.value1_ = modelID;
@@ -111,7 +111,7 @@ namespace form
 
 		public static SubForm CreateGetEvent(int eventID, int scrID, int index, int getNum)
 		{
-			SubForm subForm = new SubForm(55);
+			SubForm subForm = new SubForm(TYPE_GAME_EVENT);
 			subForm.mode_ = 6;
 			subForm.eventID_ = eventID;
 			subForm.value1_ = scrID;
@@ -122,7 +122,7 @@ namespace form
 
 		public static SubForm CreateMoneyGetEvent(int eventID, int money)
 		{
-			SubForm subForm = new SubForm(55);
+			SubForm subForm = new SubForm(TYPE_GAME_EVENT);
 			subForm.mode_ = 7;
 			subForm.eventID_ = eventID;
 			subForm.value1_ = money;
@@ -453,7 +453,7 @@ namespace form
 
 		public static SubForm CreateReturnHome(bool checkDialog)
 		{
-			SubForm subForm = new SubForm(56);
+			SubForm subForm = new SubForm(TYPE_VIEW_CHANGE);
 			subForm.mode_ = 0;
 			if (checkDialog)
 			{
@@ -470,14 +470,14 @@ namespace form
 
 		public static SubForm CreateArriveSearchIsland()
 		{
-			SubForm subForm = new SubForm(56);
+			SubForm subForm = new SubForm(TYPE_VIEW_CHANGE);
 			subForm.mode_ = 1;
 			return subForm;
 		}
 
 		public static SubForm CreateMoveCamera(int posX, int posY)
 		{
-			SubForm subForm = new SubForm(56);
+			SubForm subForm = new SubForm(TYPE_VIEW_CHANGE);
 			subForm.mode_ = 2;
 			subForm.selectX_ = posX;
 			subForm.selectY_ = posY;
@@ -486,7 +486,7 @@ namespace form
 
 		public static SubForm CreateMoveCamera(int posX, int posY, int wait)
 		{
-			SubForm subForm = new SubForm(56);
+			SubForm subForm = new SubForm(TYPE_VIEW_CHANGE);
 			subForm.mode_ = 2;
 			subForm.selectX_ = posX;
 			subForm.selectY_ = posY;
@@ -641,7 +641,7 @@ namespace form
 
 		public static SubForm CreateFindIsland(game.WorldChip wChip)
 		{
-			SubForm subForm = new SubForm(57);
+			SubForm subForm = new SubForm(TYPE_FIND_ISLAND);
 			subForm.wChip_ = wChip;
 			return subForm;
 		}
@@ -941,7 +941,7 @@ namespace form
 
 		public static SubForm CreateIslnadAllClear(data.Island island)
 		{
-			SubForm subForm = new SubForm(58);
+			SubForm subForm = new SubForm(TYPE_ISLAND_ALL_CLEAR);
 			subForm.island_ = island;
 			return subForm;
 		}

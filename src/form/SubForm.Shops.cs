@@ -1016,7 +1016,7 @@ namespace form
 
         public static SubForm CreateChipInfo(MapChip chip)
         {
-            return new SubForm(53)
+            return new SubForm(TYPE_CHIP_INFO)
             {
                 chip_ = chip
             };

@@ -393,12 +393,12 @@ public partial class SubForm: MyFormBase, JRunnable {
         } else if (type_ == 26) {//サバイバル作成
             v = createCons_.GetCreatePoint();
             num = createNum_;
-        } else if (type_ == 68){ //強化
+        } else if (type_ == TYPE_SMITH_EQUIP){ //強化
         }
 
         int y = 0;
 
-        if (type_ == 68) {//強化
+        if (type_ == TYPE_SMITH_EQUIP) {//強化
             int interval = 24;
             int total = compEquip_.GetStrengthenCost();
             for (int i = 0; i < total; ++i) {
@@ -591,7 +591,7 @@ public partial class SubForm: MyFormBase, JRunnable {
                             apdat_.player_.AddResearchPoint(1, (Player.POINT)data[0], - (data[1] * createNum_), GET_COIN_TYPE.IN_GAME);
                         }
                     }
-                } else if (type_ == 68) {//強化
+                } else if (type_ == TYPE_SMITH_EQUIP) {//強化
                     // The gold cost is read before strengthen_ is incremented, so the player pays
                     // the price of the level being bought.
                     apdat_.player_.AddResearchPoint(1, Player.POINT.GOLD, - compEquip_.GetStrengthenCost(), GET_COIN_TYPE.IN_GAME);

@@ -255,7 +255,7 @@ namespace form
 			}
 
 
-			if (type_ == 87)
+			if (type_ == TYPE_HIGH_SCORE)
 			{
 				int id = c.id;
 				if (id == 34 && e.type == 5)

@@ -496,7 +496,7 @@ namespace form
                     }
                     else if (num9 == 42)
                     {
-                        base.Push(new SubForm(70));
+                        base.Push(new SubForm(TYPE_OPERATIONS));
                     }
                     else if (num9 == 15)
                     {
@@ -555,7 +555,7 @@ namespace form
             {
                 return this.ProItemList();
             }
-            else if (type_ == 24 || type_ == 26 || type_ == 32 || type_ == 68)
+            else if (type_ == 24 || type_ == 26 || type_ == 32 || type_ == TYPE_SMITH_EQUIP)
             {
                 return this.ProSurvivalLvUp();
             }
@@ -706,7 +706,7 @@ namespace form
                     int num14 = array7[0];
                     if (num14 == 26)
                     {
-                        base.Push(new SubForm(61));
+                        base.Push(new SubForm(TYPE_MY_ISLAND_INFO));
                     }
                     else if (num14 == 27)
                     {
@@ -1056,7 +1056,7 @@ namespace form
             bool flag = false;
             // These types are centred as a 240x240 window. For example, a 480x400 game area shifts
             // them by (120, 80). Centred windows also skip the side padding applied to menus.
-            if (this.type_ == 13 || this.type_ == 27 || this.type_ == 31 || this.type_ == 64 || this.type_ == 25)
+            if (this.type_ == 13 || this.type_ == 27 || this.type_ == 31 || this.type_ == TYPE_MASTER_MENU || this.type_ == 25)
             {
                 num += (view_.GetGameWidth() - 240) / 2;
                 num2 += (view_.GetGameHeight() - 240) / 2;

@@ -364,7 +364,7 @@ public override Boolean Update () {
             ChangeState (STATE_SAVESLOT);
           } else if (selMenu_ == MENU_HIGH_SCORE) {
             // ハイスコアをハイスコアウィンドへ
-            return Push (new SubForm (87));
+            return Push (new SubForm (SubForm.TYPE_HIGH_SCORE));
           }
         }
       } else if (state_ == STATE_SAVESLOT) {

@@ -1874,7 +1874,7 @@ namespace game
 						heliWait_ = 0;
 						if (heliState_ == HELI_STATE_GO_ISLAND)
 						{
-							return apdat_.Push(new form.SubForm(47));
+							return apdat_.Push(new form.SubForm(form.SubForm.TYPE_INVEST_ISLAND));
 						}
 						else
 						{

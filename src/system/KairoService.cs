@@ -194,7 +194,7 @@ namespace system
 			if (apdat_.sysSave_.ints[28] == 1)
 			{
 				//初回記念
-				SubForm form = new SubForm(84);
+				SubForm form = new SubForm(SubForm.TYPE_INSTALL_BONUS);
 				formMgr.Push(form);
 
 				//表示中は待つ
