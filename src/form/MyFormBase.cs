@@ -425,8 +425,7 @@ namespace form
 			if (pageMax >= 1)
 			{
 				title = Language.LT(title, string.Empty);
-				string oldValue = title;
-				title = oldValue + " " + (page + 1) + "/" + pageMax;
+				title = title + " " + (page + 1) + "/" + pageMax;
 				if (!MyFormBase.Jp())
 				{
 					barArwSpace += 10;
@@ -481,8 +480,7 @@ namespace form
 			if (1 < pageMax)
 			{
 				title = Language.LT(title, string.Empty);
-				string oldValue = title;
-				title = oldValue + " " + (page + 1) + "/" + pageMax;
+				title = title + " " + (page + 1) + "/" + pageMax;
 			}
 			this.apdat_.DrawWindow(g, width, height, top, title, origin);
 			if (this.apdat_.IsTopForm(this))

@@ -817,8 +817,7 @@ namespace form
 						worldChip1 = (game.WorldChip)this.ary1_.LastElement();
 						worldChip2 = (game.WorldChip)this.ary1_.FirstElement();
 					}
-					int frame = this.frame_;
-					this.frame_ = frame + 1;
+					this.frame_++;
 					// The cursor pans from the chip that drops first to the one that drops last,
 					// over 5 frames per chip. this.frame_ keeps counting past that length, and
 					// Easing is assumed to clamp there.
