@@ -1135,7 +1135,7 @@ namespace data
 					// (current) types and wisdom receive equipment bonuses.
 					if (type == PARAM_HP_MAX)
 					{
-						param += eq.GetParam(PARAM_HP_MAX);
+						param += eq.GetParam(PERSONALITY_ADD_HP);
 					}
 					if (type == PARAM_MP_MAX)
 					{
@@ -1398,27 +1398,27 @@ namespace data
 					int personalityType = -1;
 					if (i == PARAM_HP_LIMIT)
 					{
-						personalityType = PERSONALITY_TYPE_NONE;
+						personalityType = PERSONALITY_ADD_HP;
 					}
 					if (i == PARAM_MP_LIMIT)
 					{
-						personalityType = PERSONALITY_TYPE_SPEEDY;
+						personalityType = PERSONALITY_ADD_MP;
 					}
 					if (i == PARAM_ATK_LIMIT)
 					{
-						personalityType = PERSONALITY_TYPE_WORK;
+						personalityType = PERSONALITY_ADD_ATK;
 					}
 					if (i == PARAM_DEF_LIMIT)
 					{
-						personalityType = PERSONALITY_TYPE_DEFENCE;
+						personalityType = PERSONALITY_ADD_DEF;
 					}
 					if (i == PARAM_SPD_LIMIT)
 					{
-						personalityType = PERSONALITY_TYPE_WISE;
+						personalityType = PERSONALITY_ADD_SPD;
 					}
 					if (i == PARAM_WORK_LIMIT)
 					{
-						personalityType = PERSONALITY_TYPE_ATTACK;
+						personalityType = PERSONALITY_ADD_WORK;
 					}
 
 					// A positive ratio scales the Lv99 value as a percent. For example, 110 turns

@@ -22,11 +22,11 @@ namespace form
 				DrawMoveWindow(g, "ｸﾘｱﾎﾟｲﾝﾄの計算", WINDOW_OFFSET_Y, w, h, value1_, 15, true);
 			}
 
-			int OFFSET_X = 0;
-			int OFFSET_Y = 1;
-			int OFFSET_IMAGE_INDEX = 2;
-			int OFFSET_FRAME = 3;
-			int OFFSET_HP = 4;
+			int OFFSET_ID = 0;
+			int OFFSET_X = 1;
+			int OFFSET_Y = 2;
+			int OFFSET_SEB = 3;
+			int OFFSET_FRAME = 4;
 			int OFFSET_ALPHA = 5;
 			if(processStep_ == 4
 			|| processStep_ == 2
@@ -58,10 +58,10 @@ namespace form
 							continue;
 						}
 						g.SetRenderMode(1, ary[OFFSET_ALPHA], 255 - ary[OFFSET_ALPHA]);
-						data.Enemy mst = apdat_.enemyList_[ary[OFFSET_X]];
-						mst.SetSeb(ary[OFFSET_FRAME]);
+						data.Enemy mst = apdat_.enemyList_[ary[OFFSET_ID]];
+						mst.SetSeb(ary[OFFSET_SEB]);
 						mst.Reset();
-						mst.Draw(g, w / 2 + ary[OFFSET_Y], 76 + ary[OFFSET_IMAGE_INDEX]);
+						mst.Draw(g, w / 2 + ary[OFFSET_X], 76 + ary[OFFSET_Y]);
 						g.SetRenderMode();
 					}
 				}
@@ -77,10 +77,10 @@ namespace form
 					for(int i = 0; i < ary1_.Size(); i++)
 					{
 						int[] ary = (int[])ary1_.ElementAt(i);
-						data.Enemy mst = apdat_.enemyList_[ary[OFFSET_X]];
-						mst.SetSeb(ary[OFFSET_FRAME]);
+						data.Enemy mst = apdat_.enemyList_[ary[OFFSET_ID]];
+						mst.SetSeb(ary[OFFSET_SEB]);
 						mst.Reset();
-						mst.Draw(g, w / 2 + ary[OFFSET_Y], 76 + ary[OFFSET_IMAGE_INDEX]);
+						mst.Draw(g, w / 2 + ary[OFFSET_X], 76 + ary[OFFSET_Y]);
 					}
 				}	
 				else
@@ -90,9 +90,9 @@ namespace form
 					for(int i = 0; i < ary1_.Size(); i++)
 					{
 						int[] ary = (int[])ary1_.ElementAt(i);
-						data.Enemy mst = apdat_.enemyList_[ary[OFFSET_X]];
-						mst.Draw(g, w / 2 + ary[OFFSET_Y], 76 + ary[OFFSET_IMAGE_INDEX], 0
-						, ary[OFFSET_FRAME], ary[OFFSET_HP]
+						data.Enemy mst = apdat_.enemyList_[ary[OFFSET_ID]];
+						mst.Draw(g, w / 2 + ary[OFFSET_X], 76 + ary[OFFSET_Y], 0
+						, ary[OFFSET_SEB], ary[OFFSET_FRAME]
 						);
 					}
 					//スコアの計算情報を置く

@@ -202,12 +202,12 @@ namespace form
 			int PY = 1;
 			int TYPE = 2;
 			int VALUE = 3;
-			int WIDTH = 4;
-			int ALPHA = 5;
-			int ALPHA2 = 6;
-			int EASING_FRAME = 7;
-			int CAN_GACHA = 8;
-			int MONEY = 9;
+			int FRAME = 4;
+			int BACK_HIDE = 5;
+			int BACK_X = 6;
+			int BACK_Y = 7;
+			int ITEM_HIDE = 8;
+			int LEVEL = 9;
 
 			int TYPE_ENEMY = 0;
 			int TYPE_EQUIP = 1;
@@ -215,7 +215,7 @@ namespace form
 			for(int i=0;i<ary1_.Size();i++)
 			{
 				int[] item1 = (int[])ary1_.ElementAt(i);
-				if (item1[CAN_GACHA] == 0 && item1[TYPE] != -1 && item1[VALUE] != -1)
+				if (item1[ITEM_HIDE] == 0 && item1[TYPE] != -1 && item1[VALUE] != -1)
 				{
 					if (processStep_ == 4 && tmpStep_ == 0 && i == value2_)
 					{
@@ -224,10 +224,10 @@ namespace form
 					}
 					if (item1[TYPE] == TYPE_ENEMY)
 					{
-						apdat_.enemyList_[item1[VALUE]].Draw(g, item1[PX], item1[PY], 0, 2, item1[WIDTH]);
+						apdat_.enemyList_[item1[VALUE]].Draw(g, item1[PX], item1[PY], 0, 2, item1[FRAME]);
 						apdat_.resCom_.DrawSeb(g, item1[PX] - 14 + 2, item1[PY] - 1, 15);
 
-						apdat_.DrawNumImage(g, 41, item1[MONEY], item1[PX] + 1 + 2, item1[PY] - 2);
+						apdat_.DrawNumImage(g, 41, item1[LEVEL], item1[PX] + 1 + 2, item1[PY] - 2);
 
 					}
 					else if (item1[TYPE] == TYPE_EQUIP)
@@ -240,30 +240,30 @@ namespace form
 					}
 				}
 
-				if (item1[ALPHA] == 0)
+				if (item1[BACK_HIDE] == 0)
 				{
-					apdat_.resWindowItem_.DrawSeb(g, item1[ALPHA2], item1[EASING_FRAME], 15);
+					apdat_.resWindowItem_.DrawSeb(g, item1[BACK_X], item1[BACK_Y], 15);
 
 					if (processStep_ == 3 && value2_ == i)
 					{
 						g.SetColor(AppData.COLOR_COMMAND_BG);
-						g.FillRect(item1[ALPHA2] - 16, item1[EASING_FRAME] - 33 - 2, 33, 33);
+						g.FillRect(item1[BACK_X] - 16, item1[BACK_Y] - 33 - 2, 33, 33);
 
-						apdat_.resCom_.DrawSeb(g, item1[ALPHA2] - 23, item1[EASING_FRAME] - 27, 27, 0);
-						apdat_.resCom_.DrawSeb(g, item1[ALPHA2] + 23, item1[EASING_FRAME] - 27, 27, 1);
-						apdat_.resCom_.DrawSeb(g, item1[ALPHA2] + 25, item1[EASING_FRAME] - 16, 5);
+						apdat_.resCom_.DrawSeb(g, item1[BACK_X] - 23, item1[BACK_Y] - 27, 27, 0);
+						apdat_.resCom_.DrawSeb(g, item1[BACK_X] + 23, item1[BACK_Y] - 27, 27, 1);
+						apdat_.resCom_.DrawSeb(g, item1[BACK_X] + 25, item1[BACK_Y] - 16, 5);
 					}
 					else if(processStep_ == 4 && tmpStep_ == 0 && value2_ == i)
 					{
 						g.SetColor(AppData.COLOR_COMMAND_BG);
-						g.FillRect(item1[ALPHA2] - 16, item1[EASING_FRAME] - 33 - 2, 33, 33);
+						g.FillRect(item1[BACK_X] - 16, item1[BACK_Y] - 33 - 2, 33, 33);
 					}
 					if (processStep_ == 3)
 					{
-						AddTouch(g, item1[ALPHA2] - 16, item1[EASING_FRAME] - 33 - 2, 33, 33, Drug(851968 | i));
+						AddTouch(g, item1[BACK_X] - 16, item1[BACK_Y] - 33 - 2, 33, 33, Drug(851968 | i));
 					}
 
-					apdat_.DrawNumImage(g, 42, i + 1, item1[ALPHA2], item1[EASING_FRAME] - 23, 0, 2);
+					apdat_.DrawNumImage(g, 42, i + 1, item1[BACK_X], item1[BACK_Y] - 23, 0, 2);
 				}
 			}
 			apdat_.resWindowItem_.DrawSeb(g, 23, 47, 18, value1_);

@@ -32,16 +32,16 @@ namespace form
 				}
 			}
 			
-			// Indices into the 13-slot int[] built for each chip in ary1_. AA_X is slot 1, which
-			// holds GetDrawY() - 200. AA_VX is slot 2, the start wait. A_X is slot 8, the final
-			// GetDrawY(). A_AX is slot 10, GetAX(). A_ALPHA is slot 12.
-			const int AA_X = 1;
-			const int AA_VX = 2;
+			// Indices into the 13-slot int[] built for each chip in ary1_: AA_Y is the drawn y
+			// (from GetDrawY() - 200), AA_WAIT the start wait, AA_INITY the start y, A_Y the final
+			// GetDrawY(), A_AX GetAX() and A_ALPHA the alpha.
+			const int AA_Y = 1;
+			const int AA_WAIT = 2;
 			const int AA_STATE = 3;
 			const int AA_COUNT = 4;
-			const int AA_INITX = 6;
+			const int AA_INITY = 6;
 			
-			const int A_X = 8;
+			const int A_Y = 8;
 			const int A_AX = 10;
 			const int A_ALPHA = 12;
 			
@@ -182,8 +182,8 @@ namespace form
 					{
 						// The wait in slot 2 drops by 20 each frame. The chip starts
 						// moving once the wait reaches 0 or below.
-						cAry[AA_VX] -= 20;
-						if (cAry[AA_VX] <= 0)
+						cAry[AA_WAIT] -= 20;
+						if (cAry[AA_WAIT] <= 0)
 						{
 							cAry[AA_COUNT] = 0;
 							cAry[AA_STATE] = 1;
@@ -196,11 +196,11 @@ namespace form
 						{
 							// Eases to 5 past the resting value, then state 2 eases back, which
 							// gives a small bounce.
-							cAry[AA_X] = Graph.Easing(cAry[AA_INITX], cAry[A_X] + 5, moveFrame, cAry[AA_COUNT], 80);
+							cAry[AA_Y] = Graph.Easing(cAry[AA_INITY], cAry[A_Y] + 5, moveFrame, cAry[AA_COUNT], 80);
 						}
 						else
 						{
-							cAry[AA_X] = cAry[A_X] + 5;
+							cAry[AA_Y] = cAry[A_Y] + 5;
 							cAry[AA_COUNT] = 0;
 							cAry[AA_STATE] = 2;
 						}
@@ -210,12 +210,12 @@ namespace form
 						cAry[AA_COUNT] ++;
 						if (cAry[AA_COUNT] <= moveFrame / 2)
 						{
-							cAry[AA_X] = Graph.Easing(cAry[A_X] + 5, cAry[A_X], moveFrame / 2, cAry[AA_COUNT], 80);
+							cAry[AA_Y] = Graph.Easing(cAry[A_Y] + 5, cAry[A_Y], moveFrame / 2, cAry[AA_COUNT], 80);
 						}
 						else
 						{
 							cAry[AA_COUNT] = 0;
-							cAry[AA_X] = cAry[A_X];
+							cAry[AA_Y] = cAry[A_Y];
 							cAry[AA_STATE] = 3;
 						}
 					}

@@ -895,16 +895,15 @@ namespace form
             }
             else if (processStep_ == 4)
             {
-                int TYPE = 0;
-                int CENTER = 2;
-                int ENEMY_INDEX = 4;
-                int isEffect = 5;
+                int PX = 0;
+                int TYPE = 2;
+                int FRAME = 4;
+                int BACK_HIDE = 5;
 
-                int EASING_X = 7;
-                int EASING_OPACITY = 8;
-                int EASING_Y = 10;
-                int target_y = 11;
-                int targetOpacity = 0;
+                int BACK_Y = 7;
+                int ITEM_HIDE = 8;
+                int START_X = 10;
+                int START_Y = 11;
                 bool tap = canvas_.CheckKeyPulse(1048576);
                 if (this.tmpStep_ == -1)
                 {
@@ -928,8 +927,8 @@ namespace form
                         for (int i = 0; i < this.ary1_.Size(); i++)
                         {
                             int[] parentParamAry = (int[])ary1_.ElementAt(i);
-                            parentParamAry[EASING_OPACITY] = 0;
-                            parentParamAry[EASING_X] = Graph.Easing(parentParamAry[target_y], parentParamAry[target_y] - 5, 40, frame_, 80);
+                            parentParamAry[ITEM_HIDE] = 0;
+                            parentParamAry[BACK_Y] = Graph.Easing(parentParamAry[START_Y], parentParamAry[START_Y] - 5, 40, frame_, 80);
                         }
                     }
                     else if (this.frame_ <= 80)
@@ -937,8 +936,8 @@ namespace form
                         for (int i = 0; i < this.ary1_.Size(); i++)
                         {
                             int[] parentParamAry = (int[])ary1_.ElementAt(i);
-                            parentParamAry[EASING_OPACITY] = 0;
-                            parentParamAry[EASING_X] = Graph.Easing(parentParamAry[target_y] - 5, 20, 20, frame_ - 40, 80);
+                            parentParamAry[ITEM_HIDE] = 0;
+                            parentParamAry[BACK_Y] = Graph.Easing(parentParamAry[START_Y] - 5, 20, 20, frame_ - 40, 80);
                         }
                     }
                     else
@@ -947,10 +946,10 @@ namespace form
                         {
                             int[] parentParamAry = (int[])ary1_.ElementAt(i);
                             // At the end of the shuffle phase every card except the chosen one has
-                            // EASING_OPACITY set to 1, and all have isEffect set.
-                            parentParamAry[EASING_OPACITY] = value2_ == i ? 0 : 1;
-                            parentParamAry[isEffect] = 1;
-                            parentParamAry[EASING_X] = 0;
+                            // ITEM_HIDE set to 1, and all have BACK_HIDE set.
+                            parentParamAry[ITEM_HIDE] = value2_ == i ? 0 : 1;
+                            parentParamAry[BACK_HIDE] = 1;
+                            parentParamAry[BACK_Y] = 0;
                         }
                         this.frame_ = 0;
                         this.tmpStep_ = 1;
@@ -970,7 +969,7 @@ namespace form
                     }
                     if (this.frame_ <= 40)
                     {
-                        parentParamAry[TYPE] = Graph.Easing(parentParamAry[EASING_Y], 111, 30, frame_, 80);
+                        parentParamAry[PX] = Graph.Easing(parentParamAry[START_X], 111, 30, frame_, 80);
                     }
                     else
                     {
@@ -983,11 +982,11 @@ namespace form
                     SetSoftLabel(main.AppData.softLabels_[0], main.AppData.softLabels_[3]);
                     int[] parentParamAry = (int[])ary1_.ElementAt(value2_);
 
-                    if (parentParamAry[CENTER] == targetOpacity)
+                    if (parentParamAry[TYPE] == ITEM_MONSTER)
                     {
                         // Animation slot 4 of the chosen card steps through the creature frames of
                         // resEnemy_.seb[2] only while slot 2 equals 0.
-                        parentParamAry[ENEMY_INDEX] = (parentParamAry[ENEMY_INDEX] + 1) % apdat_.resEnemy_.seb[2].GetMaxFrame();
+                        parentParamAry[FRAME] = (parentParamAry[FRAME] + 1) % apdat_.resEnemy_.seb[2].GetMaxFrame();
                     }
                     if (tap || apdat_.IsPushSoftLabel(3))
                     {
