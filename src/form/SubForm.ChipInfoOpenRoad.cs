@@ -709,8 +709,8 @@ namespace form
 						int num7 = item.GetModel().id_;
 						// Per-chip record: [0]x, [1]current y, [2]height, [3]delay, [4]map x,
 						// [5]map y, [6]state, [7]state frame, [8]start x, [9]start y, [10]model
-						// id. Processing step 3 indexes it through the num10..num16 locals, so the
-						// layout and those indexes must change together.
+						// id. Processing step 3 indexes it through its idx locals, so the layout
+						// and those indexes must change together.
 						this.ary2_.AddElement(new int[] { drawX, drawY, num, num1, num2, drawY1, num3, num4, num5, num6, num7 });
 					}
 					this.processStep_ = 3;
@@ -735,15 +735,14 @@ namespace form
 			}
 			else if (this.processStep_ == 3)
 			{
-				// Record indexes: num10 current y, num11 delay, num12 map y, num13 state, num14
-				// state frame, num15 start y. num16 is the drop duration in frames, not an index.
-				int num10 = 1;
-				int num11 = 3;
-				int num12 = 5;
-				int num13 = 6;
-				int num14 = 7;
-				int num15 = 9;
-				int num16 = 10;
+				// dropFrames is the drop duration in frames, not an index.
+				int idxY = 1;
+				int idxDelay = 3;
+				int idxMapY = 5;
+				int idxState = 6;
+				int idxStateFrame = 7;
+				int idxStartY = 9;
+				int dropFrames = 10;
 				bool flag = true;
 				bool flag1 = false;
 				// Per-chip state: 0 waits out its delay, 1 drops, 2 bounces back, 3 has landed, 4
@@ -751,55 +750,55 @@ namespace form
 				for (int j = 0; j < this.ary2_.Size(); j++)
 				{
 					int[] item1 = (int[])this.ary2_.ElementAt(j);
-					if (item1[num13] != 3)
+					if (item1[idxState] != 3)
 					{
 						flag = false;
 					}
-					if (item1[num13] != 0)
+					if (item1[idxState] != 0)
 					{
 						flag1 = true;
 					}
-					if (item1[num13] == 0)
+					if (item1[idxState] == 0)
 					{
-						item1[num11]--;
-						if (item1[num11] <= 0)
+						item1[idxDelay]--;
+						if (item1[idxDelay] <= 0)
 						{
-							item1[num14] = 0;
-							item1[num13] = 1;
+							item1[idxStateFrame] = 0;
+							item1[idxState] = 1;
 						}
 					}
-					else if (item1[num13] == 1)
+					else if (item1[idxState] == 1)
 					{
-						item1[num14]++;
-						if (item1[num14] <= num16)
+						item1[idxStateFrame]++;
+						if (item1[idxStateFrame] <= dropFrames)
 						{
-							// Drop phase: the chip eases over num16 (10) frames from its start Y
+							// Drop phase: the chip eases over dropFrames (10) frames from its start Y
 							// (200 above its map position) to 5 pixels below that position,
 							// overshooting the resting spot.
-							item1[num10] = Graph.Easing(item1[num15], item1[num12] + 5, num16, item1[num14], 80);
+							item1[idxY] = Graph.Easing(item1[idxStartY], item1[idxMapY] + 5, dropFrames, item1[idxStateFrame], 80);
 						}
 						else
 						{
 							SubForm.apdat_.PlaySe(27);
-							item1[num10] = item1[num12] + 5;
-							item1[num14] = 0;
-							item1[num13] = 2;
+							item1[idxY] = item1[idxMapY] + 5;
+							item1[idxStateFrame] = 0;
+							item1[idxState] = 2;
 						}
 					}
-					else if (item1[num13] == 2)
+					else if (item1[idxState] == 2)
 					{
-						item1[num14]++;
-						if (item1[num14] <= num16 / 2)
+						item1[idxStateFrame]++;
+						if (item1[idxStateFrame] <= dropFrames / 2)
 						{
-							// Bounce phase: the chip eases back up over num16 / 2 (5) frames from
+							// Bounce phase: the chip eases back up over dropFrames / 2 (5) frames from
 							// the overshoot to its exact map Y.
-							item1[num10] = Graph.Easing(item1[num12] + 5, item1[num12], num16 / 2, item1[num14], 80);
+							item1[idxY] = Graph.Easing(item1[idxMapY] + 5, item1[idxMapY], dropFrames / 2, item1[idxStateFrame], 80);
 						}
 						else
 						{
-							item1[num14] = 0;
-							item1[num10] = item1[num12];
-							item1[num13] = 3;
+							item1[idxStateFrame] = 0;
+							item1[idxY] = item1[idxMapY];
+							item1[idxState] = 3;
 						}
 					}
 				}
@@ -832,8 +831,8 @@ namespace form
 					for (int k = 0; k < this.ary2_.Size(); k++)
 					{
 						int[] numArray = (int[])this.ary2_.ElementAt(k);
-						numArray[num13] = 4;
-						numArray[num14] = 0;
+						numArray[idxState] = 4;
+						numArray[idxStateFrame] = 0;
 					}
 					if (this.mode_ == 1)
 					{
