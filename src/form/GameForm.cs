@@ -446,8 +446,8 @@ namespace form
 			// the pinch dead zone maps back to 100.
 			if (!init_)
 			{
-				scale_ = DLGID_TESTLIMIT;
-				pinchScaleValue_ = DLGID_TESTLIMIT + 20;
+				scale_ = 100;
+				pinchScaleValue_ = 100 + 20;
 				app_.SetOrientation(apdat_.sysSave_.ints[20]);
 				SetTouchValue(393216, GetTouchValue(393216, 0));
 			}
@@ -3121,7 +3121,7 @@ namespace form
 					g.FillRect(x, VIEW_Y + 2, 2, 10);
 					// Fill bar of 0..10 pixels. For example, ratio 73 gives 7, and a full bar (10)
 					// turns red.
-					int pointRatio = 10 * apdat_.player_.GetResearchPointRatio(pointList_[i]) / DLGID_TESTLIMIT;
+					int pointRatio = 10 * apdat_.player_.GetResearchPointRatio(pointList_[i]) / 100;
 					if (0 < pointRatio)
 					{
 						g.SetColor((10 <= pointRatio) ? Graphics.GetColorOfRGB(255, 0, 0) : Graphics.GetColorOfRGB(35, 255, 109));
@@ -3280,7 +3280,7 @@ namespace form
 					int typeFight = 1;
 
 					// In moveState 4 about half the encounters flee rather than fight.
-					int result = (apdat_.player_.human_.moveState_ == 4 && AppData.GetRandInt(DLGID_TESTLIMIT) <= 50) ? typeFaild : typeFight;
+					int result = (apdat_.player_.human_.moveState_ == 4 && AppData.GetRandInt(100) <= 50) ? typeFaild : typeFight;
 
 					int x = 0;
 					int moveModeInit = 0;
@@ -3293,7 +3293,7 @@ namespace form
 
 					if (result == typeFaild)
 					{
-						adjust = (AppData.GetRandInt(DLGID_TESTLIMIT) <= 50) ? 3 : 1;
+						adjust = (AppData.GetRandInt(100) <= 50) ? 3 : 1;
 						// A fleeing enemy enters from off one edge: -200 on the left or past the
 						// goal on the right, by adjust 1 or 3.
 						x = (adjust == 1) ? -200 : (int)apdat_.player_.sailingMoveLengthMax_ * 2 + 240;
@@ -3483,7 +3483,7 @@ namespace form
 				for (int i = 0; i < cloudPosRatio_.Length; i++)
 				{
 					// For example, a voyage of 400 px puts the first cloud at 80.
-					int camPos = prolimit * cloudPosRatio_[i] / DLGID_TESTLIMIT;
+					int camPos = prolimit * cloudPosRatio_[i] / 100;
 					int flow = 4;
 					if (i % 2 == 0)
 						flow = 8;
@@ -3635,7 +3635,7 @@ namespace form
 			{
 				// Percent of the voyage done. The guard skips division by zero on a zero-length
 				// voyage.
-				per = proimm * DLGID_TESTLIMIT / prolimit;
+				per = proimm * 100 / prolimit;
 			}
 
 			apdat_.DrawScaleMater(g, apdat_.resGame_, 22, 0, ofy + BWIDTH, per, GWIDTH);
@@ -3770,8 +3770,8 @@ namespace form
 					if (cursor != null)
 					{
 						g.SetRenderMode(1, alpha);
-						int cx = VIEW_X + (cursor.GetDrawX() + 30 - camX_) * GetScale() / DLGID_TESTLIMIT;
-						int cy = VIEW_Y + (cursor.GetDrawHeightY() + 15 - camY_) * GetScale() / DLGID_TESTLIMIT;
+						int cx = VIEW_X + (cursor.GetDrawX() + 30 - camX_) * GetScale() / 100;
+						int cy = VIEW_Y + (cursor.GetDrawHeightY() + 15 - camY_) * GetScale() / 100;
 						apdat_.resGame_.DrawSeb(g, cx + SHOW_NAME_TIME, cy - 30, 62, 0);
 						apdat_.resGame_.DrawSeb(g, cx + SHOW_NAME_TIME, cy + 30, 62, 1);
 						apdat_.resGame_.DrawSeb(g, cx - SHOW_NAME_TIME, cy + 30, 62, 2);
@@ -4733,19 +4733,19 @@ namespace form
 				g.SetOrigin(0, 0);
 				// Converts area labels from world to screen pixels at the current zoom. guiX/Y
 				// centre the label when it is scaled.
-				int guiTotalSizeWidth = GetGameWidth() * DLGID_TESTLIMIT / VIEW_W;
-				int guiTotalSizeHeight = GetGameHeight() * DLGID_TESTLIMIT / VIEW_H;
+				int guiTotalSizeWidth = GetGameWidth() * 100 / VIEW_W;
+				int guiTotalSizeHeight = GetGameHeight() * 100 / VIEW_H;
 
 				int[] guiRect = apdat_.resGame_.seb[17].GetBoundingRect();
-				int guiX = ((guiRect[2] * DLGID_TESTLIMIT / guiTotalSizeWidth) - guiRect[2]) / 2;
-				int guiY = ((guiRect[3] * DLGID_TESTLIMIT / guiTotalSizeHeight) - guiRect[3]) / 2;
+				int guiX = ((guiRect[2] * 100 / guiTotalSizeWidth) - guiRect[2]) / 2;
+				int guiY = ((guiRect[3] * 100 / guiTotalSizeHeight) - guiRect[3]) / 2;
 
 				int scale = 0;
-				if (DLGID_TESTLIMIT < GetScale())
+				if (100 < GetScale())
 				{
 					int subBase = 10;
 					// When zoomed in past 100, labels rise by up to 10 px at scale 200.
-					scale = subBase * (GetScale() - DLGID_TESTLIMIT) / DLGID_TESTLIMIT;
+					scale = subBase * (GetScale() - 100) / 100;
 				}
 
 				data.Area area = chip.GetArea();
@@ -4759,8 +4759,8 @@ namespace form
 						{
 							int x = cal.GetDrawX() + ofX - 31;
 							int y = cal.GetDrawHeightY() + ofY - 30 - 12 - scale;
-							x = x * DLGID_TESTLIMIT / guiTotalSizeWidth + guiX;
-							y = y * DLGID_TESTLIMIT / guiTotalSizeHeight + guiY;
+							x = x * 100 / guiTotalSizeWidth + guiX;
+							y = y * 100 / guiTotalSizeHeight + guiY;
 
 							this.apdat_.resGame_.DrawSeb(g, x, y, 17);
 							this.apdat_.DrawNumImage(g, 48, area.lv_, x + 63 + 6, y + 20 + 1, 0, 2);
@@ -4901,16 +4901,16 @@ namespace form
 				int time = GameForm.TIME_TABLE[i][0] * 60;
 				if (now < time)
 				{
-					int ratio = (now - GameForm.TIME_TABLE[i - 1][0] * 60) * DLGID_TESTLIMIT / (GameForm.TIME_TABLE[i][0] * 60 - GameForm.TIME_TABLE[i - 1][0] * 60);
+					int ratio = (now - GameForm.TIME_TABLE[i - 1][0] * 60) * 100 / (GameForm.TIME_TABLE[i][0] * 60 - GameForm.TIME_TABLE[i - 1][0] * 60);
 
 					int day = 1;
 					int night = 2;
-					int nightOnThat = (GameForm.TIME_TABLE[i - 1][day] * (DLGID_TESTLIMIT - ratio) + GameForm.TIME_TABLE[i][day] * ratio) / DLGID_TESTLIMIT;
-					int nightOn = (GameForm.TIME_TABLE[i - 1][night] * (DLGID_TESTLIMIT - ratio) + GameForm.TIME_TABLE[i][night] * ratio) / DLGID_TESTLIMIT;
+					int nightOnThat = (GameForm.TIME_TABLE[i - 1][day] * (100 - ratio) + GameForm.TIME_TABLE[i][day] * ratio) / 100;
+					int nightOn = (GameForm.TIME_TABLE[i - 1][night] * (100 - ratio) + GameForm.TIME_TABLE[i][night] * ratio) / 100;
 
 					if (0 < nightOnThat)
 					{
-						int alpha = 96 * nightOnThat / DLGID_TESTLIMIT;
+						int alpha = 96 * nightOnThat / 100;
 						g.SetRenderMode(1, alpha, 255 - alpha);
 						DrawScaleSky(g, scale, 0, 0, view_.GetGameWidth(), 0);
 						g.SetRenderMode();
@@ -4918,7 +4918,7 @@ namespace form
 
 					if (0 < nightOn)
 					{
-						int alpha = 96 * nightOn / DLGID_TESTLIMIT;
+						int alpha = 96 * nightOn / 100;
 						g.SetRenderMode(1, alpha, 255 - alpha);
 						DrawScaleSky(g, scale, skyPosX_ / 4, 0, view_.GetGameWidth(), 1);
 						g.SetRenderMode();
@@ -4934,7 +4934,7 @@ namespace form
 			int[] spr = this.apdat_.resGame_.seb[10].GetSprite(frame, 0);
 			Image img = this.apdat_.resGame_.img[spr[1]];
 			int spriteWidth = spr[4];
-			width = width * DLGID_TESTLIMIT / scale;
+			width = width * 100 / scale;
 			int height = GetGameHeight();
 
 			// Tile start is brought to 0 or below so the first tile covers the left edge.
@@ -4968,11 +4968,11 @@ namespace form
 					int time = BACK_COLORS[i][0] * 60;
 					if (minu < time)
 					{
-						int ratio = (minu - BACK_COLORS[i - 1][0] * 60) * DLGID_TESTLIMIT / (BACK_COLORS[i][0] * 60 - BACK_COLORS[i - 1][0] * 60);
+						int ratio = (minu - BACK_COLORS[i - 1][0] * 60) * 100 / (BACK_COLORS[i][0] * 60 - BACK_COLORS[i - 1][0] * 60);
 
-						int r = (BACK_COLORS[i - 1][1] * (DLGID_TESTLIMIT - ratio) + BACK_COLORS[i][1] * ratio) / DLGID_TESTLIMIT;
-						int gre = (BACK_COLORS[i - 1][2] * (DLGID_TESTLIMIT - ratio) + BACK_COLORS[i][2] * ratio) / DLGID_TESTLIMIT;
-						int b = (BACK_COLORS[i - 1][3] * (DLGID_TESTLIMIT - ratio) + BACK_COLORS[i][3] * ratio) / DLGID_TESTLIMIT;
+						int r = (BACK_COLORS[i - 1][1] * (100 - ratio) + BACK_COLORS[i][1] * ratio) / 100;
+						int gre = (BACK_COLORS[i - 1][2] * (100 - ratio) + BACK_COLORS[i][2] * ratio) / 100;
+						int b = (BACK_COLORS[i - 1][3] * (100 - ratio) + BACK_COLORS[i][3] * ratio) / 100;
 
 						tmpColor_[0] = r;
 						tmpColor_[1] = gre;
@@ -5050,7 +5050,7 @@ namespace form
 				{
 					// Volume is set only on a new step of 51, not every frame.
 					int priVolume = (volume / 51) * 51;
-					volume = Graph.Easing(volume, 0, last, bgmFadeFrame_, DLGID_TESTLIMIT);
+					volume = Graph.Easing(volume, 0, last, bgmFadeFrame_, 100);
 					volume = (volume / 51) * 51;
 
 					if (priVolume != volume && fadeVolume_ != volume)
@@ -5074,7 +5074,7 @@ namespace form
 				if (bgmFadeFrame_ < last * 2)
 				{
 					int priVolume = (volume / 51) * 51;
-					volume = Graph.Easing(0, volume, last * 2, bgmFadeFrame_, DLGID_TESTLIMIT);
+					volume = Graph.Easing(0, volume, last * 2, bgmFadeFrame_, 100);
 					volume = (volume / 51) * 51;
 
 					if (priVolume != volume && fadeVolume_ != volume)
@@ -5589,7 +5589,7 @@ namespace form
 					g.SetColor(11, 108, 74);
 					g.FillRect(adjustX + width_, adjustY + 2 - 2 + 10, 31, 2);
 					g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(26, 255, 174));
-					g.FillRect(adjustX + width_, adjustY + 2 - 2 + 10, (ratio * 31 / DLGID_TESTLIMIT), 2);
+					g.FillRect(adjustX + width_, adjustY + 2 - 2 + 10, (ratio * 31 / 100), 2);
 
 					// 名称
 					g.SetColor(255, 255, 255);
@@ -5669,10 +5669,10 @@ namespace form
 		/// </summary>
 		public void OnTouchCamera(int type, int v, TouchEvent e)
 		{
-			int tapx = camX_ + e.x * DLGID_TESTLIMIT / GetScale();
-			int tapy = camY_ + (e.y - VIEW_Y) * DLGID_TESTLIMIT / GetScale();
-			float dragX = e.dx * DLGID_TESTLIMIT / GetScale();
-			float dragY = e.dy * DLGID_TESTLIMIT / GetScale();
+			int tapx = camX_ + e.x * 100 / GetScale();
+			int tapy = camY_ + (e.y - VIEW_Y) * 100 / GetScale();
+			float dragX = e.dx * 100 / GetScale();
+			float dragY = e.dy * 100 / GetScale();
 
 			switch (type)
 			{
@@ -5933,8 +5933,8 @@ namespace form
 						}
 						else if (IsBuildState())
 						{
-							int tapx2 = camX_ + e.x * DLGID_TESTLIMIT / GetScale();
-							int tapy2 = camY_ + (e.y - VIEW_Y) * DLGID_TESTLIMIT / GetScale();
+							int tapx2 = camX_ + e.x * 100 / GetScale();
+							int tapy2 = camY_ + (e.y - VIEW_Y) * 100 / GetScale();
 							drugPos_ = new int[] { tapx2, tapy2 };
 							MapChip target = this.GetCursorChip();
 							drugPos_ = null;
@@ -5973,9 +5973,9 @@ namespace form
 					// hit. For example, 160 gives 120, and 90 stays 90.
 					this.pinchScaleValue_ = AppData.Clamp(this.pinchScaleValue_ + e.pinch, GetScaleMin(), GetScaleMax() + PINCH_SACLE_PADDING);
 					int newScale = this.pinchScaleValue_;
-					if (newScale > DLGID_TESTLIMIT)
+					if (newScale > 100)
 					{
-						newScale = AppData.ClampMin(newScale - PINCH_SACLE_PADDING, DLGID_TESTLIMIT);
+						newScale = AppData.ClampMin(newScale - PINCH_SACLE_PADDING, 100);
 					}
 					SetScale(newScale);
 					this.touchDragCamera_ = false;
@@ -6041,7 +6041,7 @@ namespace form
 		private int GetScaleMin()
 		{
 			if (240 < view_.GetGameWidth())
-				return DLGID_TESTLIMIT * 3 / 4;
+				return 100 * 3 / 4;
 			return GameForm.SHOW_NAME_TIME;
 		}
 
@@ -6075,7 +6075,7 @@ namespace form
 		{
 			// The world map is always drawn at 100%.
 			if (mode_ == MODE_MAP)
-				return DLGID_TESTLIMIT;
+				return 100;
 
 			return this.scale_;
 		}
@@ -6085,12 +6085,12 @@ namespace form
 		/// </summary>
 		public int GetGameWidth()
 		{
-			return (this.view_.GetGameWidth() - VIEW_X) * DLGID_TESTLIMIT / GetScale();
+			return (this.view_.GetGameWidth() - VIEW_X) * 100 / GetScale();
 		}
 
 		public int GetGameHeight()
 		{
-			return (this.view_.GetGameHeight() - VIEW_Y) * DLGID_TESTLIMIT / GetScale();
+			return (this.view_.GetGameHeight() - VIEW_Y) * 100 / GetScale();
 		}
 
 		internal Human GetHuman()
