@@ -283,7 +283,7 @@ namespace tests
 		[Fact]
 		public void SailToAnIslandMeetTheSeaAndArrive()
 		{
-			AppData a = NewGame(40);
+			AppData a = NewGame(99); // the pirates among the sea encounters can wipe out a weaker one
 			WorldMapAt(a, 1);
 			FireUntil(a, 46);
 			Key(Canvas.KEY_RIGHT); // 探検する
