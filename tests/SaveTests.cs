@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using game;
+using java.io;
 using main;
 using Xunit;
 
@@ -56,6 +57,16 @@ namespace tests
 			byte[] whole = File.ReadAllBytes(record);
 			File.WriteAllBytes(record, whole[..(whole.Length / 2)]);
 			Assert.False(a.LoadSystem());
+		}
+
+		/// <summary>A map saved and read back is the map of the same island, and says so.</summary>
+		[Fact]
+		public void MapSavedAndReadBackKeepsItsIsland()
+		{
+			GameFixture.NewGame();
+			ByteArrayOutputStream os = new ByteArrayOutputStream();
+			Map.CreateMap(1, true).Save(os);
+			Assert.Equal(1, Map.Load(new ByteArrayInputStream(os.ToByteArray())).id_);
 		}
 
 		/// <summary>

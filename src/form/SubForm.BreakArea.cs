@@ -894,7 +894,7 @@ namespace form
 			bDrawGameOffscreen_ = true;
 
 			int startStageId = apdat_.player_.GetCurrentMap().id_;
-			int nextStageId = breakArea_.GetIsLand().mapIndex_;
+			int nextStageId = breakArea_.GetIsLand().id_;
 
 			oldCurrentMapIndex_ = apdat_.player_.currentMapIndex_;
 			reserveMapType_ = -1;

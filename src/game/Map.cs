@@ -280,7 +280,8 @@ namespace game
 		{
 
 			Map m = new Map();
-			m.LoadMap(StreamUtil.ReadInt(var_in), true);
+			m.id_ = StreamUtil.ReadInt(var_in);
+			m.LoadMap(m.id_, true);
 			for (int i = 0; i < m.mapchips_.Length; i++)
 			{
 				for (int j = 0; j < m.mapchips_[i].Length; j++)
